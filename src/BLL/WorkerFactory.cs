@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using VaultIntegrationProcessor.Exports.BLL;
+
+namespace VaultIntegrationProcessor.BLL
+{
+    internal class WorkerFactory
+    {
+        private static Dictionary<string, Type> _mapping;
+
+        static WorkerFactory()
+        {
+            _mapping = new Dictionary<string, Type>();
+
+            _mapping.Add("ScheduledExports", typeof(ScheduledExport));
+            _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingExport));
+        }
+
+        private static void AddMapping(string query, Type concreteType)
+        {
+            _mapping.Add(query, concreteType);
+        }
+
+        public static BaseWorker GetWorker(string desiredThing)
+        {
+            // Keys are matched case-sensitively, so the task name must match a mapping key exactly
+            // or the task is refused with an exception.
+            if (!_mapping.ContainsKey(desiredThing))
+            {
+                throw new ApplicationException("No mapping is defined for: " + desiredThing + " in the Worker Factory.  Task will not be performed.");
+            }
+
+            // Activator needs a public parameterless constructor on the mapped type; if the type
+            // is not a BaseWorker, "as" returns null rather than throwing.
+            return Activator.CreateInstance(_mapping[desiredThing]) as BaseWorker;
+        }
+
+    }
+}
