@@ -9,8 +9,8 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Configuration;
 using VaultDbModel;
-using Vpc.EnterpriseLibrary;
-using Vpc.IntegrationLibrary;
+using Calvino.EnterpriseLibrary;
+using Calvino.IntegrationLibrary;
 using System.Net.Mail;
 using System.Net;
 
@@ -378,7 +378,7 @@ namespace VaultIntegrationProcessor
                             tempWorker.LastFileName = objTask.LastFileName;
 
                             if (objTask.VendorId != null)
-                                tempWorker.TaskVendorId = (Guid)objTask.VendorId;
+                                tempWorker.TaskVendorId = (int)objTask.VendorId;
 
                             // fill parameters collection
                             var paramList = (from p in context.vIntegrationParameters

@@ -14,6 +14,20 @@ namespace VaultIntegrationProcessor.BLL
 
             _mapping.Add("ScheduledExports", typeof(ScheduledExport));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingExport));
+            _mapping.Add("AmazonTrackingExportGadzooks", typeof(AmazonTrackingExport));
+            _mapping.Add("AmazonExportSam", typeof(AmazonInventoryExport));
+            _mapping.Add("AmazonExportLee", typeof(AmazonInventoryExport));
+            _mapping.Add("AmazonExportCmax", typeof(AmazonCmaxExport));
+            _mapping.Add("AmazonExportCmax2", typeof(AmazonCmaxExport));
+            _mapping.Add("AmazonExportGadzooksCmax", typeof(AmazonCmaxExport));
+            _mapping.Add("RakutenRenroTixCmaxExport", typeof(AmazonCmaxExport));
+            _mapping.Add("NeweggInventoryExport", typeof(NeweggInventoryExport));
+            _mapping.Add("NeweggBusinessInventoryExport", typeof(NeweggInventoryExport));
+            _mapping.Add("AmazonExportGadzooksAppEagle", typeof(AppEagleExport));
+            _mapping.Add("AmazonExportGadzooksBQool", typeof(BQoolExport));
+            _mapping.Add("AmazonExportGadzooksFeedvisor", typeof(FeedvisorExport));
+            _mapping.Add("RakutenRenroTixInventoryExport", typeof(RakutenInventoryExport));
+            _mapping.Add("RakutenRenroTixTrackingExport", typeof(RakutenTrackingExport));
         }
 
         private static void AddMapping(string query, Type concreteType)

@@ -45,13 +45,11 @@ namespace VaultIntegrationProcessor.Exports.BLL
 
             // Sets the extension before the export path and name are read further down.
             this.FileExportExtension = ".csv";
-            // This context only sets a timeout and runs no query, so dataRecords stays empty and
-            // the file holds just the header row.
             using (VaultDbContext db = new VaultDbContext())
             {
                 ((IObjectContextAdapter)db).ObjectContext.CommandTimeout = 1200;
+                dataRecords = db.spGetAmazonFeedvisorExportData(this.ExportTaskId).ToList();
             }
-            // With the list empty, the total is always 0 here.
             this.ExportTotalRecords = dataRecords.Count();
             if (!this.ScheduledExport) { ReportStatus(0, "Creating export file of " + this.ExportTotalRecords.ToString() + " records."); }
             try

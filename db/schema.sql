@@ -1,0 +1,216 @@
+-- The Vault database, SQLite dialect. Applied to a new database file by the start command and by the tests.
+-- Dates are stored as text, decimals as REAL, flags as integers.
+
+CREATE TABLE Entities (
+    EntityId INTEGER PRIMARY KEY,
+    Name TEXT NOT NULL,
+    Active INTEGER NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Tasks (
+    TaskId INTEGER PRIMARY KEY,
+    EntityId INTEGER NOT NULL REFERENCES Entities(EntityId),
+    Name TEXT NOT NULL,
+    Description TEXT,
+    Type TEXT,
+    IsFtp INTEGER NOT NULL DEFAULT 0,
+    Frequency TEXT NOT NULL DEFAULT 'None',
+    Minutes INTEGER,
+    VendorId INTEGER,
+    Active INTEGER NOT NULL DEFAULT 1,
+    LastRunDate TEXT,
+    LastRunResult TEXT,
+    LastRunDetails TEXT,
+    LastFileDate TEXT,
+    LastFileName TEXT,
+    ModifyDate TEXT,
+    ModifyUser INTEGER
+);
+
+CREATE TABLE TaskParameters (
+    TaskParameterId INTEGER PRIMARY KEY,
+    TaskId INTEGER NOT NULL REFERENCES Tasks(TaskId),
+    ParamName TEXT NOT NULL,
+    ParamValue TEXT
+);
+
+CREATE TABLE TaskRuns (
+    TaskRunId INTEGER PRIMARY KEY,
+    TaskId INTEGER NOT NULL,
+    CreateDate TEXT NOT NULL,
+    StartDate TEXT NOT NULL,
+    EndDate TEXT NOT NULL,
+    FileDate TEXT,
+    Result TEXT,
+    LogDetails TEXT
+);
+
+CREATE VIEW vIntegrationTasks AS
+SELECT t.TaskId, t.Name, t.Description, t.Type, t.IsFtp, t.Frequency, t.Minutes,
+       t.LastFileDate AS LastRunFileDate, t.LastFileName, t.VendorId,
+       e.Active AS EntityActive, t.Active AS TaskActive
+FROM Tasks t JOIN Entities e ON e.EntityId = t.EntityId;
+
+CREATE VIEW vIntegrationParameters AS
+SELECT TaskId, ParamName, ParamValue FROM TaskParameters;
+
+-- Products, as the vendor feeds load them.
+CREATE TABLE ProductParents (
+    ProductParentId INTEGER PRIMARY KEY,
+    MfgPartNo TEXT,
+    CreateVendorId INTEGER NOT NULL,
+    CreateDate TEXT NOT NULL
+);
+
+CREATE TABLE Products (
+    ProductId INTEGER PRIMARY KEY,
+    ProductParentId INTEGER NOT NULL REFERENCES ProductParents(ProductParentId),
+    VendorId INTEGER NOT NULL,
+    MfgName TEXT,
+    MfgPartNo TEXT,
+    VendorSku TEXT,
+    VendorNo TEXT,
+    Valid INTEGER NOT NULL DEFAULT 1,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+CREATE UNIQUE INDEX UX_Products_VendorSku ON Products(VendorId, VendorSku);
+
+CREATE TABLE ProductDescriptions (
+    ProductId INTEGER PRIMARY KEY REFERENCES Products(ProductId),
+    Authorized INTEGER NOT NULL DEFAULT 0,
+    Discontinued INTEGER NOT NULL DEFAULT 0,
+    DiscontinuedDate TEXT,
+    SpecialOrder INTEGER NOT NULL DEFAULT 0,
+    DropShip INTEGER NOT NULL DEFAULT 0,
+    Refurbished INTEGER NOT NULL DEFAULT 0,
+    VirtualProduct INTEGER NOT NULL DEFAULT 0,
+    Returnable INTEGER NOT NULL DEFAULT 0,
+    FreightException INTEGER NOT NULL DEFAULT 0,
+    RequiresEndUserInfo INTEGER NOT NULL DEFAULT 0,
+    CategoryCode TEXT,
+    ImageUrl TEXT,
+    LongDescription TEXT,
+    ShortDescription TEXT,
+    TechnicalSpecs TEXT,
+    Upc TEXT,
+    UnitOfMeasure TEXT,
+    CreateUser INTEGER NOT NULL DEFAULT 0,
+    ModifyUser INTEGER NOT NULL DEFAULT 0,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+
+CREATE TABLE ProductDimensions (
+    ProductId INTEGER PRIMARY KEY REFERENCES Products(ProductId),
+    Height REAL NOT NULL DEFAULT 0,
+    Length REAL NOT NULL DEFAULT 0,
+    Width REAL NOT NULL DEFAULT 0,
+    ShipWeight REAL NOT NULL DEFAULT 0,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+
+CREATE TABLE ProductInventories (
+    ProductId INTEGER PRIMARY KEY REFERENCES Products(ProductId),
+    QtyAvailable INTEGER NOT NULL DEFAULT 0,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+
+CREATE TABLE ProductPrices (
+    ProductPriceId INTEGER PRIMARY KEY,
+    ProductId INTEGER NOT NULL REFERENCES Products(ProductId),
+    Msrp REAL,
+    UnitCost REAL NOT NULL DEFAULT 0,
+    IndustryCode TEXT,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+
+CREATE TABLE VendorProductCategories (
+    ProductCategoryId INTEGER PRIMARY KEY,
+    VendorId INTEGER NOT NULL,
+    Code TEXT,
+    LevelOneDescription TEXT,
+    LevelTwoDescription TEXT,
+    LevelThreeDescription TEXT,
+    Export INTEGER NOT NULL DEFAULT 0,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+
+-- Exports: the queue, and each export task's marketplace listings.
+CREATE TABLE ScheduledExports (
+    ScheduledExportId INTEGER PRIMARY KEY,
+    ExportTaskId INTEGER NOT NULL REFERENCES Tasks(TaskId),
+    ZeroQty INTEGER,
+    Status TEXT,
+    CreateDate TEXT NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ProductListings (
+    ProductListingId INTEGER PRIMARY KEY,
+    ExportTaskId INTEGER NOT NULL,
+    ProductId INTEGER NOT NULL REFERENCES Products(ProductId),
+    Sku TEXT NOT NULL,
+    MarketplaceItemId TEXT,
+    MarketplaceItemIdType INTEGER,
+    ItemCondition INTEGER,
+    ListPrice REAL,
+    MinPrice REAL,
+    MaxPrice REAL,
+    Map REAL,
+    RepricingModelId INTEGER,
+    LeadTimeToShip INTEGER,
+    ShippingGroupName TEXT,
+    GroupName TEXT,
+    Title TEXT,
+    Active INTEGER NOT NULL DEFAULT 1,
+    ModifyDate TEXT
+);
+
+-- Orders and their shipments.
+CREATE TABLE SalesChannels (
+    SalesChannelId INTEGER PRIMARY KEY,
+    Name TEXT NOT NULL,
+    AutomateOrderProcessing INTEGER
+);
+
+CREATE TABLE AmazonOrders (
+    AmazonOrderId TEXT PRIMARY KEY,
+    SalesChannelId INTEGER NOT NULL,
+    OrderStatus TEXT,
+    PurchaseDate TEXT,
+    LastUpdateDate TEXT,
+    BuyerName TEXT,
+    OrderTotal REAL,
+    LockForAutomatedOrderProcessing INTEGER NOT NULL DEFAULT 0,
+    CreateDate TEXT NOT NULL,
+    ModifyDate TEXT NOT NULL
+);
+
+CREATE TABLE RakutenOrders (
+    RakutenOrderId TEXT PRIMARY KEY,
+    OrderStatus TEXT,
+    ModifyDate TEXT
+);
+
+CREATE TABLE RakutenOrderLines (
+    RakutenOrderLineId INTEGER PRIMARY KEY,
+    RakutenOrderId TEXT NOT NULL REFERENCES RakutenOrders(RakutenOrderId),
+    OrderItemId TEXT,
+    Quantity INTEGER
+);
+
+CREATE TABLE OrderShipments (
+    OrderShipmentId INTEGER PRIMARY KEY,
+    MarketplaceOrderId TEXT NOT NULL,
+    OrderItemId TEXT,
+    QtyShipped INTEGER,
+    ShipDate TEXT,
+    CarrierCode TEXT,
+    CarrierName TEXT,
+    TrackingType TEXT,
+    TrackingNo TEXT
+);

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using VaultDbModel;
+
+namespace VaultDataLayer.Models
+{
+    /// <summary>
+    /// Reads and saves the integration tasks and the other administration rows.
+    /// </summary>
+    public class AdminRepository : IDisposable
+    {
+        private readonly VaultDbContext db = new VaultDbContext();
+
+        public Task GetIntegrationTask(int taskId)
+        {
+            return db.Tasks.AsNoTracking().FirstOrDefault(t => t.TaskId == taskId);
+        }
+
+        public IEnumerable<Task> GetIntegrationTasks()
+        {
+            return db.Tasks.AsNoTracking().ToList();
+        }
+
+        public void InsertOrUpdateIntegrationTask(Task task)
+        {
+            db.Entry(task).State = RepositoryState.ToEntityState(task.ObjectState);
+            db.SaveChanges();
+        }
+
+        public void Dispose()
+        {
+            db.Dispose();
+        }
+    }
+
+    internal static class RepositoryState
+    {
+        public static EntityState ToEntityState(ObjectState state)
+        {
+            switch (state)
+            {
+                case ObjectState.Added: return EntityState.Added;
+                case ObjectState.Modified: return EntityState.Modified;
+                case ObjectState.Deleted: return EntityState.Deleted;
+                default: return EntityState.Unchanged;
+            }
+        }
+    }
+}

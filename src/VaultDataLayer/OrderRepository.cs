@@ -1,0 +1,31 @@
+using System;
+using System.Data.Entity;
+using System.Linq;
+using VaultDbModel;
+
+namespace VaultDataLayer.Models
+{
+    /// <summary>
+    /// Reads and saves marketplace and vendor orders.
+    /// </summary>
+    public class OrderRepository : IDisposable
+    {
+        private readonly VaultDbContext db = new VaultDbContext();
+
+        public RakutenOrder GetRakutenOrder(string receiptId)
+        {
+            return db.RakutenOrders.AsNoTracking().Include(o => o.RakutenOrderLines).FirstOrDefault(o => o.RakutenOrderId == receiptId);
+        }
+
+        public void InsertOrUpdateRakutenOrder(RakutenOrder order)
+        {
+            db.Entry(order).State = RepositoryState.ToEntityState(order.ObjectState);
+            db.SaveChanges();
+        }
+
+        public void Dispose()
+        {
+            db.Dispose();
+        }
+    }
+}

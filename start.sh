@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Starts the program: builds if needed, creates run/vault.db from db/schema.sql when it is missing,
+# starts the local SMTP sink (127.0.0.1:2525, messages in run/smtp.log) and runs the program under Mono.
+set -e
+top=$(cd "$(dirname "$0")" && pwd)
+exe="$top/src/bin/Debug/net48/VaultIntegrationProcessor.exe"
+[ -f "$exe" ] || dotnet build "$top/src/VaultIntegrationProcessor.csproj" >/dev/null
+mkdir -p "$top/run"
+cd "$top/run"
+[ -f vault.db ] || sqlite3 vault.db < "$top/db/schema.sql"
+if ! (echo > /dev/tcp/127.0.0.1/2525) 2>/dev/null; then
+  nohup /usr/bin/python3 -m smtpd -n -c DebuggingServer 127.0.0.1:2525 >> smtp.log 2>&1 &
+fi
+export MONO_IOMAP=all
+if [ -z "$DISPLAY" ]; then exec xvfb-run -a mono "$exe" "$@"; else exec mono "$exe" "$@"; fi
