@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using VaultIntegrationProcessor.Exports.BLL;
+using VaultIntegrationProcessor.Feeds.BLL;
 
 namespace VaultIntegrationProcessor.BLL
 {
@@ -28,6 +29,9 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("AmazonExportGadzooksFeedvisor", typeof(FeedvisorExport));
             _mapping.Add("RakutenRenroTixInventoryExport", typeof(RakutenInventoryExport));
             _mapping.Add("RakutenRenroTixTrackingExport", typeof(RakutenTrackingExport));
+            _mapping.Add("IngramMicroCategoryFeed", typeof(IngramMicroCategoryFeed));
+            _mapping.Add("SynnexCategoryFeed", typeof(SynnexCategoryFileFeed));
+            _mapping.Add("DAndHCategoryFeed", typeof(DAndHCategoryFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

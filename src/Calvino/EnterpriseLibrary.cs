@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 
 namespace Calvino.EnterpriseLibrary
 {
@@ -21,5 +22,13 @@ namespace Calvino.EnterpriseLibrary
         {
             VaultIntegrationProcessor.GlobalMethods.SendErrorEmail(appName, module, extraInfo);
         }
+    }
+}
+
+namespace Calvino.EnterpriseLibrary
+{
+    public static class AppSettings
+    {
+        public static string SystemSupportEmail { get { return ConfigurationManager.AppSettings["SystemSupportEmail"]; } }
     }
 }

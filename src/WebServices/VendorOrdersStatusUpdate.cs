@@ -132,7 +132,7 @@ namespace VaultIntegrationProcessor.WebServices
                 {
                     // A status set earlier, such as Cancelled or Failed, is kept when there were
                     // no per-order errors.
-                    if (this.TaskStatus == FeedTaskStatus.NotSet)
+                    if (this.TaskStatus == FeedTaskStatus.Unkown)
                         this.TaskStatus = FeedTaskStatus.Completed;
                 }
 

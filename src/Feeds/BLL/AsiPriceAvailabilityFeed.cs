@@ -5,7 +5,7 @@ using System.Text;
 using VaultDbModel;
 using VaultIntegrationProcessor.BLL;
 using VaultIntegrationProcessor.Feeds.FileDefinitions;
-using Vpc.EnterpriseLibrary;
+using Calvino.EnterpriseLibrary;
 using VaultDataLayer.Models;
 using System.Linq;
 using System.Data.Entity.Infrastructure;
@@ -23,7 +23,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         {
             // Every error e-mail from this feed passes this value as the application name, so it
             // must be set before any processing starts.
-            Vpc.IntegrationLibrary.General.SourceApplicationName = "VendorProcessor";
+            Calvino.IntegrationLibrary.General.SourceApplicationName = "VendorProcessor";
         }
 
         public override void DoWork()
@@ -160,7 +160,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             //Create a new ProductPrice record
                             objProductPrice = new ProductPrice();
-                            objProductPrice.ObjectState = ObjectState.Add;
+                            objProductPrice.ObjectState = ObjectState.Added;
                             objProductPrice.CreateDate = FileProcessDate;
                             objProductPrice.ModifyDate = FileProcessDate;
 
@@ -182,9 +182,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             // A new record stays in the Add state, and its ModifyDate was already
                             // set when it was created.
-                            if (objProductPrice.ObjectState != ObjectState.Add)
+                            if (objProductPrice.ObjectState != ObjectState.Added)
                             {
-                                objProductPrice.ObjectState = ObjectState.Modify;
+                                objProductPrice.ObjectState = ObjectState.Modified;
                                 objProductPrice.ModifyDate = FileProcessDate;
                             }
                         }
@@ -210,7 +210,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             catch (Exception ex)
             {
                 returnStatus = FeedTaskStatus.Failed;
-                Email.SendErrorEmail(ex, Vpc.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessASIPrices", "An error occurred while proessing the file.");
+                Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessASIPrices", "An error occurred while proessing the file.");
                 ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
             }
             finally
@@ -346,7 +346,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         if (objProductParent == null)
                         {
                             objProductParent = new ProductParent();
-                            objProductParent.ObjectState = ObjectState.Add;
+                            objProductParent.ObjectState = ObjectState.Added;
                             objProductParent.CreateDate = FileProcessDate;
                             objProductParent.CreateVendorId = FeedVendorId;
                             // Part numbers are stored upper-cased, and the match below compares
@@ -364,7 +364,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         if (objProd == null)
                         {
                             objProd = new Product();
-                            objProd.ObjectState = ObjectState.Add;
+                            objProd.ObjectState = ObjectState.Added;
                             objProd.CreateDate = FileProcessDate;
                             objProd.ModifyDate = FileProcessDate;
                             objProd.Valid = true;
@@ -385,9 +385,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                         if (prodHasChanged)
                         {
-                            if (objProd.ObjectState != ObjectState.Add)
+                            if (objProd.ObjectState != ObjectState.Added)
                             {
-                                objProd.ObjectState = ObjectState.Modify;
+                                objProd.ObjectState = ObjectState.Modified;
                                 objProd.ModifyDate = FileProcessDate;
                             }
                         }
@@ -400,7 +400,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         if (objDesc == null)
                         {
                             objDesc = new ProductDescription();
-                            objDesc.ObjectState = ObjectState.Add;
+                            objDesc.ObjectState = ObjectState.Added;
                             objDesc.CreateDate = FileProcessDate;
                             objDesc.CreateUser = 0;
                             objDesc.ModifyDate = FileProcessDate;
@@ -512,9 +512,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                         if (descHasChanged)
                         {
-                            if (objDesc.ObjectState != ObjectState.Add)
+                            if (objDesc.ObjectState != ObjectState.Added)
                             {
-                                objDesc.ObjectState = ObjectState.Modify;
+                                objDesc.ObjectState = ObjectState.Modified;
                                 objDesc.ModifyDate = FileProcessDate;
                                 objDesc.ModifyUser = 0;
                             }
@@ -528,7 +528,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         if (objDim == null)
                         {
                             objDim = new ProductDimension();
-                            objDim.ObjectState = ObjectState.Add;
+                            objDim.ObjectState = ObjectState.Added;
                             objDim.CreateDate = FileProcessDate;
                             objDim.ModifyDate = FileProcessDate;
                             objProd.ProductDimension = objDim;
@@ -560,9 +560,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                         if (dimHasChanged)
                         {
-                            if (objDim.ObjectState != ObjectState.Add)
+                            if (objDim.ObjectState != ObjectState.Added)
                             {
-                                objDim.ObjectState = ObjectState.Modify;
+                                objDim.ObjectState = ObjectState.Modified;
                                 objDim.ModifyDate = FileProcessDate;
                             }
                         }
@@ -575,7 +575,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         if (objInv == null)
                         {
                             objInv = new ProductInventory();
-                            objInv.ObjectState = ObjectState.Add;
+                            objInv.ObjectState = ObjectState.Added;
                             objInv.CreateDate = FileProcessDate;
                             objInv.ModifyDate = FileProcessDate;
                             objProd.ProductInventory = objInv;
@@ -591,9 +591,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                         if (invHasChanged)
                         {
-                            if (objInv.ObjectState != ObjectState.Add)
+                            if (objInv.ObjectState != ObjectState.Added)
                             {
-                                objInv.ObjectState = ObjectState.Modify;
+                                objInv.ObjectState = ObjectState.Modified;
                                 objInv.ModifyDate = FileProcessDate;
                             }
                         }
@@ -628,7 +628,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             catch (Exception ex)
             {
                 returnStatus = FeedTaskStatus.Failed;
-                Email.SendErrorEmail(ex, Vpc.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessASIProducts", "An error occurred while proessing the file.");
+                Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessASIProducts", "An error occurred while proessing the file.");
                 ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
             }
             finally
@@ -710,7 +710,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 if (retVal == null || retVal == -1)
                 {
                     ReportStatus(0, "Error performing ASI Price Availability record Import.  No records will be processed.");
-                    Email.SendErrorEmail(Vpc.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " BulkInsertAsiPriceAvailabilityRecords",
+                    Email.SendErrorEmail(Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " BulkInsertAsiPriceAvailabilityRecords",
                                          "Error performing ASI Price Availability record import.<br/><br />File Path: " + this.FileCsvFullPath);
                     returnStatus = FeedTaskStatus.Failed;
                 }
@@ -719,7 +719,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             catch (Exception ex)
             {
                 ReportStatus(0, "Error performing Bulk ASI Price Availability record import: " + GlobalMethods.FormatErrorMessage(ex));
-                Email.SendErrorEmail(ex, Vpc.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " BulkInsertAsiPriceAvailabilityRecords",
+                Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " BulkInsertAsiPriceAvailabilityRecords",
                                      "File Path: " + this.FileCsvFullPath);
                 returnStatus = FeedTaskStatus.Failed;
             }
@@ -826,14 +826,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     ReportStatus(0, "Error: " + badData);
                 }
 
-                Email.SendErrorEmail(ex, Vpc.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - CreateBulkInsertAsiPriceAvailabilityFile",
+                Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - CreateBulkInsertAsiPriceAvailabilityFile",
                                     "An error occurred while reading the file. " + badData);
                 this.TaskStatus = FeedTaskStatus.Failed;
                 success = false;
             }
             catch (Exception ex)
             {
-                Email.SendErrorEmail(ex, Vpc.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - CreateBulkInsertAsiPriceAvailabilityFile", "An error occurred while processing the file.");
+                Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - CreateBulkInsertAsiPriceAvailabilityFile", "An error occurred while processing the file.");
                 ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
                 this.TaskStatus = FeedTaskStatus.Failed;
                 success = false;

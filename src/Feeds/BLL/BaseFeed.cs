@@ -8,8 +8,8 @@ using System.Text;
 using VaultIntegrationProcessor.BLL;
 using Ionic.Zip;
 using LINQtoCSV;
-using Vpc.EnterpriseLibrary;
-using Vpc.IntegrationLibrary;
+using Calvino.EnterpriseLibrary;
+using Calvino.IntegrationLibrary;
 using VaultDbModel;
 
 namespace VaultIntegrationProcessor.Feeds.BLL
@@ -34,6 +34,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         public int TotalRecords;
         public int TotalErrors;
+        public int ProgressMessage = 0;
         private List<VendorProductCategory> vendorProductCategories;
 
         //CSV file io variables
@@ -67,7 +68,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         public BaseFeed()
         {
-            Vpc.IntegrationLibrary.General.SourceApplicationName = "VendorProcessor";
+            Calvino.IntegrationLibrary.General.SourceApplicationName = "VendorProcessor";
         }
 
         /// <summary>
@@ -829,9 +830,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             }
             // A blank UPC from the file never overwrites the stored one. The value is first
             // normalised with ToStringForDatabase.
-            if (prodDescription.Upc != fileUpc && !string.IsNullOrEmpty(Vpc.EnterpriseLibrary.StringUtil.ToStringForDatabase(fileUpc)))
+            if (prodDescription.Upc != fileUpc && !string.IsNullOrEmpty(Calvino.EnterpriseLibrary.StringUtil.ToStringForDatabase(fileUpc)))
             {
-                prodDescription.Upc = Vpc.EnterpriseLibrary.StringUtil.ToStringForDatabase(fileUpc);
+                prodDescription.Upc = Calvino.EnterpriseLibrary.StringUtil.ToStringForDatabase(fileUpc);
                 updated = true;
             }
             if (prodDescription.VirtualProduct != fileVirtualProduct)

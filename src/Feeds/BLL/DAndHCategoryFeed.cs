@@ -160,14 +160,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
                     // Only an unset status is replaced, so Cancelled or Failed are kept even when
                     // rows also failed.
-                    if (TaskStatus == FeedTaskStatus.Unknown)
+                    if (TaskStatus == FeedTaskStatus.Unkown)
                     {
                         TaskStatus = FeedTaskStatus.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == FeedTaskStatus.Unknown)
+                    if (TaskStatus == FeedTaskStatus.Unkown)
                     {
                         TaskStatus = FeedTaskStatus.Completed;
                     }

@@ -175,14 +175,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     ErrorFileCsvContext.Write((IEnumerable<CsvIngramMicroCategoryFile>)errorList, ErrorFileName, CsvIngramMicroCategoryFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
 
-                    if (TaskStatus == FeedTaskStatus.Running)
+                    if (TaskStatus == FeedTaskStatus.Unkown)
                     {
                         TaskStatus = FeedTaskStatus.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == FeedTaskStatus.Running)
+                    if (TaskStatus == FeedTaskStatus.Unkown)
                     {
                         TaskStatus = FeedTaskStatus.Completed;
                     }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VaultDbModel;
-using Vpc.EnterpriseLibrary;
+using Calvino.EnterpriseLibrary;
 using VaultIntegrationProcessor.BLL;
 using VaultDataLayer.Models;
 using VaultIntegrationProcessor.Feeds.FileDefinitions;
@@ -190,7 +190,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         else
                         {
                             dbProductPrice = new ProductPrice();
-                            dbProductPrice.ObjectState = ObjectState.Created;
+                            dbProductPrice.ObjectState = ObjectState.Added;
                             dbProductPrice.CreateDate = FileProcessDate;
                             dbProductPrice.ModifyDate = FileProcessDate;
                             dbProductPrice.ProductId = rec.ProductId;
@@ -216,7 +216,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                         if (anyValueUpdated)
                         {
-                            if (dbProductPrice.ObjectState != ObjectState.Created)
+                            if (dbProductPrice.ObjectState != ObjectState.Added)
                             {
                                 dbProductPrice.ObjectState = ObjectState.Modified;
                                 dbProductPrice.ModifyDate = FileProcessDate;
@@ -359,7 +359,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         if (dbProductParent == null)
                         {
                             dbProductParent = new ProductParent();
-                            dbProductParent.ObjectState = ObjectState.Created;
+                            dbProductParent.ObjectState = ObjectState.Added;
                             dbProductParent.CreateDate = FileProcessDate;
                             dbProductParent.CreateVendorId = this.FeedVendorId;
                             // Part numbers are stored upper-cased on both the parent and the
@@ -377,7 +377,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             // Create a new entry
                             dbProduct = new Product();
-                            dbProduct.ObjectState = ObjectState.Created;
+                            dbProduct.ObjectState = ObjectState.Added;
                             dbProduct.CreateDate = FileProcessDate;
                             dbProduct.ModifyDate = FileProcessDate;
                             dbProduct.Valid = true;
@@ -403,7 +403,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             // A newly created entity keeps its Created state and the modify date
                             // set at creation. Only existing rows move to Modified and get a new
                             // modify date.
-                            if (dbProduct.ObjectState != ObjectState.Created)
+                            if (dbProduct.ObjectState != ObjectState.Added)
                             {
                                 dbProduct.ObjectState = ObjectState.Modified;
                                 dbProduct.ModifyDate = FileProcessDate;
@@ -419,7 +419,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             // Create a new entry
                             dbProductDescription = new ProductDescription();
 
-                            dbProductDescription.ObjectState = ObjectState.Created;
+                            dbProductDescription.ObjectState = ObjectState.Added;
                             dbProductDescription.CreateDate = FileProcessDate;
                             // New and modified descriptions are attributed to user 0, the value
                             // this processor uses for system changes.
@@ -543,7 +543,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         // Only mark the parent's object state to modified if there are value(s) updated on it's children, not the parent itself
                         if (anyProdPropValueUpdated)
                         {
-                            if (dbProductDescription.ObjectState != ObjectState.Created)
+                            if (dbProductDescription.ObjectState != ObjectState.Added)
                             {
                                 dbProductDescription.ObjectState = ObjectState.Modified;
                                 dbProductDescription.ModifyDate = FileProcessDate;
@@ -558,7 +558,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             // Create a new entry
                             dbProductDimension = new ProductDimension();
-                            dbProductDimension.ObjectState = ObjectState.Created;
+                            dbProductDimension.ObjectState = ObjectState.Added;
                             dbProductDimension.CreateDate = FileProcessDate;
                             dbProductDimension.ModifyDate = FileProcessDate;
                             dbProduct.ProductDimension = dbProductDimension;
@@ -593,7 +593,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         // Only mark the parent's object state to modified if there are value(s) updated on it's children, not the parent itself
                         if (anyProdDimValueUpdated)
                         {
-                            if (dbProductDimension.ObjectState != ObjectState.Created)
+                            if (dbProductDimension.ObjectState != ObjectState.Added)
                             {
                                 dbProductDimension.ObjectState = ObjectState.Modified;
                                 dbProductDimension.ModifyDate = FileProcessDate;
@@ -607,7 +607,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             // Create a new entry
                             dbProductInventory = new ProductInventory();
-                            dbProductInventory.ObjectState = ObjectState.Created;
+                            dbProductInventory.ObjectState = ObjectState.Added;
                             dbProductInventory.CreateDate = FileProcessDate;
                             dbProductInventory.ModifyDate = FileProcessDate;
                             dbProduct.ProductInventory = dbProductInventory;
@@ -626,7 +626,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         // Only mark the parent's object state to modified if there are value(s) updated on it's children, not the parent itself
                         if (anyProdInvValueUpdated)
                         {
-                            if (dbProductInventory.ObjectState != ObjectState.Created)
+                            if (dbProductInventory.ObjectState != ObjectState.Added)
                             {
                                 dbProductInventory.ObjectState = ObjectState.Modified;
                                 dbProductInventory.ModifyDate = FileProcessDate;
@@ -765,7 +765,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         dbVendorProductCategory = new VendorProductCategory();
 
                         // Set the structure heirarchy locally since no dbs are available
-                        dbVendorProductCategory.ObjectState = ObjectState.Created;
+                        dbVendorProductCategory.ObjectState = ObjectState.Added;
                         dbVendorProductCategory.CreateDate = FileProcessDate;
                         dbVendorProductCategory.ModifyDate = FileProcessDate;
                         dbVendorProductCategory.VendorId = FeedVendorId;

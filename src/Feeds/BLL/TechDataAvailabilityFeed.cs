@@ -205,7 +205,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 statusTechDataAvailability = FeedTaskStatus.Failed;
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(ex2, "VendorProcessor", this.TaskDescription + " - ProcessTechDataAvailability", "An error occurred while proessing the file.");
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex2, "VendorProcessor", this.TaskDescription + " - ProcessTechDataAvailability", "An error occurred while proessing the file.");
                 this.ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex2));
             }
             finally
@@ -363,7 +363,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     this.ReportStatus(0, "Error: " + eMessage);
                 }  // loop through inner exceptions
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(exAggregate, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataAvailabilityFile", "An error occurred while reading the file. " + eMessage);
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(exAggregate, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataAvailabilityFile", "An error occurred while reading the file. " + eMessage);
 
                 this.TaskStatus = FeedTaskStatus.Failed;
 
@@ -373,7 +373,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             catch (Exception ex)
             {
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataAvailabilityFile", "An error occurred while proessing the file.");
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataAvailabilityFile", "An error occurred while proessing the file.");
                 this.ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
 
                 this.TaskStatus = FeedTaskStatus.Failed;
@@ -413,7 +413,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 {
                     this.ReportStatus(0, "Error performing TechData Availability record Import.  No records will be processed.");
 
-                    Vpc.EnterpriseLibrary.Email.SendErrorEmail("VendorProcessor", this.TaskDescription + " BulkInsertTechDataAvailabilityRecords", "Error performing TechData Availability record import.<br/><br />File Path: " + this.FileCsvFullPath);
+                    Calvino.EnterpriseLibrary.Email.SendErrorEmail("VendorProcessor", this.TaskDescription + " BulkInsertTechDataAvailabilityRecords", "Error performing TechData Availability record import.<br/><br />File Path: " + this.FileCsvFullPath);
 
                     status = FeedTaskStatus.Failed;
                 }
@@ -423,7 +423,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 this.ReportStatus(0, "Error performing Bulk TechData Availability record import: " + GlobalMethods.FormatErrorMessage(ex));
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " BulkInsertTechDataAvailabilityRecords", "File Path: " + this.FileCsvFullPath);
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " BulkInsertTechDataAvailabilityRecords", "File Path: " + this.FileCsvFullPath);
 
                 status = FeedTaskStatus.Failed;
             }

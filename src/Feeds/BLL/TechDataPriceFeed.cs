@@ -189,7 +189,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 statusTechDataPrice = FeedTaskStatus.Failed;
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(ex2, "VendorProcessor", this.TaskDescription + " - ProcessTechDataPrices", "An error occurred while proessing the file.");
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex2, "VendorProcessor", this.TaskDescription + " - ProcessTechDataPrices", "An error occurred while proessing the file.");
                 this.ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex2));
             }
 
@@ -323,7 +323,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     this.ReportStatus(0, "Error: " + eMessage);
                 }  // loop through inner exceptions
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(exAggregate, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataPriceFile", "An error occurred while reading the file. " + eMessage);
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(exAggregate, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataPriceFile", "An error occurred while reading the file. " + eMessage);
 
                 this.TaskStatus = FeedTaskStatus.Failed;
 
@@ -333,7 +333,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             catch (Exception ex)
             {
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataPriceFile", "An error occurred while proessing the file.");
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " - CreateBulkInsertTechDataPriceFile", "An error occurred while proessing the file.");
                 this.ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
 
                 this.TaskStatus = FeedTaskStatus.Failed;
@@ -388,7 +388,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 {
                     this.ReportStatus(0, "Error performing TechData Price record Import.  No records will be processed.");
 
-                    Vpc.EnterpriseLibrary.Email.SendErrorEmail("VendorProcessor", this.TaskDescription + " BulkInsertTechDataPriceRecords", "Error performing TechData Price record import.<br/><br />File Path: " + this.FileCsvFullPath);
+                    Calvino.EnterpriseLibrary.Email.SendErrorEmail("VendorProcessor", this.TaskDescription + " BulkInsertTechDataPriceRecords", "Error performing TechData Price record import.<br/><br />File Path: " + this.FileCsvFullPath);
 
                     status = FeedTaskStatus.Failed;
                 }
@@ -398,7 +398,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 this.ReportStatus(0, "Error performing Bulk TechData Price record import: " + GlobalMethods.FormatErrorMessage(ex));
 
-                Vpc.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " BulkInsertTechDataPriceRecords", "File Path: " + this.FileCsvFullPath);
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " BulkInsertTechDataPriceRecords", "File Path: " + this.FileCsvFullPath);
 
                 status = FeedTaskStatus.Failed;
             }

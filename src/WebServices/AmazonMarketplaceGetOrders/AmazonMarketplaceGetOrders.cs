@@ -122,7 +122,7 @@ namespace VaultIntegrationProcessor.WebServices.AmazonMarketplaceGetOrders
                 }
                 else
                 {
-                    if (this.TaskStatus == FeedTaskStatus.NotSet)
+                    if (this.TaskStatus == FeedTaskStatus.Unkown)
                         this.TaskStatus = FeedTaskStatus.Completed;
 
                     this.TaskLastRunFileDate = dtEnd;
