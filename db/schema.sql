@@ -214,3 +214,15 @@ CREATE TABLE OrderShipments (
     TrackingType TEXT,
     TrackingNo TEXT
 );
+
+-- Ingram Micro staging tables: the vendor's files as they come, fields in file order.
+CREATE TABLE IngramMicroPriceStaging (
+    ChangeCode TEXT, VendorSku TEXT, VendorNo TEXT, MfgName TEXT, Desc1 TEXT, Desc2 TEXT, Msrp REAL, MfgPartNo TEXT,
+    Weight REAL, UpcCode TEXT, Length REAL, Width REAL, Height REAL, UnitCostChanged TEXT, UnitCost REAL, SpecialPrice TEXT,
+    InStock TEXT, Status TEXT, Alliance TEXT, CpuCode TEXT, MediaCode TEXT, CategoryCode TEXT, WarehouseHasStock TEXT,
+    RebateApplied TEXT, IndustryCode TEXT, ClassCode TEXT, Authorized TEXT
+);
+
+CREATE TABLE IngramMicroAvailabilityStaging (
+    VendorSku TEXT, QtyAvailable INTEGER, Eta TEXT
+);

@@ -9,3 +9,4 @@ namespace Calvino.DataLayer.Core { }
 namespace VaultDataLayer.BLL { }
 namespace VaultDataLayer.Data { }
 namespace VaultDataLayer { }
+namespace MarketplaceWebServiceOrders.Model { }

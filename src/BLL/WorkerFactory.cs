@@ -32,6 +32,8 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("IngramMicroCategoryFeed", typeof(IngramMicroCategoryFeed));
             _mapping.Add("SynnexCategoryFeed", typeof(SynnexCategoryFileFeed));
             _mapping.Add("DAndHCategoryFeed", typeof(DAndHCategoryFeed));
+            _mapping.Add("IngramMicroPriceFeed", typeof(IngramMicroPriceFeed));
+            _mapping.Add("IngramMicroAvailabilityFeed", typeof(IngramMicroAvailabilityFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

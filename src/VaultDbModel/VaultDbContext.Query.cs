@@ -45,6 +45,55 @@ namespace VaultDbModel
             }
         }
 
+        /// <summary>
+        /// The work of a bulk-insert procedure: the delimited file replaces the rows of a staging
+        /// table whose columns are the file's fields in order. Returns the rows loaded, or -1.
+        /// </summary>
+        internal int BulkLoad(string table, string path, char separator, bool skipHeader)
+        {
+            try
+            {
+                List<string> columns = new List<string>();
+                foreach (var c in Query<TableColumn>("SELECT name AS Name FROM pragma_table_info(@p0) ORDER BY cid", table))
+                    columns.Add(c.Name);
+                string insert = "INSERT INTO " + table + " (" + string.Join(", ", columns) + ") VALUES (" +
+                    string.Join(", ", columns.ConvertAll(c => "@p" + columns.IndexOf(c))) + ")";
+                int rows = 0;
+                var config = new CsvHelper.Configuration.CsvConfiguration(System.Globalization.CultureInfo.InvariantCulture)
+                {
+                    Delimiter = separator.ToString(), BadDataFound = null, MissingFieldFound = null, DetectDelimiter = false
+                };
+                using (var tx = Database.BeginTransaction())
+                using (var reader = new System.IO.StreamReader(path))
+                using (var parser = new CsvHelper.CsvParser(reader, config))
+                {
+                    Execute("DELETE FROM " + table);
+                    if (skipHeader) parser.Read();
+                    while (parser.Read())
+                    {
+                        string[] fields = parser.Record;
+                        if (fields.Length == 1 && fields[0].Trim() == string.Empty) continue;
+                        object[] values = new object[columns.Count];
+                        for (int i = 0; i < values.Length; i++)
+                            values[i] = i < fields.Length && fields[i].Trim() != string.Empty ? fields[i].Trim() : null;
+                        Execute(insert, values);
+                        rows++;
+                    }
+                    tx.Commit();
+                }
+                return rows;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+        }
+
+        private class TableColumn
+        {
+            public string Name { get; set; }
+        }
+
         private DbCommand Command(string sql, object[] args)
         {
             DbConnection cn = Database.Connection;
