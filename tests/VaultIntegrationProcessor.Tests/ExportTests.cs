@@ -41,5 +41,52 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal("Completed", db.Scalar("SELECT Result FROM TaskRuns WHERE TaskId = 5"));
             }
         }
+    
+        [Fact]
+        public void Scheduled_exports_run_the_queue_and_mark_each_job()
+        {
+            using (var db = new TestDb())
+            {
+                string dir = db.Folder("out");
+                db.AddTask(1, "ScheduledExports", "Interval", 0, null);
+                db.AddTask(20, "AmazonExportOperator", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "amazon", "Marketplace", "Amazon");
+                db.AddTask(21, "NeweggExport", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "newegg", "Marketplace", "Newegg");
+                db.Exec("UPDATE Tasks SET Type = 'InventoryExport', Active = 0 WHERE TaskId IN (20, 21)");
+                AddProduct(db, 1, "V-1", 10m, 4);
+                AddListing(db, 20, 1, "AMZ-1");
+                AddListing(db, 21, 1, "NE-1");
+                db.Exec("INSERT INTO ScheduledExports (ScheduledExportId, ExportTaskId, ZeroQty) VALUES (1, 20, 1), (2, 21, NULL), (3, 21, 0)");
+
+                db.Run("ScheduledExports");
+
+                Assert.Equal("1:Complete,2:Error,3:Complete", db.Scalar("SELECT group_concat(ScheduledExportId || ':' || Status) FROM (SELECT * FROM ScheduledExports ORDER BY 1)"));
+                var amazon = File.ReadAllLines(Directory.GetFiles(dir, "amazon_*_Zero_*.txt").Single());
+                Assert.StartsWith("AMZ-1\tB001\t1\t19.99\t15.5\t25\t11\t0\ta\t", amazon[1]);
+                var newegg = File.ReadAllLines(Directory.GetFiles(dir, "newegg_*.txt").Single());
+                Assert.Equal("Version=2.0", newegg[0]);
+                Assert.StartsWith("NE-1\tAcme\tMPN1\t00011\tB001\tUSD\t20\t18\t", newegg[2]);
+                Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 20"));
+            }
+        }
+
+        [Fact]
+        public void Tracking_export_writes_the_sales_channel_shipments()
+        {
+            using (var db = new TestDb())
+            {
+                string dir = db.Folder("out");
+                db.AddTask(3, "AmazonTrackingExportGadzooks", "Daily", 0, null, "ExportFilePath", dir, "ExportFileName", "tracking", "SalesChannelId", "2");
+                db.Exec("INSERT INTO AmazonOrders (AmazonOrderId, SalesChannelId, CreateDate, ModifyDate) VALUES ('111-1', 2, '2026-01-01', '2026-01-01'), ('222-2', 5, '2026-01-01', '2026-01-01')");
+                db.Exec("INSERT INTO OrderShipments (MarketplaceOrderId, OrderItemId, QtyShipped, ShipDate, CarrierCode, CarrierName, TrackingNo) VALUES " +
+                        "('111-1', 'I1', 2, '2026-12-01 10:00:00', 'UPS', 'UPS Ground', '1Z999'), ('222-2', 'I2', 1, '2026-12-01 10:00:00', 'USPS', 'USPS', '9400')");
+
+                db.Run("AmazonTrackingExportGadzooks");
+
+                var lines = File.ReadAllLines(Directory.GetFiles(dir, "tracking_*.txt").Single());
+                Assert.Equal(2, lines.Length);
+                Assert.StartsWith("111-1\tI1\t2\t", lines[1]);
+                Assert.Contains("1Z999", lines[1]);
+            }
+        }
     }
 }

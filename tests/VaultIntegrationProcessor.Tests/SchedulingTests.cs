@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using VaultIntegrationProcessor.BLL;
+using Xunit;
+
+namespace VaultIntegrationProcessor.Tests
+{
+    public class SchedulingTests
+    {
+        [Fact]
+        public void Every_registered_task_name_gets_its_worker()
+        {
+            string[] names = { "ScheduledExports", "AmazonTrackingExportRenroTix", "AmazonTrackingExportGadzooks", "AmazonExportSam", "AmazonExportLee",
+                "AmazonExportCmax", "AmazonExportCmax2", "AmazonExportGadzooksCmax", "RakutenRenroTixCmaxExport", "NeweggInventoryExport",
+                "NeweggBusinessInventoryExport", "AmazonExportGadzooksAppEagle", "AmazonExportGadzooksBQool", "AmazonExportGadzooksFeedvisor",
+                "RakutenRenroTixInventoryExport", "RakutenRenroTixTrackingExport", "IngramMicroCategoryFeed", "SynnexCategoryFeed",
+                "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed" };
+            foreach (string name in names)
+                Assert.NotNull(WorkerFactory.GetWorker(name));
+            Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));
+        }
+
+        [Fact]
+        public void A_due_task_runs_on_its_worker_and_logs_its_run()
+        {
+            using (var db = new TestDb())
+            {
+                string dir = db.Folder("out");
+                db.AddTask(1, "AmazonExportGadzooksCmax", "Interval", 0, null, "ExportFilePath", dir, "ExportFileName", "cmax");
+                var form = new frmMain();
+                TestDb.Invoke(form, "timer1_Tick", null, EventArgs.Empty);
+                var worker = ((BaseWorkers)TestDb.Field(form, "_workers")).Single();
+
+                for (int i = 0; i < 200 && db.Scalar("SELECT COUNT(*) FROM TaskRuns").Equals(0L); i++) Thread.Sleep(100);
+
+                Assert.Equal("Completed", db.Scalar("SELECT Result FROM TaskRuns WHERE TaskId = 1"));
+                Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 1"));
+                Assert.Contains("Starting to process", (string)db.Scalar("SELECT LastRunDetails FROM Tasks WHERE TaskId = 1"));
+                Assert.Single(Directory.GetFiles(dir));
+            }
+        }
+
+        [Fact]
+        public void Schedule_rules_decide_when_a_task_is_due()
+        {
+            using (var db = new TestDb())
+            {
+                int minuteOfDay = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
+                db.AddTask(1, "AmazonExportSam", "Interval", 30, null);
+                db.Exec("UPDATE Tasks SET LastFileDate = @p0 WHERE TaskId = 1", DateTime.Now.AddMinutes(-5));
+                db.AddTask(2, "AmazonExportLee", "Interval", 30, null);
+                db.Exec("UPDATE Tasks SET LastFileDate = @p0 WHERE TaskId = 2", DateTime.Now.AddMinutes(-45));
+                db.AddTask(3, "NeweggInventoryExport", "Daily", Math.Min(minuteOfDay + 5, 1439), null);
+                var workers = db.LoadWorkers().ToDictionary(w => w.TaskName);
+
+                Assert.False(workers["AmazonExportSam"].TimeToRunAgain());
+                Assert.True(workers["AmazonExportLee"].TimeToRunAgain());
+                Assert.False(workers["NeweggInventoryExport"].TimeToRunAgain());
+                workers["AmazonExportSam"].ForceRun = true;
+                Assert.True(workers["AmazonExportSam"].TimeToRunAgain());
+            }
+        }
+
+        [Fact]
+        public void Stop_disables_every_task_and_Run_All_returns_them_to_their_schedule()
+        {
+            using (var db = new TestDb())
+            {
+                db.AddTask(1, "AmazonExportSam", "Interval", 0, null);
+                db.AddTask(2, "AmazonExportLee", "Interval", 0, null);
+                var form = new frmMain();
+                TestDb.Invoke(form, "LoadApplication");
+                var workers = (BaseWorkers)TestDb.Field(form, "_workers");
+
+                TestDb.Invoke(form, "btnStop_Click", null, EventArgs.Empty);
+                Assert.All(workers, w => Assert.False(w.TimeToRunAgain()));
+
+                TestDb.Invoke(form, "btnRun_Click", null, EventArgs.Empty);
+                Assert.All(workers, w => Assert.True(w.TimeToRunAgain()));
+            }
+        }
+
+        [Fact]
+        public void An_error_email_reaches_the_smtp_server()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 2525);
+            listener.Start();
+            string received = null;
+            var server = new Thread(() => received = SmtpSink.ReceiveOne(listener));
+            server.Start();
+
+            Calvino.EnterpriseLibrary.Email.SendErrorEmail(new InvalidOperationException("disk full"), "VendorProcessor", "Feed - ProcessFile", "while reading");
+
+            server.Join(10000);
+            listener.Stop();
+            Assert.Contains("Feed - ProcessFile", received);
+            Assert.Contains("disk full", received);
+        }
+    }
+
+    /// <summary>Answers one SMTP session and returns everything the client sent.</summary>
+    internal static class SmtpSink
+    {
+        public static string ReceiveOne(TcpListener listener)
+        {
+            var all = new StringBuilder();
+            using (var client = listener.AcceptTcpClient())
+            using (var stream = client.GetStream())
+            using (var reader = new StreamReader(stream))
+            using (var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" })
+            {
+                writer.WriteLine("220 localhost");
+                bool data = false;
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    all.AppendLine(line);
+                    if (data)
+                    {
+                        if (line == ".") { data = false; writer.WriteLine("250 OK"); }
+                        continue;
+                    }
+                    string cmd = line.ToUpperInvariant();
+                    if (cmd.StartsWith("DATA")) { data = true; writer.WriteLine("354 go"); }
+                    else if (cmd.StartsWith("QUIT")) { writer.WriteLine("221 bye"); break; }
+                    else writer.WriteLine("250 OK");
+                }
+            }
+            return all.ToString();
+        }
+    }
+}
