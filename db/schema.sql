@@ -226,3 +226,19 @@ CREATE TABLE IngramMicroPriceStaging (
 CREATE TABLE IngramMicroAvailabilityStaging (
     VendorSku TEXT, QtyAvailable INTEGER, Eta TEXT
 );
+
+-- Tech Data staging tables: the product file as it comes, and the feeds' price and availability bulk files.
+CREATE TABLE TechDataProductStaging (
+    Matnr TEXT, ShortDescription TEXT, LongDescription TEXT, ManufPartNo TEXT, Manufacturer TEXT, ManufacturerGlobalDescr TEXT,
+    GTIN TEXT, ProdFamilyID TEXT, ProdFamily TEXT, ProdClassID TEXT, ProdClass TEXT, ProdSubClassID TEXT, ProdSubClass TEXT,
+    ArticleCreationDate TEXT, CNETavailable TEXT, CNETid TEXT, ListPrice REAL, Weight REAL, Length REAL, Width REAL, Height REAL,
+    NoReturn TEXT, MayRequireAuthorization TEXT, EndUserInformation TEXT, FreightPolicyException TEXT, MAT_GRP TEXT, ProdHierDescr TEXT
+);
+
+CREATE TABLE TechDataPriceStaging (
+    Matnr TEXT, UnitCost REAL, Promotion TEXT, Unused TEXT
+);
+
+CREATE TABLE TechDataAvailabilityStaging (
+    Matnr TEXT, ManufPartNo TEXT, Gtin TEXT, Qty INTEGER, Unused TEXT
+);

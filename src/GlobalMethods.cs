@@ -134,7 +134,7 @@ namespace VaultIntegrationProcessor
         /// Accepts Y/1 and N/0 in any case; any other value returns paramDefault. A null paramValue
         /// throws at ToUpper.
         /// </summary>
-        public static bool ReturnStringAsBoolean(string paramValue, bool paramDefault)
+        public static bool ReturnStringAsBoolean(string paramValue, bool paramDefault = false)
         {
             bool returnVal = paramDefault;
 

@@ -34,6 +34,9 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("DAndHCategoryFeed", typeof(DAndHCategoryFeed));
             _mapping.Add("IngramMicroPriceFeed", typeof(IngramMicroPriceFeed));
             _mapping.Add("IngramMicroAvailabilityFeed", typeof(IngramMicroAvailabilityFeed));
+            _mapping.Add("TechDataProductFeed", typeof(TechDataProductFeed));
+            _mapping.Add("TechDataPriceFeed", typeof(TechDataPriceFeed));
+            _mapping.Add("TechDataAvailabilityFeed", typeof(TechDataAvailabilityFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

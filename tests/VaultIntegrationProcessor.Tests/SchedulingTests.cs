@@ -19,7 +19,8 @@ namespace VaultIntegrationProcessor.Tests
                 "AmazonExportCmax", "AmazonExportCmax2", "AmazonExportGadzooksCmax", "RakutenRenroTixCmaxExport", "NeweggInventoryExport",
                 "NeweggBusinessInventoryExport", "AmazonExportGadzooksAppEagle", "AmazonExportGadzooksBQool", "AmazonExportGadzooksFeedvisor",
                 "RakutenRenroTixInventoryExport", "RakutenRenroTixTrackingExport", "IngramMicroCategoryFeed", "SynnexCategoryFeed",
-                "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed" };
+                "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed", "TechDataProductFeed",
+                "TechDataPriceFeed", "TechDataAvailabilityFeed" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));

@@ -293,7 +293,6 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 var itemDetails = FileCsvContext.Read<FileDefinitions.CsvTechDataAvailabilityFile>(FileCsvFullPath, FileCsvDescription);
 
 
-                // This count includes the first parsed record, which the loop below skips.
                 // ProcessTechDataAvailability later overwrites TotalRecords with the staged-row
                 // count.
                 TotalRecords = itemDetails.Count();
@@ -314,9 +313,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                     recNo += 1;
 
-                    // Skip the header row in the file
+                    // The header line is read as column names, so every record is a data row.
 
-                    if (recNo != 1)
                     {
                         // Each line ends with a trailing delimiter after the last field, so the
                         // bulk insert format must allow for an empty final column. Values are not

@@ -256,7 +256,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 var itemDetails = FileCsvContext.Read<FileDefinitions.CsvTechDataPriceFile>(FileCsvFullPath, FileCsvDescription);
 
 
-                // Includes the header record that is skipped below. TotalRecords is replaced by
+                // TotalRecords is replaced by
                 // the staged count during processing.
                 TotalRecords = itemDetails.Count();
 
@@ -276,9 +276,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                     recNo += 1;
 
-                    // Skip the header row in the file
+                    // The header line is read as column names, so every record is a data row.
 
-                    if (recNo != 1)
                     {
                         // matnr and promotion are trimmed. A null value would throw here and fail
                         // the whole file through the general catch. custBestPrice is written

@@ -155,10 +155,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 productParent.MfgPartNo = rec.MfgPartNo;
 
                                 // create the child product record with the parent
-                                Product product = CreateProductRecord(rec);
+                                Product newProduct = CreateProductRecord(rec);
 
                                 // add child to parent's collection
-                                productParent.Products.Add(product);
+                                productParent.Products.Add(newProduct);
 
                                 // add parent
                                 dbc.ProductParents.Add(productParent);
