@@ -242,3 +242,10 @@ CREATE TABLE TechDataPriceStaging (
 CREATE TABLE TechDataAvailabilityStaging (
     Matnr TEXT, ManufPartNo TEXT, Gtin TEXT, Qty INTEGER, Unused TEXT
 );
+
+-- D&H staging table: the '|'-separated price and availability file as it comes.
+CREATE TABLE DAndHPriceAvailabilityStaging (
+    StockStatus TEXT, QtyOnHand INTEGER, RebateFlg TEXT, RebateEndDt TEXT, VendorSku TEXT, MfgPartNo TEXT, UpcCode TEXT,
+    SubCategoryCode TEXT, MfgName TEXT, UnitCost REAL, RebateAmt REAL, VendorReserved1 TEXT, Freight REAL, ShipVia TEXT,
+    Weight REAL, ShortDescription TEXT, LongDescription TEXT
+);

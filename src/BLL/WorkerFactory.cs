@@ -37,6 +37,7 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("TechDataProductFeed", typeof(TechDataProductFeed));
             _mapping.Add("TechDataPriceFeed", typeof(TechDataPriceFeed));
             _mapping.Add("TechDataAvailabilityFeed", typeof(TechDataAvailabilityFeed));
+            _mapping.Add("DAndHPriceAvailabilityFeed", typeof(DAndHPriceAvailabilityFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

@@ -20,7 +20,7 @@ namespace VaultIntegrationProcessor.Tests
                 "NeweggBusinessInventoryExport", "AmazonExportGadzooksAppEagle", "AmazonExportGadzooksBQool", "AmazonExportGadzooksFeedvisor",
                 "RakutenRenroTixInventoryExport", "RakutenRenroTixTrackingExport", "IngramMicroCategoryFeed", "SynnexCategoryFeed",
                 "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed", "TechDataProductFeed",
-                "TechDataPriceFeed", "TechDataAvailabilityFeed" };
+                "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));
