@@ -249,3 +249,34 @@ CREATE TABLE DAndHPriceAvailabilityStaging (
     SubCategoryCode TEXT, MfgName TEXT, UnitCost REAL, RebateAmt REAL, VendorReserved1 TEXT, Freight REAL, ShipVia TEXT,
     Weight REAL, ShortDescription TEXT, LongDescription TEXT
 );
+
+-- Synnex staging tables: the feed's product bulk file (the price file's 70 fields) and its price bulk file (seven rows per record).
+CREATE TABLE SynnexProductStaging (
+    TradingPartnerCode TEXT, DetailRecordId TEXT, MfgPartNo TEXT, VendorPartNo TEXT, VendorSku TEXT, Status TEXT,
+    Description TEXT, MfgName TEXT, VendorInternal1 TEXT, QtyAvail INTEGER, VendorInternal2 TEXT, VendorInternal3 TEXT,
+    UnitCost REAL, Msrp REAL, WarehouseQtyAvail1 INTEGER, WarehouseQtyAvail2 INTEGER, Returnable TEXT,
+    WarehouseQtyAvail3 INTEGER, Shippable TEXT, WarehouseQtyAvail4 INTEGER, UnitCostNoRebate REAL,
+    WarehouseQtyAvail5 INTEGER, MediaType TEXT, WarehouseQtyAvail6 INTEGER, CategoryCode TEXT,
+    WarehouseQtyAvail7 INTEGER, VendorInternal4 TEXT, ShipWeight REAL, Serialized TEXT, WarehouseQtyAvail8 INTEGER,
+    WarehouseQtyAvail9 INTEGER, VendorReserved1 TEXT, UnitCostHealthcare REAL, UpcCode TEXT, UnspscCode TEXT,
+    VendorInternal5 TEXT, VendorCreateDate TEXT, SkuAttributes TEXT, EtaDate TEXT, AbcCode TEXT, KitStandAloneFlg TEXT,
+    UnitCostStateGov REAL, UnitCostFedGov REAL, UnitCostEdu REAL, TradeAgreementFlg TEXT, UnitCostGsa REAL, Promo TEXT,
+    PromoComment TEXT, PromoExpirDate TEXT, LongDesc1 TEXT, LongDesc2 TEXT, LongDesc3 TEXT, Length REAL, Width REAL,
+    Height REAL, WarehouseQtyAvail10 INTEGER, MaxGsaUnitCost REAL, PlatformType TEXT, DescFrench TEXT,
+    VendorReserved2 TEXT, WarehouseQtyAvail11 INTEGER, WarehouseQtyAvail12 INTEGER, WarehouseQtyAvail13 INTEGER,
+    WarehouseQtyAvail14 INTEGER, VendorReplacementSku INTEGER, MinOrderQty INTEGER, PurchasingReq TEXT,
+    GovClassCode TEXT, WarehouseQtyAvail15 INTEGER, MfgQtyDropShipWarehouse INTEGER
+);
+
+CREATE TABLE SynnexPriceStaging (
+    VendorSku TEXT, UnitCost REAL, Msrp REAL, IndustryCode TEXT
+);
+
+CREATE TABLE SynnexInventoryStaging (
+    VendorSku TEXT, QtyOnHand INTEGER, QtyOnOrder INTEGER, WarehouseQtyOnAvail1 INTEGER, WarehouseQtyOnAvail2 INTEGER,
+    WarehouseQtyOnAvail3 INTEGER, WarehouseQtyOnAvail4 INTEGER, WarehouseQtyOnAvail5 INTEGER, WarehouseQtyOnAvail6 INTEGER,
+    WarehouseQtyOnAvail7 INTEGER, WarehouseQtyOnAvail8 INTEGER, WarehouseQtyOnAvail9 INTEGER, MfgPartNo TEXT, MfgName TEXT,
+    WarehouseQtyOnAvail10 INTEGER, WarehouseQtyOnAvail11 INTEGER, WarehouseQtyOnAvail12 INTEGER, WarehouseQtyOnAvail13 INTEGER,
+    WarehouseQtyOnAvail14 INTEGER, UnspsCode TEXT, ShortDescription TEXT, Msrp REAL, QtyAllocated INTEGER, EtaDate TEXT,
+    FileQualifier TEXT, MfgVendorWarehouse TEXT
+);

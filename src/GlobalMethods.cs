@@ -161,7 +161,7 @@ namespace VaultIntegrationProcessor
         /// Entity Framework wrapper messages carry no detail, so for them the full exception text,
         /// including inner exceptions, is returned after an HTML break.
         /// </summary>
-        public static string FormatErrorMessage(Exception paramEx)
+        public static string FormatErrorMessage(this Exception paramEx)
         {
             string errMsg = paramEx.Message;
             if (paramEx.Message.Contains("See the inner exception for details."))

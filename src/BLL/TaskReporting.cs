@@ -24,4 +24,22 @@ namespace VaultIntegrationProcessor.BLL
         FailedNoNewFile = 4,
         Cancelled = 5
     }
+
+    /// <summary>
+    /// Levels that some workers pass as the first argument of ReportStatus, where the other
+    /// workers pass 0.
+    /// </summary>
+    public static class ErrorLevel
+    {
+        public const int Status = 0;
+        public const int Error = 0;
+    }
+
+    public static class TaskHelper
+    {
+        public static class ReportLevel
+        {
+            public const int Information = 0;
+        }
+    }
 }

@@ -38,6 +38,8 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("TechDataPriceFeed", typeof(TechDataPriceFeed));
             _mapping.Add("TechDataAvailabilityFeed", typeof(TechDataAvailabilityFeed));
             _mapping.Add("DAndHPriceAvailabilityFeed", typeof(DAndHPriceAvailabilityFeed));
+            _mapping.Add("SynnexPriceAvailFeed", typeof(SynnexPriceAvailabilityFeed));
+            _mapping.Add("SynnexInventoryFeed", typeof(SynnexInventoryFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

@@ -20,7 +20,7 @@ namespace VaultIntegrationProcessor.Tests
                 "NeweggBusinessInventoryExport", "AmazonExportGadzooksAppEagle", "AmazonExportGadzooksBQool", "AmazonExportGadzooksFeedvisor",
                 "RakutenRenroTixInventoryExport", "RakutenRenroTixTrackingExport", "IngramMicroCategoryFeed", "SynnexCategoryFeed",
                 "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed", "TechDataProductFeed",
-                "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed" };
+                "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed", "SynnexPriceAvailFeed", "SynnexInventoryFeed" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));

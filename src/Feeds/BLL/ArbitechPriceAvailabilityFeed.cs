@@ -217,7 +217,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 						var error = new CsvArbitechPriceAvailabilityFile();
 						// The record built on the line above is replaced right away by the one
 						// CreateErrorRecord returns.
-						error = CreateErrorRecord(item, Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+						error = CreateErrorRecord(item, GlobalMethods.FormatErrorMessage(ex));
 						errors.Add(error);
 					}
 				}
@@ -226,7 +226,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 			{
 				status = FeedTaskStatus.Failed;
 				Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessArbitechPrices", "An error occurred while proessing the file.");
-				ReportStatus(0, "Error: " + Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+				ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
 			}
 			finally
 			{
@@ -634,7 +634,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 					    catch (Exception ex)
 					    {
 					        var error = new CsvArbitechPriceAvailabilityFile();
-					        error = CreateErrorRecord(item, Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+					        error = CreateErrorRecord(item, GlobalMethods.FormatErrorMessage(ex));
 					        errors.Add(error);
 					    }
 
@@ -642,7 +642,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 					catch (Exception ex)
 					{
 						var error = new CsvArbitechPriceAvailabilityFile();
-						error = CreateErrorRecord(item, Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+						error = CreateErrorRecord(item, GlobalMethods.FormatErrorMessage(ex));
 						errors.Add(error);
 					}
 				}
@@ -651,7 +651,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 			{
 				status = FeedTaskStatus.Failed;
 				Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessArbitechProducts", "An error occurred while proessing the file.");
-				ReportStatus(0, "Error: " + Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+				ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
 			}
 			finally
 			{
@@ -834,7 +834,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 						    catch (Exception ex)
 						    {
 						        var error = new CsvVendorProductCategoryErrorFile();
-						        error = CreateErrorRecord(item, Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+						        error = CreateErrorRecord(item, GlobalMethods.FormatErrorMessage(ex));
 						        errors.Add(error);
 						    }
 						}
@@ -842,7 +842,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 					catch (Exception ex)
 					{
 						var error = new CsvVendorProductCategoryErrorFile();
-						error = CreateErrorRecord(item, Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+						error = CreateErrorRecord(item, GlobalMethods.FormatErrorMessage(ex));
 						errors.Add(error);
 					}
 				}
@@ -853,7 +853,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 			{
 				status = FeedTaskStatus.Failed;
 				Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - ProcessArbitechProducts", "An error occurred while proessing the file.");
-				ReportStatus(0, "Error: " + Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+				ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
 			}
 			finally
 			{
@@ -973,7 +973,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 			}
 			catch (Exception ex)
 			{
-				ReportStatus(0, "Error performing Bulk Arbitech Price Availability record import: " + Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+				ReportStatus(0, "Error performing Bulk Arbitech Price Availability record import: " + GlobalMethods.FormatErrorMessage(ex));
 				Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " BulkInsertArbitechPriceAvailabilityRecords", "File Path: " + FileCsvFullPath);
 				// The overall TaskStatus is set here as well. ProcessFile overwrites it again
 				// through the roll-up.
@@ -1073,7 +1073,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				{
 					// Messages accumulate, so each status line repeats every message so far. The
 					// email body gets the full list, joined with HTML line breaks.
-					fullError = fullError + Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(innerEx) + "<br />";
+					fullError = fullError + GlobalMethods.FormatErrorMessage(innerEx) + "<br />";
 					ReportStatus(0, "Error: " + fullError);
 				}
 
@@ -1084,7 +1084,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 			catch (Exception ex)
 			{
 				Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - CreateBulkInsertArbitechPriceAvailabilityFile", "An error occurred while processing the file.");
-				ReportStatus(0, "Error: " + Calvino.IntegrationLibrary.GlobalMethods.FormatErrorMessage(ex));
+				ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(ex));
 				this.TaskStatus = FeedTaskStatus.Failed;
 				status = false;
 			}

@@ -179,7 +179,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     catch (Exception ex)
                     {
                         CsvSynnexPriceAvailabilityFile err = new CsvSynnexPriceAvailabilityFile();
-                        err = CreatePriceErrorRecord(rec, Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(ex));
+                        err = CreatePriceErrorRecord(rec, GlobalMethods.FormatErrorMessage(ex));
                         ErrorFileCollection.Add(err);
                     }
                 }
@@ -190,7 +190,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 status = FeedTaskStatus.Failed;
                 Email.SendErrorEmail(ex, "VendorProcessor", TaskDescription + " - ProcessSynnexPriceUpdates", "An error occurred while proessing the file.");
-                ReportStatus(ErrorLevel.Error, "Error: " + Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(ex));
+                ReportStatus(ErrorLevel.Error, "Error: " + GlobalMethods.FormatErrorMessage(ex));
             }
             finally
             {
@@ -395,7 +395,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     catch (Exception ex)
                     {
                         CsvSynnexPriceAvailabilityFile err = new CsvSynnexPriceAvailabilityFile();
-                        err = CreateProductErrorRecord(rec, Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(ex));
+                        err = CreateProductErrorRecord(rec, GlobalMethods.FormatErrorMessage(ex));
                         ErrorFileCollection.Add(err);
                     }
                 }
@@ -678,7 +678,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 ReportStatus(ErrorLevel.Status, "File failed to parse due to the following data issues: ");
                 foreach (Exception item in errors)
                 {
-                    errMessage = errMessage + Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(item) + "<br />";
+                    errMessage = errMessage + GlobalMethods.FormatErrorMessage(item) + "<br />";
                     // errMessage accumulates, so each status line repeats all earlier errors plus
                     // the new one.
                     ReportStatus(ErrorLevel.Error, "Error: " + errMessage);
@@ -691,7 +691,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             catch (Exception ex)
             {
                 Email.SendErrorEmail(ex, "VendorProcessor", TaskDescription + " - CreateBulkInsertSynnexPriceAvailabilityFile", "An error occurred while proessing the file.");
-                ReportStatus(ErrorLevel.Error, "Error: " + Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(ex));
+                ReportStatus(ErrorLevel.Error, "Error: " + GlobalMethods.FormatErrorMessage(ex));
                 TaskStatus = FeedTaskStatus.Failed;
                 status = false;
             }
@@ -753,7 +753,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             }
             catch (Exception ex)
             {
-                ReportStatus(ErrorLevel.Error, "Error performing Bulk Synnex Product Availability record import: " + Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(ex));
+                ReportStatus(ErrorLevel.Error, "Error performing Bulk Synnex Product Availability record import: " + GlobalMethods.FormatErrorMessage(ex));
                 Email.SendErrorEmail(ex, "VendorProcessor", TaskDescription + " BulkInsertSynnexProductAvailabilityRecords", "File Path: " + FileCsvFullPath);
                 status = FeedTaskStatus.Failed;
             }
@@ -794,7 +794,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             }
             catch (Exception ex)
             {
-                ReportStatus(ErrorLevel.Error, "Error performing Bulk Synnex Price Import: " + Calvino.EnterpriseLibrary.GlobalMethods.FormatErrorMessage(ex));
+                ReportStatus(ErrorLevel.Error, "Error performing Bulk Synnex Price Import: " + GlobalMethods.FormatErrorMessage(ex));
                 Email.SendErrorEmail("VendorProcessor", TaskDescription + " BulkInsertSynnexPriceRecords", "File Path: " + FileBulkImportPriceFullPath);
                 status = FeedTaskStatus.Failed;
             }
