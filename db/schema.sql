@@ -280,3 +280,41 @@ CREATE TABLE SynnexInventoryStaging (
     WarehouseQtyOnAvail14 INTEGER, UnspsCode TEXT, ShortDescription TEXT, Msrp REAL, QtyAllocated INTEGER, EtaDate TEXT,
     FileQualifier TEXT, MfgVendorWarehouse TEXT
 );
+
+-- Staging tables of the feeds that save through ProductRepository, columns in bulk file order.
+CREATE TABLE ArbitechPriceAvailabilityStaging (
+    Mfg TEXT, MfgPn TEXT, ArbitechPn TEXT, PartDesc TEXT, ListPrice REAL, LiquidationPrice REAL, MapPrice REAL,
+    MsrpPrice REAL, Upc TEXT, MarketingDesc TEXT, MasterCat TEXT, SubCat TEXT, Eol TEXT, PartWeight REAL,
+    ShipWeight REAL, PartLength REAL, PartWidth REAL, PartHeight REAL, ShipVia TEXT, InvAts INTEGER, InvIb INTEGER,
+    InvIbDate TEXT, Unused TEXT
+);
+
+CREATE TABLE BlueStarPriceAvailabilityStaging (
+    RecordType TEXT, MfgName TEXT, MfgPartNo TEXT, Serial TEXT, Tngble TEXT, ProductDescription TEXT, Price REAL,
+    Msrp REAL, Qty INTEGER, Weight REAL, CntryOrg TEXT, MaterialProductCategory TEXT, MfgCode TEXT, Unused TEXT
+);
+
+CREATE TABLE CdwPriceStaging (
+    CdwPartNo TEXT, Description TEXT, Price REAL, MfgPartNo TEXT, MfgName TEXT, Category TEXT, Class TEXT,
+    ImageUrl TEXT, Unspsc TEXT, Weight REAL
+);
+
+CREATE TABLE TigerDirectPriceAvailabilityStaging (
+    Sku TEXT, EdpNo TEXT, TotalQuantity INTEGER, Mpn TEXT, ShortDescription TEXT, Description TEXT, MfrName TEXT,
+    Stock TEXT, MaxOrderQuantity INTEGER, Price REAL, Status TEXT, Msrp REAL, Refurbish TEXT, ProductCategory TEXT,
+    LeadTime INTEGER, Weight REAL, Length REAL, Width REAL, Depth REAL, PriceEndDate TEXT
+);
+
+CREATE TABLE AsiPriceAvailabilityStaging (
+    Sku TEXT, ItemId TEXT, Description TEXT, Vendor TEXT, Cat TEXT, Price REAL, Weight REAL, Size TEXT, Unit TEXT,
+    SubCategory TEXT, Status TEXT, Upc TEXT, Fr INTEGER, La INTEGER, At INTEGER, Ch INTEGER, Da INTEGER, Ho INTEGER,
+    Ka INTEGER, Nj INTEGER, Ta INTEGER, Mi INTEGER, Po INTEGER, Mh INTEGER
+);
+
+CREATE TABLE SuppliesNetworkPriceAvailabilityStaging (
+    ReferenceNumber TEXT, OemNumber TEXT, Retail REAL, Cost REAL, ConsumerCopy TEXT, ProductName TEXT,
+    ProductLongDescription TEXT, Manufacturer TEXT, Mac TEXT, Uom TEXT, Dimensions TEXT, Length REAL, Width REAL,
+    Height REAL, SellWeight REAL, ProductCategory TEXT, ProductType TEXT, QohStl INTEGER, QohCar INTEGER,
+    QohDal INTEGER, QohFrn INTEGER, Upc TEXT, CountryOfOrigin TEXT
+);
+CREATE UNIQUE INDEX UX_VendorProductCategories_Code ON VendorProductCategories(VendorId, Code);

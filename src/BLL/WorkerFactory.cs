@@ -40,6 +40,12 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("DAndHPriceAvailabilityFeed", typeof(DAndHPriceAvailabilityFeed));
             _mapping.Add("SynnexPriceAvailFeed", typeof(SynnexPriceAvailabilityFeed));
             _mapping.Add("SynnexInventoryFeed", typeof(SynnexInventoryFeed));
+            _mapping.Add("ArbitechPriceAvailabilityFeed", typeof(ArbitechPriceAvailabilityFeed));
+            _mapping.Add("BlueStarPriceAvailabilityFeed", typeof(BlueStarPriceAvailabilityFeed));
+            _mapping.Add("CdwPriceFeed", typeof(CdwPriceFeed));
+            _mapping.Add("TigerDirectPriceAvailabilityFeed", typeof(TigerDirectPriceAvailabilityFeed));
+            _mapping.Add("AsiPriceAvailabilityFeed", typeof(AsiPriceAvailabilityFeed));
+            _mapping.Add("SuppliesNetworkPriceAvailabilityFeed", typeof(SuppliesNetworkPriceAvailabilityFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

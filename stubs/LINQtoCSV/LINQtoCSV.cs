@@ -87,8 +87,14 @@ namespace LINQtoCSV
                 Column[] byPosition = columns.ToArray();
                 if (d.FirstLineHasColumnNames && parser.Read())
                 {
-                    string[] header = parser.Record;
-                    byPosition = header.Select(h => columns.FirstOrDefault(c => string.Equals(ColumnName(c).Trim(), h.Trim(), StringComparison.OrdinalIgnoreCase))).ToArray();
+                    // A name that appears twice goes to the next column of that name.
+                    List<Column> unused = new List<Column>(columns);
+                    byPosition = parser.Record.Select(h =>
+                    {
+                        Column c = unused.FirstOrDefault(u => string.Equals(ColumnName(u).Trim(), h.Trim(), StringComparison.OrdinalIgnoreCase));
+                        unused.Remove(c);
+                        return c;
+                    }).ToArray();
                 }
                 while (parser.Read())
                 {

@@ -20,7 +20,9 @@ namespace VaultIntegrationProcessor.Tests
                 "NeweggBusinessInventoryExport", "AmazonExportGadzooksAppEagle", "AmazonExportGadzooksBQool", "AmazonExportGadzooksFeedvisor",
                 "RakutenRenroTixInventoryExport", "RakutenRenroTixTrackingExport", "IngramMicroCategoryFeed", "SynnexCategoryFeed",
                 "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed", "TechDataProductFeed",
-                "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed", "SynnexPriceAvailFeed", "SynnexInventoryFeed" };
+                "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed", "SynnexPriceAvailFeed", "SynnexInventoryFeed",
+                "ArbitechPriceAvailabilityFeed", "BlueStarPriceAvailabilityFeed", "CdwPriceFeed", "TigerDirectPriceAvailabilityFeed",
+                "AsiPriceAvailabilityFeed", "SuppliesNetworkPriceAvailabilityFeed" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));

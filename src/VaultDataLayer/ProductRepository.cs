@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using VaultDbModel;
+
+namespace VaultDataLayer.Models
+{
+    /// <summary>
+    /// Reads products, prices and vendor categories detached from the database, and saves them back
+    /// following each entity's ObjectState.
+    /// </summary>
+    public class ProductRepository : IDisposable
+    {
+        private readonly VaultDbContext db = new VaultDbContext();
+
+        public ProductRepository()
+        {
+            db.Configuration.ProxyCreationEnabled = false;
+        }
+
+        public ProductPrice GetProductPriceById(int productPriceId)
+        {
+            return db.ProductPrices.AsNoTracking().FirstOrDefault(p => p.ProductPriceId == productPriceId);
+        }
+
+        public void InsertOrUpdateProductPriceNew(ProductPrice price)
+        {
+            Save(price, price.ObjectState);
+            db.SaveChanges();
+        }
+
+        /// <summary>
+        /// The parent with its products, and each product's description, dimension and inventory.
+        /// </summary>
+        public ProductParent GetProductParentByMfgPartNo(string mfgPartNo)
+        {
+            string key = mfgPartNo.ToUpper();
+            return db.ProductParents.AsNoTracking()
+                .Include(pp => pp.Products.Select(p => p.ProductDescription))
+                .Include(pp => pp.Products.Select(p => p.ProductDimension))
+                .Include(pp => pp.Products.Select(p => p.ProductInventory))
+                .FirstOrDefault(pp => pp.MfgPartNo.ToUpper() == key);
+        }
+
+        /// <summary>
+        /// Saves the parent and its products with their description, dimension and inventory, each
+        /// as its own ObjectState says: Added rows are inserted, Modified rows updated, the rest left.
+        /// </summary>
+        public void InsertOrUpdateProductParent(ProductParent parent)
+        {
+            List<Product> products = parent.Products.ToList();
+            parent.Products = new List<Product>();
+            Save(parent, parent.ObjectState);
+            foreach (Product product in products)
+            {
+                object[] dependents = { product.ProductDescription, product.ProductDimension, product.ProductInventory };
+                product.ProductDescription = null;
+                product.ProductDimension = null;
+                product.ProductInventory = null;
+                product.ProductParent = parent;
+                Save(product, product.ObjectState);
+                if (dependents[0] != null) { ((ProductDescription)dependents[0]).Product = product; Save(dependents[0], ((ProductDescription)dependents[0]).ObjectState); }
+                if (dependents[1] != null) { ((ProductDimension)dependents[1]).Product = product; Save(dependents[1], ((ProductDimension)dependents[1]).ObjectState); }
+                if (dependents[2] != null) { ((ProductInventory)dependents[2]).Product = product; Save(dependents[2], ((ProductInventory)dependents[2]).ObjectState); }
+            }
+            db.SaveChanges();
+        }
+
+        public VendorProductCategory GetVendorProductCategory(int productCategoryId)
+        {
+            return db.VendorProductCategories.AsNoTracking().FirstOrDefault(c => c.ProductCategoryId == productCategoryId);
+        }
+
+        /// <summary>
+        /// A new category whose code the vendor already has updates that row instead.
+        /// </summary>
+        public void InsertOrUpdateVendorProductCategory(VendorProductCategory category)
+        {
+            if (category.ObjectState == ObjectState.Added)
+            {
+                VendorProductCategory existing = db.VendorProductCategories.FirstOrDefault(c => c.VendorId == category.VendorId && c.Code == category.Code);
+                if (existing != null)
+                {
+                    existing.LevelOneDescription = category.LevelOneDescription;
+                    existing.LevelTwoDescription = category.LevelTwoDescription;
+                    existing.LevelThreeDescription = category.LevelThreeDescription;
+                    existing.Export = category.Export;
+                    existing.ModifyDate = category.ModifyDate;
+                    db.SaveChanges();
+                    return;
+                }
+            }
+            Save(category, category.ObjectState);
+            db.SaveChanges();
+        }
+
+        private void Save(object entity, ObjectState state)
+        {
+            db.Entry(entity).State = RepositoryState.ToEntityState(state);
+        }
+
+        public void Dispose()
+        {
+            db.Dispose();
+        }
+    }
+}

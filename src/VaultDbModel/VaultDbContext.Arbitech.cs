@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+
+namespace VaultDbModel
+{
+    /// <summary>
+    /// Arbitech: the tab-separated bulk file that the feed writes from the vendor's CSV.
+    /// </summary>
+    public partial class VaultDbContext
+    {
+        // The staged rows under the common product column names.
+        private const string ArbitechStaged =
+            "SELECT ArbitechPn AS VendorSku, MfgPn AS MfgPartNo, Mfg AS MfgName, Upc AS Upc, PartDesc AS ShortDescription, " +
+            "MarketingDesc AS LongDescription, NULL AS TechnicalSpecs, NULL AS ImageUrl, SubCat AS CategoryCode, " +
+            "MasterCat AS LevelOneDescription, SubCat AS LevelTwoDescription, NULL AS LevelThreeDescription, " +
+            "NULL AS UnitOfMeasure, 'Y' AS Authorized, CASE WHEN UPPER(COALESCE(Eol, '')) IN ('Y', '1', 'YES', " +
+            "'TRUE') THEN 'Y' ELSE 'N' END AS Discontinued, 'N' AS SpecialOrder, 'N' AS DropShip, 'N' AS Refurbished, " +
+            "'N' AS VirtualProduct, 'Y' AS Returnable, 'N' AS FreightException, 'N' AS RequiresEndUserInfo, " +
+            "COALESCE(PartLength, 0) AS Length, COALESCE(PartWidth, 0) AS Width, COALESCE(PartHeight, 0) AS Height, " +
+            "COALESCE(ShipWeight, 0) AS ShipWeight, COALESCE(InvAts, 0) AS QtyAvail, ListPrice AS UnitCost, " +
+            "MsrpPrice AS Msrp FROM ArbitechPriceAvailabilityStaging";
+
+        public List<int?> spBulkInsertArbitechPriceAvailability(string path)
+        {
+            return new List<int?> { BulkLoad("ArbitechPriceAvailabilityStaging", path, '\t', false) };
+        }
+
+        public List<spGetArbitechProductCategoryUpdates_Result> spGetArbitechProductCategoryUpdates(int vendorId)
+        {
+            return VendorProductCategoryUpdates<spGetArbitechProductCategoryUpdates_Result>(ArbitechStaged, vendorId);
+        }
+
+        public List<spGetArbitechProductUpdates_Result> spGetArbitechProductUpdates(int vendorId, DateTime fileDate)
+        {
+            return VendorProductUpdates<spGetArbitechProductUpdates_Result>(ArbitechStaged, vendorId);
+        }
+
+        public List<spGetArbitechPriceUpdates_Result> spGetArbitechPriceUpdates(int vendorId)
+        {
+            return VendorPriceUpdates<spGetArbitechPriceUpdates_Result>(ArbitechStaged, vendorId);
+        }
+    }
+
+    public class spGetArbitechProductCategoryUpdates_Result
+    {
+        public int? ProductCategoryId { get; set; }
+        public string Code { get; set; }
+        public string CategoryCode { get; set; }
+        public string LevelOneDescription { get; set; }
+        public string LevelTwoDescription { get; set; }
+        public string LevelThreeDescription { get; set; }
+    }
+
+    public class spGetArbitechProductUpdates_Result
+    {
+        public int? ProductParentId { get; set; }
+        public int? ProductId { get; set; }
+        public int VendorId { get; set; }
+        public string VendorNo { get; set; }
+        public string IndustryCode { get; set; }
+        public string VendorSku { get; set; }
+        public string MfgPartNo { get; set; }
+        public string MfgName { get; set; }
+        public string Upc { get; set; }
+        public string ShortDescription { get; set; }
+        public string LongDescription { get; set; }
+        public string TechnicalSpecs { get; set; }
+        public string ImageUrl { get; set; }
+        public string CategoryCode { get; set; }
+        public string LevelOneDescription { get; set; }
+        public string LevelTwoDescription { get; set; }
+        public string LevelThreeDescription { get; set; }
+        public string UnitOfMeasure { get; set; }
+        public string Authorized { get; set; }
+        public string Discontinued { get; set; }
+        public string SpecialOrder { get; set; }
+        public string DropShip { get; set; }
+        public string Refurbished { get; set; }
+        public string VirtualProduct { get; set; }
+        public string Returnable { get; set; }
+        public string FreightException { get; set; }
+        public string RequiresEndUserInfo { get; set; }
+        public decimal Length { get; set; }
+        public decimal Width { get; set; }
+        public decimal Height { get; set; }
+        public decimal ShipWeight { get; set; }
+        public int? QtyAvail { get; set; }
+        public decimal? UnitCost { get; set; }
+        public decimal? Msrp { get; set; }
+    }
+
+    public class spGetArbitechPriceUpdates_Result
+    {
+        public int? ProductPriceId { get; set; }
+        public int ProductId { get; set; }
+        public decimal? Msrp { get; set; }
+        public decimal? UnitCost { get; set; }
+        public string VendorSku { get; set; }
+        public string MfgPartNo { get; set; }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+
+namespace VaultDbModel
+{
+    /// <summary>
+    /// ASI: the vendor's own CSV file (with its header line), loaded as it comes.
+    /// </summary>
+    public partial class VaultDbContext
+    {
+        // The staged rows under the common product column names.
+        private const string AsiStaged =
+            "SELECT Sku AS VendorSku, ItemId AS MfgPartNo, Vendor AS MfgName, Upc AS Upc, Description AS ShortDescription, " +
+            "Description AS LongDescription, NULL AS TechnicalSpecs, NULL AS ImageUrl, Cat AS CategoryCode, " +
+            "NULL AS LevelOneDescription, NULL AS LevelTwoDescription, NULL AS LevelThreeDescription, " +
+            "Unit AS UnitOfMeasure, 'Y' AS Authorized, CASE WHEN UPPER(COALESCE(Status, '')) IN ('D', 'DISC', " +
+            "'DISCONTINUED') THEN 'Y' ELSE 'N' END AS Discontinued, 'N' AS SpecialOrder, 'N' AS DropShip, " +
+            "'N' AS Refurbished, 'N' AS VirtualProduct, 'Y' AS Returnable, 'N' AS FreightException, " +
+            "'N' AS RequiresEndUserInfo, 0 AS Length, 0 AS Width, 0 AS Height, COALESCE(Weight, 0) AS ShipWeight, " +
+            "COALESCE(Fr, 0) + COALESCE(La, 0) + COALESCE(At, 0) + COALESCE(Ch, 0) + COALESCE(Da, 0) + COALESCE(Ho, " +
+            "0) + COALESCE(Ka, 0) + COALESCE(Nj, 0) + COALESCE(Ta, 0) + COALESCE(Mi, 0) + COALESCE(Po, 0) + COALESCE(Mh, " +
+            "0) AS QtyAvail, Price AS UnitCost, NULL AS Msrp FROM AsiPriceAvailabilityStaging";
+
+        public List<int?> spBulkInsertAsiPriceAvailability(string path)
+        {
+            return new List<int?> { BulkLoad("AsiPriceAvailabilityStaging", path, ',', true) };
+        }
+
+        public List<spGetAsiProductUpdates_Result> spGetAsiProductUpdates(int vendorId, DateTime fileDate)
+        {
+            return VendorProductUpdates<spGetAsiProductUpdates_Result>(AsiStaged, vendorId);
+        }
+
+        public List<spGetAsiPriceUpdates_Result> spGetAsiPriceUpdates(int vendorId)
+        {
+            return VendorPriceUpdates<spGetAsiPriceUpdates_Result>(AsiStaged, vendorId);
+        }
+    }
+
+    public class spGetAsiProductUpdates_Result
+    {
+        public int? ProductParentId { get; set; }
+        public int? ProductId { get; set; }
+        public int VendorId { get; set; }
+        public string VendorNo { get; set; }
+        public string IndustryCode { get; set; }
+        public string VendorSku { get; set; }
+        public string MfgPartNo { get; set; }
+        public string MfgName { get; set; }
+        public string Upc { get; set; }
+        public string ShortDescription { get; set; }
+        public string LongDescription { get; set; }
+        public string TechnicalSpecs { get; set; }
+        public string ImageUrl { get; set; }
+        public string CategoryCode { get; set; }
+        public string LevelOneDescription { get; set; }
+        public string LevelTwoDescription { get; set; }
+        public string LevelThreeDescription { get; set; }
+        public string UnitOfMeasure { get; set; }
+        public string Authorized { get; set; }
+        public string Discontinued { get; set; }
+        public string SpecialOrder { get; set; }
+        public string DropShip { get; set; }
+        public string Refurbished { get; set; }
+        public string VirtualProduct { get; set; }
+        public string Returnable { get; set; }
+        public string FreightException { get; set; }
+        public string RequiresEndUserInfo { get; set; }
+        public decimal Length { get; set; }
+        public decimal Width { get; set; }
+        public decimal Height { get; set; }
+        public decimal? ShipWeight { get; set; }
+        public int? QtyAvail { get; set; }
+        public decimal? UnitCost { get; set; }
+        public decimal? Msrp { get; set; }
+    }
+
+    public class spGetAsiPriceUpdates_Result
+    {
+        public int? ProductPriceId { get; set; }
+        public int ProductId { get; set; }
+        public decimal? Msrp { get; set; }
+        public decimal? UnitCost { get; set; }
+        public string VendorSku { get; set; }
+        public string MfgPartNo { get; set; }
+    }
+}
