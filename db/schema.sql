@@ -318,3 +318,19 @@ CREATE TABLE SuppliesNetworkPriceAvailabilityStaging (
     QohDal INTEGER, QohFrn INTEGER, Upc TEXT, CountryOfOrigin TEXT
 );
 CREATE UNIQUE INDEX UX_VendorProductCategories_Code ON VendorProductCategories(VendorId, Code);
+
+-- Etilize manufacturer names: the feed's bulk file, and the cross-reference rows.
+CREATE TABLE EtilizeMfgNameXrefStaging (
+    MfgName TEXT, EtilizeMfgId INTEGER
+);
+
+CREATE TABLE EtilizeMfgNameXrefs (
+    EtilizeMfgNameXrefId INTEGER PRIMARY KEY,
+    MfgName TEXT NOT NULL,
+    EtilizeMfgId INTEGER NOT NULL,
+    "Default" INTEGER NOT NULL DEFAULT 0,
+    CreateDate TEXT NOT NULL,
+    CreateUser INTEGER NOT NULL DEFAULT 0,
+    ModifyDate TEXT NOT NULL,
+    ModifyUser INTEGER NOT NULL DEFAULT 0
+);

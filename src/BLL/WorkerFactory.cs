@@ -46,6 +46,7 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("TigerDirectPriceAvailabilityFeed", typeof(TigerDirectPriceAvailabilityFeed));
             _mapping.Add("AsiPriceAvailabilityFeed", typeof(AsiPriceAvailabilityFeed));
             _mapping.Add("SuppliesNetworkPriceAvailabilityFeed", typeof(SuppliesNetworkPriceAvailabilityFeed));
+            _mapping.Add("EtilizeMfgNameXrefFeed", typeof(EtilizeMfgNameXrefFeed));
         }
 
         private static void AddMapping(string query, Type concreteType)

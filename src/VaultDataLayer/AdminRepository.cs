@@ -29,6 +29,26 @@ namespace VaultDataLayer.Models
             db.SaveChanges();
         }
 
+        /// <summary>
+        /// The feed hands every row in as Added; an existing default row for the name is updated
+        /// instead.
+        /// </summary>
+        public void InsertOrUpdateEtilizeMfgNameXref(EtilizeMfgNameXref xref)
+        {
+            EtilizeMfgNameXref existing = db.EtilizeMfgNameXrefs.FirstOrDefault(x => x.MfgName == xref.MfgName && x.Default == xref.Default);
+            if (existing == null)
+            {
+                db.Entry(xref).State = RepositoryState.ToEntityState(xref.ObjectState);
+            }
+            else if (existing.EtilizeMfgId != xref.EtilizeMfgId)
+            {
+                existing.EtilizeMfgId = xref.EtilizeMfgId;
+                existing.ModifyDate = xref.ModifyDate;
+                existing.ModifyUser = xref.ModifyUser;
+            }
+            db.SaveChanges();
+        }
+
         public void Dispose()
         {
             db.Dispose();

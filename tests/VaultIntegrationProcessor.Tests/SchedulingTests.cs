@@ -22,7 +22,7 @@ namespace VaultIntegrationProcessor.Tests
                 "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed", "TechDataProductFeed",
                 "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed", "SynnexPriceAvailFeed", "SynnexInventoryFeed",
                 "ArbitechPriceAvailabilityFeed", "BlueStarPriceAvailabilityFeed", "CdwPriceFeed", "TigerDirectPriceAvailabilityFeed",
-                "AsiPriceAvailabilityFeed", "SuppliesNetworkPriceAvailabilityFeed" };
+                "AsiPriceAvailabilityFeed", "SuppliesNetworkPriceAvailabilityFeed", "EtilizeMfgNameXrefFeed" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));
