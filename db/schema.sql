@@ -334,3 +334,29 @@ CREATE TABLE EtilizeMfgNameXrefs (
     ModifyDate TEXT NOT NULL,
     ModifyUser INTEGER NOT NULL DEFAULT 0
 );
+
+-- Vendors, the orders placed with them and the tracking numbers they ship under.
+CREATE TABLE Vendors (
+    VendorId INTEGER PRIMARY KEY,
+    Name TEXT NOT NULL
+);
+
+CREATE TABLE VendorOrders (
+    VendorOrderId INTEGER PRIMARY KEY,
+    VendorId INTEGER NOT NULL REFERENCES Vendors(VendorId),
+    VendorPurchaseOrderId INTEGER,
+    PurchaseOrderNo TEXT,
+    VendorOrderNo TEXT,
+    InternalOrderId INTEGER NOT NULL,
+    OrderStatus TEXT,
+    ModifyDate TEXT
+);
+
+CREATE TABLE VendorOrderTrackings (
+    VendorOrderTrackingId INTEGER PRIMARY KEY,
+    VendorOrderId INTEGER NOT NULL REFERENCES VendorOrders(VendorOrderId),
+    Carrier TEXT,
+    TrackingNo TEXT,
+    ShipDate TEXT,
+    CreateDate TEXT NOT NULL
+);

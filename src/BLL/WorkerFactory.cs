@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using VaultIntegrationProcessor.Exports.BLL;
 using VaultIntegrationProcessor.Feeds.BLL;
+using VaultIntegrationProcessor.WebServices;
 
 namespace VaultIntegrationProcessor.BLL
 {
@@ -47,6 +48,8 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("AsiPriceAvailabilityFeed", typeof(AsiPriceAvailabilityFeed));
             _mapping.Add("SuppliesNetworkPriceAvailabilityFeed", typeof(SuppliesNetworkPriceAvailabilityFeed));
             _mapping.Add("EtilizeMfgNameXrefFeed", typeof(EtilizeMfgNameXrefFeed));
+            _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));
+            _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
         }
 
         private static void AddMapping(string query, Type concreteType)

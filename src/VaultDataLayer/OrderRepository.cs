@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using VaultDbModel;
@@ -21,6 +22,16 @@ namespace VaultDataLayer.Models
         {
             db.Entry(order).State = RepositoryState.ToEntityState(order.ObjectState);
             db.SaveChanges();
+        }
+
+        public List<spGetVendorOrdersForStatusUpdate_Result> GetVendorOrdersForStatusUpdates()
+        {
+            return db.spGetVendorOrdersForStatusUpdate();
+        }
+
+        public List<spGetVendorOrdersForTrackingUpdate_Result> GetVendorOrdersForTrackingUpdates()
+        {
+            return db.spGetVendorOrdersForTrackingUpdate();
         }
 
         public void Dispose()

@@ -22,7 +22,8 @@ namespace VaultIntegrationProcessor.Tests
                 "DAndHCategoryFeed", "IngramMicroPriceFeed", "IngramMicroAvailabilityFeed", "TechDataProductFeed",
                 "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed", "SynnexPriceAvailFeed", "SynnexInventoryFeed",
                 "ArbitechPriceAvailabilityFeed", "BlueStarPriceAvailabilityFeed", "CdwPriceFeed", "TigerDirectPriceAvailabilityFeed",
-                "AsiPriceAvailabilityFeed", "SuppliesNetworkPriceAvailabilityFeed", "EtilizeMfgNameXrefFeed" };
+                "AsiPriceAvailabilityFeed", "SuppliesNetworkPriceAvailabilityFeed", "EtilizeMfgNameXrefFeed",
+                "VendorOrdersStatusUpdate", "VendorOrderTrackingUpdate" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));

@@ -3,7 +3,7 @@ namespace VaultIntegrationProcessor.WebServices.AmazonMarketplaceProducts
     /// <summary>
     /// Declares only the task parameter keys; the class adds no work of its own.
     /// </summary>
-    public class AmazonMarketplaceGetProductCategories : BLL.BaseWorker
+    public abstract class AmazonMarketplaceGetProductCategories : BLL.BaseWorker
     {
         #region Task Constants
 
