@@ -190,6 +190,27 @@ CREATE TABLE AmazonOrders (
     ModifyDate TEXT NOT NULL
 );
 
+CREATE TABLE AmazonOrderItems (
+    AmazonOrderItemId INTEGER PRIMARY KEY,
+    AmazonOrderId TEXT NOT NULL REFERENCES AmazonOrders(AmazonOrderId),
+    OrderItemId TEXT NOT NULL,
+    SellerSku TEXT,
+    Asin TEXT,
+    Title TEXT,
+    QuantityOrdered INTEGER NOT NULL DEFAULT 0,
+    QuantityShipped INTEGER NOT NULL DEFAULT 0,
+    ItemPrice REAL NOT NULL DEFAULT 0
+);
+
+CREATE TABLE WebServiceErrorLogs (
+    WebServiceErrorLogId INTEGER PRIMARY KEY,
+    CreateDate TEXT NOT NULL,
+    ApplicationName TEXT,
+    ErrorCode TEXT,
+    RequestId TEXT,
+    Message TEXT
+);
+
 CREATE TABLE RakutenOrders (
     RakutenOrderId TEXT PRIMARY KEY,
     OrderStatus TEXT,

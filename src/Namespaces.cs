@@ -9,4 +9,3 @@ namespace Calvino.DataLayer.Core { }
 namespace VaultDataLayer.BLL { }
 namespace VaultDataLayer.Data { }
 namespace VaultDataLayer { }
-namespace MarketplaceWebServiceOrders.Model { }

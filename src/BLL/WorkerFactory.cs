@@ -50,6 +50,7 @@ namespace VaultIntegrationProcessor.BLL
             _mapping.Add("EtilizeMfgNameXrefFeed", typeof(EtilizeMfgNameXrefFeed));
             _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));
             _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
+            _mapping.Add("AmazonGetOrdersGadzooks", typeof(WebServices.AmazonMarketplaceGetOrders.AmazonMarketplaceGetOrders));
         }
 
         private static void AddMapping(string query, Type concreteType)

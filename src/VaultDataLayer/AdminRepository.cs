@@ -23,6 +23,11 @@ namespace VaultDataLayer.Models
             return db.Tasks.AsNoTracking().ToList();
         }
 
+        public IEnumerable<SalesChannel> GetSalesChannels()
+        {
+            return db.SalesChannels.AsNoTracking().ToList();
+        }
+
         public void InsertOrUpdateIntegrationTask(Task task)
         {
             db.Entry(task).State = RepositoryState.ToEntityState(task.ObjectState);

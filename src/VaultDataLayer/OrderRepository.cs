@@ -24,6 +24,19 @@ namespace VaultDataLayer.Models
             db.SaveChanges();
         }
 
+        /// <summary>
+        /// Saves the order and its items, each as its ObjectState says.
+        /// </summary>
+        public void InsertOrUpdateAmazonOrder(AmazonOrder order)
+        {
+            List<AmazonOrderItem> items = order.AmazonOrderItems.ToList();
+            order.AmazonOrderItems = new List<AmazonOrderItem>();
+            db.Entry(order).State = RepositoryState.ToEntityState(order.ObjectState);
+            foreach (AmazonOrderItem item in items)
+                db.Entry(item).State = RepositoryState.ToEntityState(item.ObjectState);
+            db.SaveChanges();
+        }
+
         public List<spGetVendorOrdersForStatusUpdate_Result> GetVendorOrdersForStatusUpdates()
         {
             return db.spGetVendorOrdersForStatusUpdate();

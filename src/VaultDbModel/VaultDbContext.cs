@@ -29,6 +29,9 @@ namespace VaultDbModel
         public virtual DbSet<SalesChannel> SalesChannels { get; set; }
         public virtual DbSet<RakutenOrder> RakutenOrders { get; set; }
         public virtual DbSet<RakutenOrderLine> RakutenOrderLines { get; set; }
+        public virtual DbSet<AmazonOrder> AmazonOrders { get; set; }
+        public virtual DbSet<AmazonOrderItem> AmazonOrderItems { get; set; }
+        public virtual DbSet<WebServiceErrorLog> WebServiceErrorLogs { get; set; }
         public virtual DbSet<ProductParent> ProductParents { get; set; }
         public virtual DbSet<Product> Products { get; set; }
         public virtual DbSet<ProductDescription> ProductDescriptions { get; set; }

@@ -23,7 +23,7 @@ namespace VaultIntegrationProcessor.Tests
                 "TechDataPriceFeed", "TechDataAvailabilityFeed", "DAndHPriceAvailabilityFeed", "SynnexPriceAvailFeed", "SynnexInventoryFeed",
                 "ArbitechPriceAvailabilityFeed", "BlueStarPriceAvailabilityFeed", "CdwPriceFeed", "TigerDirectPriceAvailabilityFeed",
                 "AsiPriceAvailabilityFeed", "SuppliesNetworkPriceAvailabilityFeed", "EtilizeMfgNameXrefFeed",
-                "VendorOrdersStatusUpdate", "VendorOrderTrackingUpdate" };
+                "VendorOrdersStatusUpdate", "VendorOrderTrackingUpdate", "AmazonGetOrdersGadzooks" };
             foreach (string name in names)
                 Assert.NotNull(WorkerFactory.GetWorker(name));
             Assert.Throws<ApplicationException>(() => WorkerFactory.GetWorker("QuickBooksDataUpdates"));
