@@ -92,28 +92,48 @@ namespace VaultIntegrationProcessor.Tests
         [Fact]
         public void An_error_email_reaches_the_smtp_server()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 2525);
-            listener.Start();
-            string received = null;
-            var server = new Thread(() => received = SmtpSink.ReceiveOne(listener));
-            server.Start();
+            using (var smtp = new SmtpSink())
+            {
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(new InvalidOperationException("disk full"), "VendorProcessor", "Feed - ProcessFile", "while reading");
 
-            Calvino.EnterpriseLibrary.Email.SendErrorEmail(new InvalidOperationException("disk full"), "VendorProcessor", "Feed - ProcessFile", "while reading");
-
-            server.Join(10000);
-            listener.Stop();
-            Assert.Contains("Feed - ProcessFile", received);
-            Assert.Contains("disk full", received);
+                Assert.Contains("Feed - ProcessFile", smtp.All);
+                Assert.Contains("disk full", smtp.All);
+            }
         }
     }
 
-    /// <summary>Answers one SMTP session and returns everything the client sent.</summary>
-    internal static class SmtpSink
+    /// <summary>A local SMTP server on the configured port that keeps every message it receives.</summary>
+    internal class SmtpSink : IDisposable
     {
-        public static string ReceiveOne(TcpListener listener)
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 2525);
+        private readonly Thread thread;
+        public readonly System.Collections.Concurrent.ConcurrentQueue<string> Messages = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
+        public SmtpSink()
+        {
+            listener.Start();
+            thread = new Thread(() =>
+            {
+                try { while (true) Messages.Enqueue(ReceiveOne(listener.AcceptTcpClient())); }
+                catch (Exception) { }
+            }) { IsBackground = true };
+            thread.Start();
+        }
+
+        /// <summary>Every message received, once at least one has arrived (or after 5 seconds).</summary>
+        public string All
+        {
+            get
+            {
+                for (int i = 0; i < 50 && Messages.IsEmpty; i++) Thread.Sleep(100);
+                return string.Join("\n", Messages);
+            }
+        }
+
+        private static string ReceiveOne(TcpClient client)
         {
             var all = new StringBuilder();
-            using (var client = listener.AcceptTcpClient())
+            using (client)
             using (var stream = client.GetStream())
             using (var reader = new StreamReader(stream))
             using (var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" })
@@ -136,6 +156,12 @@ namespace VaultIntegrationProcessor.Tests
                 }
             }
             return all.ToString();
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+            thread.Join(2000);
         }
     }
 }

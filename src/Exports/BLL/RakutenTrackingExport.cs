@@ -203,14 +203,14 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     this.TaskStatus = FeedTaskStatus.Completed;
 
                     // The warning mail below is sent only when the upload did not succeed and
-                    // TotalRecords is above zero. A successful upload sends no notification from
+                    // ExportTotalRecords is above zero. A successful upload sends no notification from
                     // here.
-                    if (this.TotalRecords > 0)
+                    if (this.ExportTotalRecords > 0)
                     {
                         //send notifications
                         string emailSubject = "VaultIntegrationProcessor - " + TaskDescription + " Complete";
                         StringBuilder message = new StringBuilder();
-                        if (TotalRecords > 0)
+                        if (ExportTotalRecords > 0)
                         {
                             if(!sentOk)
                             {
