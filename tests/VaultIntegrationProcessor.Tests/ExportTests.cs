@@ -46,10 +46,11 @@ namespace VaultIntegrationProcessor.Tests
         public void Scheduled_exports_run_the_queue_and_mark_each_job()
         {
             using (var db = new TestDb())
+            using (var smtp = new SmtpSink())
             {
                 string dir = db.Folder("out");
                 db.AddTask(1, "ScheduledExports", "Interval", 0, null);
-                db.AddTask(20, "AmazonExportOperator", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "amazon", "Marketplace", "Amazon");
+                db.AddTask(20, "AmazonExportOperator", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "amazon", "Marketplace", "Amazon", "ExportNotification", "ops@mail.example");
                 db.AddTask(21, "NeweggExport", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "newegg", "Marketplace", "Newegg");
                 db.Exec("UPDATE Tasks SET Type = 'InventoryExport', Active = 0 WHERE TaskId IN (20, 21)");
                 AddProduct(db, 1, "V-1", 10m, 4);
@@ -66,6 +67,7 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal("Version=2.0", newegg[0]);
                 Assert.StartsWith("NE-1\tAcme\tMPN1\t00011\tB001\tUSD\t20\t18\t", newegg[2]);
                 Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 20"));
+                Assert.Contains("1 total records are on the file", smtp.All);
             }
         }
 
@@ -86,6 +88,77 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal(2, lines.Length);
                 Assert.StartsWith("111-1\tI1\t2\t", lines[1]);
                 Assert.Contains("1Z999", lines[1]);
+            }
+        }
+    
+        /// <summary>Runs an export task for one listing and returns the lines of the file it wrote.</summary>
+        private static string[] RunExport(TestDb db, string taskName)
+        {
+            string dir = db.Folder("out");
+            db.AddTask(6, taskName, "Daily", 0, null, "ExportFilePath", dir, "ExportFileName", "export", "ExportNotification", "ops@mail.example");
+            AddProduct(db, 1, "V-1", 10.25m, 4);
+            AddListing(db, 6, 1, "SKU-1");
+            Assert.Equal(FeedTaskStatus.Completed, db.Run(taskName).TaskStatus);
+            return File.ReadAllLines(Directory.GetFiles(dir, "export_*").Single());
+        }
+
+        [Fact]
+        public void Amazon_inventory_export_writes_the_listing()
+        {
+            using (var db = new TestDb())
+            {
+                var lines = RunExport(db, "AmazonExportSam");
+
+                Assert.Equal(29, lines[0].Split('\t').Length);
+                Assert.Equal("SKU-1\tB001\t1\t19.99\t15.5\t25\t11\t4\ta\tn\tN\tN\t\t\t\t2\t19.99\tFIXED\t2\t19.99\t5\t19.99\t10\t19.99\t25\t19.99\t50\t19.99\t", lines[1]);
+            }
+        }
+
+        [Fact]
+        public void Rakuten_cmax_export_adds_the_venue_and_title()
+        {
+            using (var db = new TestDb())
+            {
+                var lines = RunExport(db, "RakutenRenroTixCmaxExport");
+
+                Assert.Equal(2, lines.Length);
+                Assert.Contains("Buy.com", lines[1]);
+                Assert.Contains("Widget 1", lines[1]);
+                Assert.StartsWith("SKU-1\t00011\t10.25\t25\t18\t3\t4", lines[1]);
+            }
+        }
+
+        [Fact]
+        public void AppEagle_export_writes_the_repricing_row()
+        {
+            using (var db = new TestDb())
+            {
+                var lines = RunExport(db, "AmazonExportGadzooksAppEagle");
+
+                Assert.Equal("SKU-1\tB001\t\tDefault\tATVPDKIKX0DER\t15.5\t25\t\t18\t3", lines[1]);
+            }
+        }
+
+        [Fact]
+        public void BQool_export_writes_the_rule_row_with_its_cost()
+        {
+            using (var db = new TestDb())
+            {
+                var lines = RunExport(db, "AmazonExportGadzooksBQool");
+
+                Assert.Equal("Amazon\tSKU-1\t10.25\tDefault\t15.5\t25\ta\t", lines[2]);
+            }
+        }
+
+        [Fact]
+        public void Feedvisor_export_writes_a_csv_row_per_listing()
+        {
+            using (var db = new TestDb())
+            {
+                var lines = RunExport(db, "AmazonExportGadzooksFeedvisor");
+
+                Assert.Equal(2, lines.Length);
+                Assert.Equal("V-1,SKU-1,B001,10.25,3,0,15.5,25,Yes,,4,19.99,0", lines[1]);
             }
         }
     }
