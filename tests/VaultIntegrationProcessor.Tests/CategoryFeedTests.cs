@@ -94,5 +94,55 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM VendorProductCategories"));
             }
         }
+    
+        [Fact]
+        public void Ftp_feed_downloads_a_new_file_and_retries_when_the_server_has_nothing_newer()
+        {
+            using (var db = new TestDb())
+            {
+                string ftpRoot = db.Folder("ftp"), local = db.Folder("intake");
+                File.WriteAllText(ftpRoot + "IMCAT.TXT", "Computers,01,*,*\nLaptops,01,02,*\n");
+                var ftp = RakutenExportTests.StartFtp(ftpRoot);
+                try
+                {
+                    db.AddTask(1, "IngramMicroCategoryFeed", "Daily", 0, 3, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "feed", "FtpPassword", "secret",
+                        "FtpFileFolder", "/", "FtpFileName", "IMCAT.TXT", "LocalFilePath", local);
+                    db.Exec("UPDATE Tasks SET IsFtp = 1");
+
+                    var worker = db.Run("IngramMicroCategoryFeed");
+
+                    Assert.Equal(FeedTaskStatus.Completed, worker.TaskStatus);
+                    Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM VendorProductCategories WHERE VendorId = 3"));
+                    Assert.Single(Directory.GetFiles(local + "Archive"));
+
+                    worker = db.Run("IngramMicroCategoryFeed");
+
+                    Assert.Equal(FeedTaskStatus.FailedNoNewFile, worker.TaskStatus);
+                    Assert.True(worker.RetryTask);
+                    Assert.Equal(1, worker.RetryAttempts);
+                }
+                finally { ftp.Kill(); }
+            }
+        }
+
+        [Fact]
+        public void Zipped_local_file_is_extracted_and_processed()
+        {
+            using (var db = new TestDb())
+            {
+                string dir = db.Folder("feed1");
+                using (var zip = new Ionic.Zip.ZipFile())
+                {
+                    zip.AddEntry("DHCAT.TXT", "PC|Computers|PCNB|Notebooks\n");
+                    zip.Save(dir + "DHCAT.ZIP");
+                }
+                db.AddTask(1, "DAndHCategoryFeed", "Daily", 0, 5, "LocalFilePath", dir, "LocalFileName", "DHCAT.TXT", "LocalFileNameZip", "DHCAT.ZIP");
+
+                var worker = db.Run("DAndHCategoryFeed");
+
+                Assert.Equal(FeedTaskStatus.Completed, worker.TaskStatus);
+                Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM VendorProductCategories WHERE VendorId = 5"));
+            }
+        }
     }
 }

@@ -184,10 +184,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     if (!TaskIsFtp)
                                     {
                                         // For local tasks the file counts as new only when local
-                                        // files are forced or its last write time is later than
-                                        // the stored run date. On a new file that date becomes the
-                                        // stored run date.
-                                        if (UseLocalFiles || TaskLastRunFileDate < file.LastWriteTime)
+                                        // files are forced, no run date is stored yet, or its last
+                                        // write time is later than the stored run date. On a new
+                                        // file that date becomes the stored run date.
+                                        if (UseLocalFiles || !TaskLastRunFileDate.HasValue || TaskLastRunFileDate < file.LastWriteTime)
                                         {
                                             TaskLastRunFileDate = file.LastWriteTime;
                                             // The name found on disk replaces the configured name,
