@@ -17,11 +17,11 @@ namespace Calvino.IntegrationLibrary
     /// </summary>
     public class WebServiceClient
     {
-        private readonly string applicationName;
-
+        /// <summary>
+        /// The application name is the caller's; the service does not ask for it.
+        /// </summary>
         public WebServiceClient(string applicationName)
         {
-            this.applicationName = applicationName;
         }
 
         public GetVendorOrderDetailResponse GetVendorOrderDetails(int vendorPurchaseOrderId, string purchaseOrderNo, int userId, string vendorName)
