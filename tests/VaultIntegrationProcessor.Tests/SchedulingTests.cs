@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Windows.Forms;
 using System.Threading;
 using VaultIntegrationProcessor.BLL;
 using Xunit;
@@ -86,6 +87,36 @@ namespace VaultIntegrationProcessor.Tests
 
                 TestDb.Invoke(form, "btnRun_Click", null, EventArgs.Empty);
                 Assert.All(workers, w => Assert.True(w.TimeToRunAgain()));
+            }
+        }
+
+        [Fact]
+        public void Force_run_runs_only_the_chosen_task_after_the_prompt()
+        {
+            using (var db = new TestDb())
+            {
+                db.AddTask(1, "AmazonExportSam", "Interval", 600, null);
+                db.AddTask(2, "AmazonExportLee", "Interval", 600, null);
+                var form = new frmMain();
+                TestDb.Invoke(form, "LoadApplication");
+                var workers = (BaseWorkers)TestDb.Field(form, "_workers");
+                ((ComboBox)TestDb.Field(form, "cmbForceTask")).Text = "AmazonExportLee task";
+                // Answers the Yes/No prompt as a user would.
+                var answer = new Thread(() =>
+                {
+                    for (int i = 0; i < 100; i++)
+                    {
+                        Thread.Sleep(100);
+                        Form prompt = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !(f is frmMain));
+                        if (prompt != null) { prompt.BeginInvoke((Action)(() => prompt.DialogResult = DialogResult.Yes)); return; }
+                    }
+                }) { IsBackground = true };
+                answer.Start();
+
+                TestDb.Invoke(form, "btnRun_Click", null, EventArgs.Empty);
+
+                Assert.True(workers.Single(w => w.TaskName == "AmazonExportLee").TimeToRunAgain());
+                Assert.False(workers.Single(w => w.TaskName == "AmazonExportSam").TimeToRunAgain());
             }
         }
 
