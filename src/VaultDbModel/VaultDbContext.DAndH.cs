@@ -28,9 +28,7 @@ namespace VaultDbModel
         /// </summary>
         public List<spGetDAndHProductUpdates_Result> spGetDAndHProductUpdates(int vendorId, DateTime fileDate)
         {
-            Execute("UPDATE ProductInventories SET ModifyDate = @p1 WHERE ProductId IN (SELECT p.ProductId FROM DAndHPriceAvailabilityStaging s" +
-                " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s.VendorSku WHERE p.ProductId = ProductInventories.ProductId AND s.QtyOnHand = ProductInventories.QtyAvailable)",
-                vendorId, fileDate);
+            KeepUnchangedInventory("DAndHPriceAvailabilityStaging", "VendorSku", "QtyOnHand", vendorId, fileDate);
             return Query<spGetDAndHProductUpdates_Result>(
                 "SELECT pp.ProductParentId, p.ProductId, @p0 AS VendorId, s.MfgName, s.MfgPartNo, s.VendorSku, s.VendorSku AS VendorNo, s.UpcCode AS Upc," +
                 " s.ShortDescription, s.LongDescription, NULL AS TechnicalSpecs, NULL AS ImageUrl, s.SubCategoryCode AS CategoryCode, 'Y' AS Authorized," +

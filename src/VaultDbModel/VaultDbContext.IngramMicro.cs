@@ -68,9 +68,7 @@ namespace VaultDbModel
         /// </summary>
         public List<spGetIngramMicroAvailabilityUpdates_Result> spGetIngramMicroAvailabilityUpdates(int vendorId, DateTime fileDate)
         {
-            Execute("UPDATE ProductInventories SET ModifyDate = @p1 WHERE ProductId IN (SELECT p.ProductId FROM IngramMicroAvailabilityStaging s" +
-                " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s.VendorSku WHERE p.ProductId = ProductInventories.ProductId AND s.QtyAvailable = ProductInventories.QtyAvailable)",
-                vendorId, fileDate);
+            KeepUnchangedInventory("IngramMicroAvailabilityStaging", "VendorSku", "QtyAvailable", vendorId, fileDate);
             return Query<spGetIngramMicroAvailabilityUpdates_Result>(
                 "SELECT i.ProductId AS InventoryProductId, p.ProductId, s.QtyAvailable, s.Eta, s.VendorSku FROM IngramMicroAvailabilityStaging s" +
                 " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s.VendorSku LEFT JOIN ProductInventories i ON i.ProductId = p.ProductId" +

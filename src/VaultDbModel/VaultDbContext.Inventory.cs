@@ -15,6 +15,18 @@ namespace VaultDbModel
                 " AND ProductId IN (SELECT ProductId FROM Products WHERE VendorId = @p0)", vendorId, fileDate, DateTime.Now);
             return new List<spClearPreviousVendorInventory_Result> { new spClearPreviousVendorInventory_Result { RecordsUpdated = count } };
         }
+
+        /// <summary>
+        /// Stamps with the file date the inventory of the vendor's products whose staged quantity
+        /// equals the stored one, so that clearing the previous inventory keeps them. The staging
+        /// table's SKU and quantity columns are named by the caller.
+        /// </summary>
+        private void KeepUnchangedInventory(string stagingTable, string skuColumn, string qtyColumn, int vendorId, DateTime fileDate)
+        {
+            Execute("UPDATE ProductInventories SET ModifyDate = @p1 WHERE ProductId IN (SELECT p.ProductId FROM " + stagingTable + " s" +
+                " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s." + skuColumn + " WHERE p.ProductId = ProductInventories.ProductId" +
+                " AND s." + qtyColumn + " = ProductInventories.QtyAvailable)", vendorId, fileDate);
+        }
     }
 
     public class spClearPreviousVendorInventory_Result

@@ -34,9 +34,7 @@ namespace VaultDbModel
         /// </summary>
         public List<spGetSynnexProductUpdates_Result> spGetSynnexProductUpdates(int vendorId, DateTime fileDate)
         {
-            Execute("UPDATE ProductInventories SET ModifyDate = @p1 WHERE ProductId IN (SELECT p.ProductId FROM SynnexProductStaging s" +
-                " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s.VendorSku WHERE p.ProductId = ProductInventories.ProductId AND s.QtyAvail = ProductInventories.QtyAvailable)",
-                vendorId, fileDate);
+            KeepUnchangedInventory("SynnexProductStaging", "VendorSku", "QtyAvail", vendorId, fileDate);
             return Query<spGetSynnexProductUpdates_Result>(
                 "SELECT pp.ProductParentId, p.ProductId, s.VendorPartNo AS VendorNo, s.Description AS ShortDescription," +
                 " TRIM(COALESCE(s.LongDesc1, '') || ' ' || COALESCE(s.LongDesc2, '') || ' ' || COALESCE(s.LongDesc3, '')) AS LongDescription," +

@@ -88,9 +88,7 @@ namespace VaultDbModel
         /// </summary>
         public List<spGetTechDataAvailabilityUpdates_Result> spGetTechDataAvailabilityUpdates(int vendorId, DateTime fileDate)
         {
-            Execute("UPDATE ProductInventories SET ModifyDate = @p1 WHERE ProductId IN (SELECT p.ProductId FROM TechDataAvailabilityStaging s" +
-                " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s.Matnr WHERE p.ProductId = ProductInventories.ProductId AND s.Qty = ProductInventories.QtyAvailable)",
-                vendorId, fileDate);
+            KeepUnchangedInventory("TechDataAvailabilityStaging", "Matnr", "Qty", vendorId, fileDate);
             return Query<spGetTechDataAvailabilityUpdates_Result>(
                 "SELECT p.ProductId, s.Qty AS QtyAvailable, s.Gtin, s.ManufPartNo AS MfgPartNo, s.Matnr AS VendorSku FROM TechDataAvailabilityStaging s" +
                 " JOIN Products p ON p.VendorId = @p0 AND p.VendorSku = s.Matnr LEFT JOIN ProductInventories i ON i.ProductId = p.ProductId" +
