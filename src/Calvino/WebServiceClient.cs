@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
@@ -45,7 +46,7 @@ namespace Calvino.IntegrationLibrary
             return RecordTracking(new GetVendorOrderTrackingResponse(), request.VendorName, request.PurchaseOrderNo, o => o.VendorOrderId == request.VendorOrderId);
         }
 
-        private T RecordStatus<T>(T response, string vendorName, string purchaseOrderNo, Func<VendorOrder, bool> order) where T : VendorOrderResponse
+        private T RecordStatus<T>(T response, string vendorName, string purchaseOrderNo, Expression<Func<VendorOrder, bool>> order) where T : VendorOrderResponse
         {
             VendorOrderAnswer answer = Ask(response, vendorName, purchaseOrderNo);
             if (answer != null)
@@ -53,7 +54,7 @@ namespace Calvino.IntegrationLibrary
             return response;
         }
 
-        private T RecordTracking<T>(T response, string vendorName, string purchaseOrderNo, Func<VendorOrder, bool> order) where T : VendorOrderResponse
+        private T RecordTracking<T>(T response, string vendorName, string purchaseOrderNo, Expression<Func<VendorOrder, bool>> order) where T : VendorOrderResponse
         {
             VendorOrderAnswer answer = Ask(response, vendorName, purchaseOrderNo);
             if (answer == null) return response;
@@ -76,11 +77,11 @@ namespace Calvino.IntegrationLibrary
             return DateTime.TryParse(value, out date) ? date : (DateTime?)null;
         }
 
-        private void Update(Func<VendorOrder, bool> match, Action<VendorOrder> change, VendorOrderResponse response)
+        private void Update(Expression<Func<VendorOrder, bool>> match, Action<VendorOrder> change, VendorOrderResponse response)
         {
             using (VaultDbContext db = new VaultDbContext())
             {
-                VendorOrder vendorOrder = db.VendorOrders.Include("VendorOrderTrackings").AsEnumerable().FirstOrDefault(match);
+                VendorOrder vendorOrder = db.VendorOrders.Include("VendorOrderTrackings").FirstOrDefault(match);
                 if (vendorOrder == null)
                 {
                     response.ResponseErrors.Add("The vendor order is not in the database.");
@@ -138,13 +139,15 @@ namespace Calvino.IntegrationLibrary
 
 namespace Calvino.IntegrationLibrary.Model
 {
-    public class GetVendorOrderDetailRequest
+    /// <summary>
+    /// What the status and tracking requests both carry.
+    /// </summary>
+    public abstract class VendorOrderRequest
     {
-        public GetVendorOrderDetailRequest(int vendorId, string vendorName, int userId)
+        protected VendorOrderRequest(int vendorId, string vendorName)
         {
             VendorId = vendorId;
             VendorName = vendorName;
-            UserId = userId;
         }
 
         public int VendorId { get; set; }
@@ -155,20 +158,20 @@ namespace Calvino.IntegrationLibrary.Model
         public int InternalOrderId { get; set; }
     }
 
-    public class GetVendorOrderTrackingRequest
+    public class GetVendorOrderDetailRequest : VendorOrderRequest
     {
-        public GetVendorOrderTrackingRequest(int vendorId, string vendorName)
+        public GetVendorOrderDetailRequest(int vendorId, string vendorName, int userId) : base(vendorId, vendorName)
         {
-            VendorId = vendorId;
-            VendorName = vendorName;
+            UserId = userId;
+        }
+    }
+
+    public class GetVendorOrderTrackingRequest : VendorOrderRequest
+    {
+        public GetVendorOrderTrackingRequest(int vendorId, string vendorName) : base(vendorId, vendorName)
+        {
         }
 
-        public int VendorId { get; set; }
-        public string VendorName { get; set; }
-        public int UserId { get; set; }
-        public string VendorOrderNo { get; set; }
-        public string PurchaseOrderNo { get; set; }
-        public int InternalOrderId { get; set; }
         public int VendorOrderId { get; set; }
     }
 
