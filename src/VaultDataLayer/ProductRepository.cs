@@ -54,15 +54,19 @@ namespace VaultDataLayer.Models
             Save(parent, parent.ObjectState);
             foreach (Product product in products)
             {
-                object[] dependents = { product.ProductDescription, product.ProductDimension, product.ProductInventory };
+                // Each dependent is attached on its own, after the product, so that each keeps its
+                // own state rather than taking the product's.
+                ProductDescription description = product.ProductDescription;
+                ProductDimension dimension = product.ProductDimension;
+                ProductInventory inventory = product.ProductInventory;
                 product.ProductDescription = null;
                 product.ProductDimension = null;
                 product.ProductInventory = null;
                 product.ProductParent = parent;
                 Save(product, product.ObjectState);
-                if (dependents[0] != null) { ((ProductDescription)dependents[0]).Product = product; Save(dependents[0], ((ProductDescription)dependents[0]).ObjectState); }
-                if (dependents[1] != null) { ((ProductDimension)dependents[1]).Product = product; Save(dependents[1], ((ProductDimension)dependents[1]).ObjectState); }
-                if (dependents[2] != null) { ((ProductInventory)dependents[2]).Product = product; Save(dependents[2], ((ProductInventory)dependents[2]).ObjectState); }
+                if (description != null) { description.Product = product; Save(description, description.ObjectState); }
+                if (dimension != null) { dimension.Product = product; Save(dimension, dimension.ObjectState); }
+                if (inventory != null) { inventory.Product = product; Save(inventory, inventory.ObjectState); }
             }
             db.SaveChanges();
         }
