@@ -1,8 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Threading;
 using VaultIntegrationProcessor.BLL;
 using Xunit;
 
@@ -13,16 +11,7 @@ namespace VaultIntegrationProcessor.Tests
         /// <summary>A local FTP server (pyftpdlib) on port 2121 writing into the given folder.</summary>
         internal static Process StartFtp(string root)
         {
-            var ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p 2121 -d \"" + root + "\" -u feed -P secret -w")
-            { UseShellExecute = false, RedirectStandardError = true });
-            ftp.ErrorDataReceived += (s, e) => { };
-            ftp.BeginErrorReadLine();
-            for (int i = 0; i < 50; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", 2121)) return ftp; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            return ftp;
+            return TestDb.StartServer("-m pyftpdlib -i 127.0.0.1 -p 2121 -d \"" + root + "\" -u feed -P secret -w", 2121);
         }
 
         private static string[] FtpParams(string exportDir) => new[] { "ExportFilePath", exportDir, "ExportNotification", "ops@mail.example",

@@ -1,7 +1,10 @@
 using System;
 using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -80,6 +83,23 @@ namespace VaultIntegrationProcessor.Tests
             var worker = System.Linq.Enumerable.Single(LoadWorkers(), w => w.TaskName == taskName);
             worker.Process();
             return worker;
+        }
+
+        /// <summary>
+        /// Starts a local Python server and waits (up to 5 seconds) until it accepts connections on
+        /// its port; its error output is read and dropped.
+        /// </summary>
+        public static Process StartServer(string arguments, int port)
+        {
+            var server = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardError = true });
+            server.ErrorDataReceived += (s, e) => { };
+            server.BeginErrorReadLine();
+            for (int i = 0; i < 50; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", port)) return server; }
+                catch (SocketException) { Thread.Sleep(100); }
+            }
+            return server;
         }
 
         public static object Invoke(object target, string method, params object[] args)

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
-using System.Threading;
 using VaultIntegrationProcessor.BLL;
 using Xunit;
 
@@ -16,13 +14,7 @@ namespace VaultIntegrationProcessor.Tests
             string data = Path.Combine(db.Dir, "vendor-orders.json");
             File.WriteAllText(data, ordersJson);
             string script = Path.GetFullPath(Path.Combine(TestDb.BinDir, "../../../../../stubs/VendorWebService/vendor_service.py"));
-            var service = Process.Start(new ProcessStartInfo("/usr/bin/python3", "\"" + script + "\" 8089 \"" + data + "\"") { UseShellExecute = false });
-            for (int i = 0; i < 50; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", 8089)) return service; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            return service;
+            return TestDb.StartServer("\"" + script + "\" 8089 \"" + data + "\"", 8089);
         }
 
         private static void AddOrders(TestDb db)
