@@ -30,7 +30,7 @@ namespace VaultDataLayer.Models
 
         public void InsertOrUpdateIntegrationTask(Task task)
         {
-            db.Entry(task).State = RepositoryState.ToEntityState(task.ObjectState);
+            db.SetState(task, task.ObjectState);
             db.SaveChanges();
         }
 
@@ -43,7 +43,7 @@ namespace VaultDataLayer.Models
             EtilizeMfgNameXref existing = db.EtilizeMfgNameXrefs.FirstOrDefault(x => x.MfgName == xref.MfgName && x.Default == xref.Default);
             if (existing == null)
             {
-                db.Entry(xref).State = RepositoryState.ToEntityState(xref.ObjectState);
+                db.SetState(xref, xref.ObjectState);
             }
             else if (existing.EtilizeMfgId != xref.EtilizeMfgId)
             {
@@ -62,7 +62,15 @@ namespace VaultDataLayer.Models
 
     internal static class RepositoryState
     {
-        public static EntityState ToEntityState(ObjectState state)
+        /// <summary>
+        /// Attaches the entity to the context in the state its ObjectState asks for.
+        /// </summary>
+        public static void SetState(this DbContext db, object entity, ObjectState state)
+        {
+            db.Entry(entity).State = ToEntityState(state);
+        }
+
+        private static EntityState ToEntityState(ObjectState state)
         {
             switch (state)
             {

@@ -20,7 +20,7 @@ namespace VaultDataLayer.Models
 
         public void InsertOrUpdateRakutenOrder(RakutenOrder order)
         {
-            db.Entry(order).State = RepositoryState.ToEntityState(order.ObjectState);
+            db.SetState(order, order.ObjectState);
             db.SaveChanges();
         }
 
@@ -31,9 +31,9 @@ namespace VaultDataLayer.Models
         {
             List<AmazonOrderItem> items = order.AmazonOrderItems.ToList();
             order.AmazonOrderItems = new List<AmazonOrderItem>();
-            db.Entry(order).State = RepositoryState.ToEntityState(order.ObjectState);
+            db.SetState(order, order.ObjectState);
             foreach (AmazonOrderItem item in items)
-                db.Entry(item).State = RepositoryState.ToEntityState(item.ObjectState);
+                db.SetState(item, item.ObjectState);
             db.SaveChanges();
         }
 

@@ -26,7 +26,7 @@ namespace VaultDataLayer.Models
 
         public void InsertOrUpdateProductPriceNew(ProductPrice price)
         {
-            Save(price, price.ObjectState);
+            db.SetState(price, price.ObjectState);
             db.SaveChanges();
         }
 
@@ -51,7 +51,7 @@ namespace VaultDataLayer.Models
         {
             List<Product> products = parent.Products.ToList();
             parent.Products = new List<Product>();
-            Save(parent, parent.ObjectState);
+            db.SetState(parent, parent.ObjectState);
             foreach (Product product in products)
             {
                 // Each dependent is attached on its own, after the product, so that each keeps its
@@ -63,10 +63,10 @@ namespace VaultDataLayer.Models
                 product.ProductDimension = null;
                 product.ProductInventory = null;
                 product.ProductParent = parent;
-                Save(product, product.ObjectState);
-                if (description != null) { description.Product = product; Save(description, description.ObjectState); }
-                if (dimension != null) { dimension.Product = product; Save(dimension, dimension.ObjectState); }
-                if (inventory != null) { inventory.Product = product; Save(inventory, inventory.ObjectState); }
+                db.SetState(product, product.ObjectState);
+                if (description != null) { description.Product = product; db.SetState(description, description.ObjectState); }
+                if (dimension != null) { dimension.Product = product; db.SetState(dimension, dimension.ObjectState); }
+                if (inventory != null) { inventory.Product = product; db.SetState(inventory, inventory.ObjectState); }
             }
             db.SaveChanges();
         }
@@ -95,13 +95,8 @@ namespace VaultDataLayer.Models
                     return;
                 }
             }
-            Save(category, category.ObjectState);
+            db.SetState(category, category.ObjectState);
             db.SaveChanges();
-        }
-
-        private void Save(object entity, ObjectState state)
-        {
-            db.Entry(entity).State = RepositoryState.ToEntityState(state);
         }
 
         public void Dispose()
