@@ -124,4 +124,33 @@ namespace VaultDbModel
         [NotMapped]
         public ObjectState ObjectState { get; set; }
     }
+
+    /// <summary>
+    /// The product, description and Y/N flag columns that the feeds' product-update procedures
+    /// return, with the ids of the product and its parent where they exist.
+    /// </summary>
+    public abstract class ProductUpdateColumns
+    {
+        public int? ProductParentId { get; set; }
+        public int? ProductId { get; set; }
+        public string VendorNo { get; set; }
+        public string MfgName { get; set; }
+        public string MfgPartNo { get; set; }
+        public string VendorSku { get; set; }
+        public string Upc { get; set; }
+        public string ShortDescription { get; set; }
+        public string LongDescription { get; set; }
+        public string TechnicalSpecs { get; set; }
+        public string ImageUrl { get; set; }
+        public string CategoryCode { get; set; }
+        public string Authorized { get; set; }
+        public string Discontinued { get; set; }
+        public string SpecialOrder { get; set; }
+        public string DropShip { get; set; }
+        public string Refurbished { get; set; }
+        public string VirtualProduct { get; set; }
+        public string Returnable { get; set; }
+        public string FreightException { get; set; }
+        public string RequiresEndUserInfo { get; set; }
+    }
 }

@@ -57,30 +57,9 @@ namespace VaultDbModel
         }
     }
 
-    public class spGetDAndHProductUpdates_Result
+    public class spGetDAndHProductUpdates_Result : ProductUpdateColumns
     {
-        public int? ProductParentId { get; set; }
-        public int? ProductId { get; set; }
         public int VendorId { get; set; }
-        public string MfgName { get; set; }
-        public string MfgPartNo { get; set; }
-        public string VendorSku { get; set; }
-        public string VendorNo { get; set; }
-        public string Upc { get; set; }
-        public string ShortDescription { get; set; }
-        public string LongDescription { get; set; }
-        public string TechnicalSpecs { get; set; }
-        public string ImageUrl { get; set; }
-        public string CategoryCode { get; set; }
-        public string Authorized { get; set; }
-        public string Discontinued { get; set; }
-        public string SpecialOrder { get; set; }
-        public string DropShip { get; set; }
-        public string Refurbished { get; set; }
-        public string VirtualProduct { get; set; }
-        public string Returnable { get; set; }
-        public string FreightException { get; set; }
-        public string RequiresEndUserInfo { get; set; }
         public decimal? Height { get; set; }
         public decimal? Length { get; set; }
         public decimal? Width { get; set; }

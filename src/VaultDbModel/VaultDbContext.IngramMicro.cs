@@ -110,15 +110,9 @@ namespace VaultDbModel
         public decimal Width { get; set; }
     }
 
-    public class spGetIngramMicroProductUpdates_Result
+    public class spGetIngramMicroProductUpdates_Result : ProductUpdateColumns
     {
-        public int? ProductParentId { get; set; }
-        public int? ProductId { get; set; }
         public string ChangeCode { get; set; }
-        public string VendorSku { get; set; }
-        public string VendorNo { get; set; }
-        public string MfgName { get; set; }
-        public string MfgPartNo { get; set; }
         public string Desc1 { get; set; }
         public string Desc2 { get; set; }
         public decimal? Msrp { get; set; }
@@ -130,27 +124,12 @@ namespace VaultDbModel
         public string Alliance { get; set; }
         public string CpuCode { get; set; }
         public string MediaCode { get; set; }
-        public string CategoryCode { get; set; }
         public string FileCategoryCode { get; set; }
         public string WarehouseHasStock { get; set; }
         public string RebateApplied { get; set; }
         public string IndustryCode { get; set; }
         public string ClassCode { get; set; }
-        public string Authorized { get; set; }
         public string FileAuthorized { get; set; }
-        public string Discontinued { get; set; }
-        public string SpecialOrder { get; set; }
-        public string DropShip { get; set; }
-        public string Refurbished { get; set; }
-        public string VirtualProduct { get; set; }
-        public string Returnable { get; set; }
-        public string FreightException { get; set; }
-        public string RequiresEndUserInfo { get; set; }
-        public string ShortDescription { get; set; }
-        public string LongDescription { get; set; }
-        public string ImageUrl { get; set; }
-        public string TechnicalSpecs { get; set; }
-        public string Upc { get; set; }
         public decimal Height { get; set; }
         public decimal Length { get; set; }
         public decimal ShipWeight { get; set; }
