@@ -47,7 +47,7 @@ namespace VaultDbModel
                 " l.ItemCondition, l.ListPrice, l.Map, CASE WHEN l.Map IS NULL THEN NULL ELSE 1 END AS MapType, " + Quantity + " AS ListQuantity," +
                 " COALESCE(l.Title, d.ShortDescription) AS Description, 'N' AS OfferExpeditedShipping, 'N' AS OfferTwoDayShipping," +
                 " 'N' AS OfferOneDayShipping, 'N' AS OfferSameDayShipping, 'N' AS OfferLocalDeliveryShippingRates" +
-                ListingRows + " AND (l.ModifyDate IS NULL OR l.ModifyDate >= @p2) ORDER BY l.Sku", exportTaskId, zeroQty, modifiedSinceDate);
+                ListingRows + " AND (l.ModifyDate IS NULL OR l.ModifyDate <= @p2) ORDER BY l.Sku", exportTaskId, zeroQty, modifiedSinceDate);
         }
 
         public List<spGetAmazonCmaxExportData_Result> spGetAmazonCmaxExportData(int exportTaskId)
@@ -91,7 +91,7 @@ namespace VaultDbModel
         {
             return Query<spGetAmazonFeedvisorExportData_Result>(
                 "SELECT p.VendorSku AS Sku, l.Sku AS AmazonSellerSku, l.MarketplaceItemId AS Asin, '' AS BuyBoxShare, l.MinPrice AS FloorPrice," +
-                " l.MaxPrice AS CeilingPrice, 'Yes' AS Reprice, pr.UnitCost AS Cost, ROUND(l.ListPrice * 0.15, 2) AS AmazonFee, 0 AS ShippingCost," +
+                " l.MaxPrice AS CeilingPrice, CASE WHEN l.RepricingModelId IS NULL THEN '0' ELSE '1' END AS Reprice, pr.UnitCost AS Cost, 15 AS AmazonFee, 0 AS ShippingCost," +
                 " l.ListPrice AS ListedPriceOnAmazon, 0 AS ShippingPriceOnAmazon, " + Quantity + " AS AvailableQuantity" +
                 ListingRows + " ORDER BY l.Sku", exportTaskId, false);
         }

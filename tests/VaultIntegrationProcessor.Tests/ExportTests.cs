@@ -158,7 +158,7 @@ namespace VaultIntegrationProcessor.Tests
                 var lines = RunExport(db, "AmazonExportGadzooksFeedvisor");
 
                 Assert.Equal(2, lines.Length);
-                Assert.Equal("V-1,SKU-1,B001,10.25,3,0,15.5,25,Yes,,4,19.99,0", lines[1]);
+                Assert.Equal("V-1,SKU-1,B001,10.25,15,0,15.5,25,1,,4,19.99,0", lines[1]);
             }
         }
     }

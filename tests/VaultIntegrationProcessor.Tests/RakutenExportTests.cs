@@ -31,6 +31,8 @@ namespace VaultIntegrationProcessor.Tests
                         FtpParams(dir).Concat(new[] { "ExportFileName", "rakuten", "DefaultHeaderRow", "##Type=Inventory;Version=5.0" }).ToArray());
                     ExportTests.AddProduct(db, 1, "V-1", 10m, 4);
                     ExportTests.AddListing(db, 7, 1, "RK-1");
+                    ExportTests.AddListing(db, 7, 1, "RK-2");
+                    db.Exec("UPDATE ProductListings SET ModifyDate = '2026-01-01 08:00' WHERE Sku = 'RK-2'");
 
                     var worker = db.Run("RakutenRenroTixInventoryExport");
 
@@ -38,7 +40,8 @@ namespace VaultIntegrationProcessor.Tests
                     var lines = File.ReadAllLines(Directory.GetFiles(ftpRoot).Single());
                     Assert.Equal("##Type=Inventory;Version=5.0", lines[0]);
                     Assert.StartsWith("B001\t1\t11\t19.99\t", lines.Last());
-                    Assert.Contains("\tRK-1", lines.Last());
+                    Assert.Contains("\tRK-1", lines[lines.Length - 2]);
+                    Assert.Contains("\tRK-2", lines.Last());
                     Assert.Single(Directory.GetFiles(dir + "Archive"));
                     Assert.Contains("successfully written", smtp.All);
                 }
