@@ -33,6 +33,8 @@ namespace VaultIntegrationProcessor
             {
                 sbResults.AppendLine("Butotn Email - Errors: " + ex.ToString());
             }
+            client.Dispose();
+            msg.Dispose();
             return sbResults.ToString();
         }
 
@@ -81,10 +83,9 @@ namespace VaultIntegrationProcessor
                 mm.IsBodyHtml = true;
                 mm.To.Add("processor@mail.example");
                 mm.From = new MailAddress("processor@mail.example");
-                SmtpClient client = new SmtpClient();
-                client.Send(mm);
-                client = null;
-                mm = null;
+                using (SmtpClient client = new SmtpClient())
+                    client.Send(mm);
+                mm.Dispose();
 
                 return "worked";
 

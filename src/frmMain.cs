@@ -629,6 +629,8 @@ namespace VaultIntegrationProcessor
             {
                 emailStatus.AppendLine("Button Email - Errors: " + ex.ToString());
             }
+            smtp.Dispose();
+            msg.Dispose();
             try
             {
                 emailStatus.AppendLine("GlobalMethods: " + GlobalMethods.SendErrorEmail(to, from, "", emailServer, credUserName, credUserPassword));

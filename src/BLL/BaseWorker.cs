@@ -233,9 +233,9 @@ namespace VaultIntegrationProcessor.BLL
 
             if (TaskFrequency == FrequencyType.Daily && dailyRunComplete)
             {
-                // Detects day rollover by comparing hours only: a run started at 23:00 and checked
-                // at 01:00 resets the flag; a check at a later hour on the next day does not.
-                if (lastStartTime.Hour > DateTime.Now.Hour)
+                // Detects day rollover by the date of the last start, so a run started at 00:30
+                // or at 23:00 resets the flag on any later day.
+                if (lastStartTime.Date < DateTime.Now.Date)
                 {
                     ReportStatus(0, "Daily Task last start time (" + lastStartTime.Hour.ToString() + ") earlier than now. Reset DailyRunComplete flag");
                     dailyRunComplete = false;
@@ -267,9 +267,9 @@ namespace VaultIntegrationProcessor.BLL
                 }
                 else if (!RetryTask && (minutesNow >= TaskMinutes))
                 {
-                    // With no file date the elapsed time is 0, so the run only starts if
-                    // TaskMinutes is 0.
-                    DateTime dt = this.TaskLastRunFileDate.HasValue ? this.TaskLastRunFileDate.Value : DateTime.Now;
+                    // With no file date the elapsed time is counted from midnight, so the run
+                    // starts at the scheduled minute of the day.
+                    DateTime dt = this.TaskLastRunFileDate.HasValue ? this.TaskLastRunFileDate.Value : DateTime.Today;
                     ts = DateTime.Now - dt;
                     if (ts.TotalMinutes >= this.TaskMinutes)
                     {

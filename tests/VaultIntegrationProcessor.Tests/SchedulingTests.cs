@@ -41,7 +41,7 @@ namespace VaultIntegrationProcessor.Tests
                 TestDb.Invoke(form, "timer1_Tick", null, EventArgs.Empty);
                 var worker = ((BaseWorkers)TestDb.Field(form, "_workers")).Single();
 
-                for (int i = 0; i < 200 && db.Scalar("SELECT COUNT(*) FROM TaskRuns").Equals(0L); i++) Thread.Sleep(100);
+                for (int i = 0; i < 200 && db.Scalar("SELECT COUNT(*) FROM Tasks WHERE LastRunResult IS NOT NULL").Equals(0L); i++) Thread.Sleep(100);
 
                 Assert.Equal("Completed", db.Scalar("SELECT Result FROM TaskRuns WHERE TaskId = 1"));
                 Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 1"));
@@ -68,6 +68,29 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.False(workers["NeweggInventoryExport"].TimeToRunAgain());
                 workers["AmazonExportSam"].ForceRun = true;
                 Assert.True(workers["AmazonExportSam"].TimeToRunAgain());
+            }
+        }
+
+        [Fact]
+        public void A_daily_task_runs_at_its_minute_without_a_file_date_and_again_the_next_day()
+        {
+            using (var db = new TestDb())
+            {
+                db.AddTask(1, "AmazonExportSam", "Daily", 1439, null);
+                db.AddTask(2, "AmazonExportLee", "Daily", 1439, null);
+                var workers = db.LoadWorkers().ToDictionary(w => w.TaskName);
+                var first = workers["AmazonExportSam"];
+                first.TaskMinutes = 1;
+                if (DateTime.Now.Hour * 60 + DateTime.Now.Minute >= 1)
+                    Assert.True(first.TimeToRunAgain());
+
+                // Yesterday's run started at 00:30, in hour zero.
+                var next = workers["AmazonExportLee"];
+                next.TaskMinutes = 0;
+                next.TaskLastRunFileDate = DateTime.Today.AddDays(-1);
+                typeof(BaseWorker).GetField("dailyRunComplete", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(next, true);
+                typeof(BaseWorker).GetField("lastStartTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(next, DateTime.Today.AddDays(-1).AddMinutes(30));
+                Assert.True(next.TimeToRunAgain());
             }
         }
 
