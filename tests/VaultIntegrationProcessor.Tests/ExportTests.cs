@@ -50,17 +50,30 @@ namespace VaultIntegrationProcessor.Tests
             {
                 string dir = db.Folder("out");
                 db.AddTask(1, "ScheduledExports", "Interval", 0, null);
-                db.AddTask(20, "AmazonExportOperator", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "amazon", "Marketplace", "Amazon", "ExportNotification", "ops@mail.example");
+                // Export paths under a plain file cannot be written.
+                string bad = db.Folder("bad") + "file/";
+                File.WriteAllText(bad.TrimEnd('/'), "");
+                db.AddTask(20, "AmazonExportDaily", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "amazon", "Marketplace", "Amazon", "ExportNotification", "ops@mail.example;");
                 db.AddTask(21, "NeweggExport", "None", 0, null, "ExportFilePath", dir, "ExportFileName", "newegg", "Marketplace", "Newegg");
-                db.Exec("UPDATE Tasks SET Type = 'InventoryExport', Active = 0 WHERE TaskId IN (20, 21)");
+                db.AddTask(22, "AmazonExportEmpty", "None", 0, null, "ExportFilePath", db.Folder("empty"), "ExportFileName", "empty", "Marketplace", "Amazon", "ExportNotification", "ops@mail.example");
+                db.AddTask(23, "AppEagleExport", "None", 0, null, "ExportFilePath", bad, "ExportFileName", "appeagle", "ExportNotification", "ops@mail.example");
+                db.AddTask(24, "AmazonTrackingExportDaily", "None", 0, null, "ExportFilePath", db.Folder("track"), "ExportFileName", "tracking", "SalesChannelId", "2");
+                db.AddTask(25, "BQoolExport", "None", 0, null, "ExportFilePath", bad, "ExportFileName", "bqool");
+                db.AddTask(26, "CmaxExport", "None", 0, null, "ExportFilePath", bad, "ExportFileName", "cmax");
+                db.Exec("UPDATE Tasks SET Type = 'InventoryExport', Active = 0 WHERE TaskId IN (20, 21, 22)");
+                db.Exec("UPDATE Tasks SET Type = Name, Active = 0 WHERE TaskId IN (23, 25, 26)");
+                db.Exec("UPDATE Tasks SET Type = 'AmazonTracking', Active = 0 WHERE TaskId = 24");
                 AddProduct(db, 1, "V-1", 10m, 4);
                 AddListing(db, 20, 1, "AMZ-1");
                 AddListing(db, 21, 1, "NE-1");
-                db.Exec("INSERT INTO ScheduledExports (ScheduledExportId, ExportTaskId, ZeroQty) VALUES (1, 20, 1), (2, 21, NULL), (3, 21, 0)");
+                AddListing(db, 23, 1, "AE-1");
+                db.Exec("INSERT INTO ScheduledExports (ScheduledExportId, ExportTaskId, ZeroQty) VALUES (1, 20, 1), (2, 21, NULL), (3, 21, 0), (4, 22, 0), (5, 23, 0), (6, 24, NULL), (7, 25, 0), (8, 26, 0)");
 
                 db.Run("ScheduledExports");
 
-                Assert.Equal("1:Complete,2:Error,3:Complete", db.Scalar("SELECT group_concat(ScheduledExportId || ':' || Status) FROM (SELECT * FROM ScheduledExports ORDER BY 1)"));
+                Assert.Equal("1:Complete,2:Error,3:Complete,4:Error,5:Error,6:Complete,7:Error,8:Error", db.Scalar("SELECT group_concat(ScheduledExportId || ':' || Status) FROM (SELECT * FROM ScheduledExports ORDER BY 1)"));
+                Assert.Equal("Failed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 22"));
+                Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 24"));
                 var amazon = File.ReadAllLines(Directory.GetFiles(dir, "amazon_*_Zero_*.txt").Single());
                 Assert.StartsWith("AMZ-1\tB001\t1\t19.99\t15.5\t25\t11\t0\ta\t", amazon[1]);
                 var newegg = File.ReadAllLines(Directory.GetFiles(dir, "newegg_*.txt").Single());
@@ -68,6 +81,7 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.StartsWith("NE-1\tAcme\tMPN1\t00011\tB001\tUSD\t20\t18\t", newegg[2]);
                 Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Tasks WHERE TaskId = 20"));
                 Assert.Contains("1 total records are on the file", smtp.All);
+                Assert.DoesNotContain("empty_", smtp.All);
             }
         }
 

@@ -24,22 +24,28 @@ namespace VaultIntegrationProcessor.Tests
             using (var smtp = new SmtpSink())
             {
                 string ftpRoot = db.Folder("ftp"), dir = db.Folder("out");
+                db.AddTask(7, "RakutenRenroTixInventoryExport", "Daily", 0, null,
+                    FtpParams(dir).Concat(new[] { "ExportFileName", "rakuten", "DefaultHeaderRow", "##Type=Inventory;Version=5.0" }).ToArray());
+                ExportTests.AddProduct(db, 1, "V-1", 10m, 4);
+                ExportTests.AddListing(db, 7, 1, "RK-1");
+                ExportTests.AddListing(db, 7, 1, "RK-2");
+                db.Exec("UPDATE ProductListings SET ModifyDate = '2026-01-01 08:00' WHERE Sku = 'RK-2'");
+                db.Exec("UPDATE ProductListings SET ListPrice = 1234.5 WHERE Sku = 'RK-1'");
+
+                // With no FTP server the upload fails and the file stays in the export folder.
+                Assert.Equal(FeedTaskStatus.Failed, db.Run("RakutenRenroTixInventoryExport").TaskStatus);
+                Assert.Single(Directory.GetFiles(dir));
+
                 var ftp = StartFtp(ftpRoot);
                 try
                 {
-                    db.AddTask(7, "RakutenRenroTixInventoryExport", "Daily", 0, null,
-                        FtpParams(dir).Concat(new[] { "ExportFileName", "rakuten", "DefaultHeaderRow", "##Type=Inventory;Version=5.0" }).ToArray());
-                    ExportTests.AddProduct(db, 1, "V-1", 10m, 4);
-                    ExportTests.AddListing(db, 7, 1, "RK-1");
-                    ExportTests.AddListing(db, 7, 1, "RK-2");
-                    db.Exec("UPDATE ProductListings SET ModifyDate = '2026-01-01 08:00' WHERE Sku = 'RK-2'");
-
                     var worker = db.Run("RakutenRenroTixInventoryExport");
 
                     Assert.Equal(FeedTaskStatus.Completed, worker.TaskStatus);
                     var lines = File.ReadAllLines(Directory.GetFiles(ftpRoot).Single());
                     Assert.Equal("##Type=Inventory;Version=5.0", lines[0]);
                     Assert.StartsWith("B001\t1\t11\t19.99\t", lines.Last());
+                    Assert.Contains("\t1234.50\t", lines[lines.Length - 2]);
                     Assert.Contains("\tRK-1", lines[lines.Length - 2]);
                     Assert.Contains("\tRK-2", lines.Last());
                     Assert.Single(Directory.GetFiles(dir + "Archive"));
@@ -56,15 +62,20 @@ namespace VaultIntegrationProcessor.Tests
             using (var smtp = new SmtpSink())
             {
                 string ftpRoot = db.Folder("ftp"), dir = db.Folder("out");
+                db.AddTask(8, "RakutenRenroTixTrackingExport", "Daily", 0, null, FtpParams(dir).Concat(new[] { "ExportFileName", "rktrack" }).ToArray());
+                db.Exec("INSERT INTO RakutenOrders (RakutenOrderId, OrderStatus) VALUES ('R1', 'Open'), ('R2', 'Open')");
+                db.Exec("INSERT INTO RakutenOrderLines (RakutenOrderId, OrderItemId, Quantity) VALUES ('R1', 'L1', 2), ('R1', 'L2', 3), ('R2', 'L3', 4)");
+                db.Exec("INSERT INTO OrderShipments (MarketplaceOrderId, OrderItemId, QtyShipped, ShipDate, TrackingType, TrackingNo) VALUES " +
+                        "('R1', 'L1', 2, '2026-12-01 09:00:00', 'UPS', '1ZA'), ('R1', 'L2', 3, '2026-12-01 09:00:00', 'UPS', '1ZB'), ('R2', 'L3', 1, '2026-12-01 09:00:00', 'USPS', '94C')");
+
+                // With no FTP server the upload fails and no order is completed.
+                Assert.Equal(FeedTaskStatus.Failed, db.Run("RakutenRenroTixTrackingExport").TaskStatus);
+                Assert.Equal("R1:Open,R2:Open", db.Scalar("SELECT group_concat(RakutenOrderId || ':' || OrderStatus) FROM (SELECT * FROM RakutenOrders ORDER BY 1)"));
+                db.Exec("UPDATE Tasks SET LastFileDate = NULL WHERE TaskId = 8");
+
                 var ftp = StartFtp(ftpRoot);
                 try
                 {
-                    db.AddTask(8, "RakutenRenroTixTrackingExport", "Daily", 0, null, FtpParams(dir).Concat(new[] { "ExportFileName", "rktrack" }).ToArray());
-                    db.Exec("INSERT INTO RakutenOrders (RakutenOrderId, OrderStatus) VALUES ('R1', 'Open'), ('R2', 'Open')");
-                    db.Exec("INSERT INTO RakutenOrderLines (RakutenOrderId, OrderItemId, Quantity) VALUES ('R1', 'L1', 2), ('R1', 'L2', 3), ('R2', 'L3', 4)");
-                    db.Exec("INSERT INTO OrderShipments (MarketplaceOrderId, OrderItemId, QtyShipped, ShipDate, TrackingType, TrackingNo) VALUES " +
-                            "('R1', 'L1', 2, '2026-12-01 09:00:00', 'UPS', '1ZA'), ('R1', 'L2', 3, '2026-12-01 09:00:00', 'UPS', '1ZB'), ('R2', 'L3', 1, '2026-12-01 09:00:00', 'USPS', '94C')");
-
                     var worker = db.Run("RakutenRenroTixTrackingExport");
 
                     Assert.Equal(FeedTaskStatus.Completed, worker.TaskStatus);

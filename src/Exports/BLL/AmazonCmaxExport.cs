@@ -126,9 +126,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // Failure is recorded only for unscheduled runs. A scheduled run that threw is
-                // still marked Completed and still sends notifications.
-                if (!ScheduledExport && errorOccured)
+                // A run that threw is marked Failed and sends no notifications.
+                if (errorOccured)
                 {
                     ReportStatus(0, "Error: " + error);
                     this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
@@ -220,9 +219,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // As in the Amazon feed, a scheduled run is marked Completed even after an
-                // exception.
-                if (!ScheduledExport && errorOccured)
+                // As in the Amazon feed, a run that threw is marked Failed.
+                if (errorOccured)
                 {
                     ReportStatus(0, "Error: " + error);
                     this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;

@@ -137,8 +137,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // A scheduled run always ends as Completed and sends notifications, even after no
-                // records or an error. Failed is kept only for unscheduled runs.
+                // An unscheduled run reports its error; a scheduled run with no records or an
+                // error ends Failed and sends no notifications.
                 if (!ScheduledExport)
                 {
                     if (errorOccured)
@@ -151,22 +151,22 @@ namespace VaultIntegrationProcessor.Exports.BLL
                 }
                 else
                 {
-                    this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Completed;
+                    this.TaskStatus = errorOccured ? global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed : global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Completed;
 
-                    SendExportEmailNotifications();
+                    if (!errorOccured)
+                        SendExportEmailNotifications();
                 }
 
                 exportData = null;
 
-                // The task record is found by the fixed name "AmazonExportOperator".
-                // SingleOrDefault throws if more than one task has that name.
+                // The task record is the export task that was run.
                 if (ScheduledExport)
                 {
                     Task taskUpdate = null;
 
                     using (AdminRepository objectRepository = new AdminRepository())
                     {
-                        taskUpdate = objectRepository.GetIntegrationTasks().Where(t => t.Name == "AmazonExportOperator").SingleOrDefault();
+                        taskUpdate = objectRepository.GetIntegrationTasks().Where(t => t.TaskId == ExportTaskId).SingleOrDefault();
                     }
                     if (taskUpdate != null)
                     {

@@ -178,9 +178,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // A scheduled run is marked Completed and notifications go out even when the file
-                // failed; Failed is set only for interactive runs with an error.
-                if (!this.ScheduledExport && foundMajorError)
+                // A run whose file failed is marked Failed and sends no notifications.
+                if (foundMajorError)
                 {
                     ReportStatus(0, "Error: " + exMsg);
                     this.TaskStatus = FeedTaskStatus.Failed;
@@ -200,10 +199,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
 
                     using (AdminRepository dal = new AdminRepository())
                     {
-                        // The run status is always written to the task with this fixed name,
-                        // whatever ExportTaskId was, and SingleOrDefault throws if more than one
-                        // task has that name.
-                        scheduledTaskRecord = dal.GetIntegrationTasks().SingleOrDefault(t => t.Name == "AmazonTrackingExportRenroTix");
+                        // The run status is written to the export task that was run.
+                        scheduledTaskRecord = dal.GetIntegrationTasks().SingleOrDefault(t => t.TaskId == this.ExportTaskId);
                     }
 
                     if (scheduledTaskRecord != null)

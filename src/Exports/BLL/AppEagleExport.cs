@@ -102,9 +102,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // Only an interactive run with an error is marked Failed. Scheduled runs are
-                // marked Completed and send notifications even after an exception.
-                if (!this.ScheduledExport && foundMajorError)
+                // A run with an error is marked Failed and sends no notifications.
+                if (foundMajorError)
                 {
                     ReportStatus(0, "Error: " + exMsg);
                     this.TaskStatus = FeedTaskStatus.Failed;

@@ -37,8 +37,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
         {
             // -----*****Get Export Data*****-----
             List<VaultDbModel.spGetAmazonBQoolExportData_Result> dataRecords = new List<VaultDbModel.spGetAmazonBQoolExportData_Result>();
-            // Unlike the other exports, a failure here sends no error e-mail and only keeps the
-            // formatted message.
+            // A failure sends an error e-mail and keeps the formatted message.
             StringBuilder fileRecords = new StringBuilder();
 
             bool foundMajorError = false;
@@ -89,14 +88,14 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             catch (Exception ex)
             {
+                Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, General.SourceApplicationName, this.TaskDescription + " - CreateExportFile", "An error occurred while processing the file.");
                 exMsg = GlobalMethods.FormatErrorMessage(ex);
                 foundMajorError = true;
             }
             finally
             {
-                // A scheduled run is recorded as Completed even when the file could not be
-                // written.
-                if (!this.ScheduledExport && foundMajorError)
+                // A run whose file could not be written is recorded as Failed.
+                if (foundMajorError)
                 {
                     ReportStatus(0, "Error: " + exMsg);
                     this.TaskStatus = FeedTaskStatus.Failed;

@@ -183,12 +183,13 @@ namespace VaultIntegrationProcessor.Exports.BLL
                 message.Body = body.ToString();
                 message.IsBodyHtml = true;
 
-                // Recipients are separated by semicolons; MailAddressCollection.Add throws on an
-                // empty or malformed entry such as one from a trailing ';'.
+                // Recipients are separated by semicolons; an empty entry such as one from a
+                // trailing ';' is skipped.
                 string[] list = EmailNotifications.Split(';');
                 foreach (string email in list)
                 {
-                    message.To.Add(email);
+                    if (!string.IsNullOrWhiteSpace(email))
+                        message.To.Add(email);
                 }
 
                 message.From = new MailAddress(fromAddress);

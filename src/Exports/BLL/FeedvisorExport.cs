@@ -107,9 +107,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // Failed is set only for interactive runs; a scheduled run always ends Completed
-                // and sends notifications.
-                if (!this.ScheduledExport && foundMajorError)
+                // A run with an error ends Failed and sends no notifications.
+                if (foundMajorError)
                 {
                     ReportStatus(0, "Error: " + exMsg);
                     this.TaskStatus = FeedTaskStatus.Failed;

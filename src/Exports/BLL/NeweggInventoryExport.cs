@@ -121,7 +121,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
             finally
             {
                 //finalize
-                if (!this.ScheduledExport && isError)
+                if (isError)
                 {
                     this.ReportStatus(0, "Error: " + errMessage);
                     this.TaskStatus = FeedTaskStatus.Failed;

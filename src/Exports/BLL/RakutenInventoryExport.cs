@@ -129,6 +129,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                             sbEMailBody.AppendLine("The export: " + TaskDescription + " has completed.  The file was NOT successfully written to Rakuten's server.  " + ExportTotalRecords.ToString() + " total records are on the file.<br /><br />");
                             sbEMailBody.AppendLine("File Name: " + FileExportPathAndName + "<br /><br />");
                             sbEMailBody.AppendLine("Contact your tech support (Jordan) for assistance!!!!");
+                            errorOccured = true;
 
                         }
 
@@ -143,7 +144,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
                         string[] emails = EmailNotifications.Split(';');
                         foreach (var email in emails)
                         {
-                            msg.To.Add(email);
+                            if (!string.IsNullOrWhiteSpace(email))
+                                msg.To.Add(email);
                         }
                         // Host and port are not set on SmtpClient, so they come from the
                         // application configuration's mail settings.
@@ -170,9 +172,9 @@ namespace VaultIntegrationProcessor.Exports.BLL
             }
             finally
             {
-                // Scheduled exports are marked Completed and send notifications even when an error
-                // occurred, because the failure branch runs only for unscheduled exports.
-                if (!ScheduledExport && errorOccured)
+                // An export with an error, a failed upload among them, is marked Failed and sends
+                // no completion notifications.
+                if (errorOccured)
                 {
                     ReportStatus(0, "Error: " + sError);
                     TaskStatus = FeedTaskStatus.Failed;
@@ -243,12 +245,12 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     sbContent.Append(item.RakutenProductIdType.ToString() + sSeparator);
                     sbContent.Append(item.ItemCondition + sSeparator);
                     // ListPrice and ListQuantity are read with .Value, so a null value throws and
-                    // the whole file is reported as Failed. "N2" adds group separators, so 1234.5
-                    // becomes "1,234.50" in an en-US culture.
-                    sbContent.Append(item.ListPrice.Value.ToString("N2") + sSeparator);
+                    // the whole file is reported as Failed. "F2" writes no group separators, so
+                    // 1234.5 becomes "1234.50".
+                    sbContent.Append(item.ListPrice.Value.ToString("F2") + sSeparator);
                     // A null MAP or MAPType leaves the column empty while keeping the tab, so
                     // column positions stay aligned.
-                    sbContent.Append((item.Map.HasValue ? item.Map.Value.ToString("N2") : "") + sSeparator);
+                    sbContent.Append((item.Map.HasValue ? item.Map.Value.ToString("F2") : "") + sSeparator);
                     sbContent.Append((item.MapType.HasValue ? item.MapType.Value.ToString() : "") + sSeparator);
                     sbContent.Append(item.ListQuantity.Value.ToString() + sSeparator);
                     sbContent.Append(item.OfferExpeditedShipping + sSeparator);
@@ -377,6 +379,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
                         ReportStatus(0, "Creating archive file failed.  Error: " + GlobalMethods.FormatErrorMessage(fe));
 
                         Email.SendErrorEmail(fe, General.SourceApplicationName, TaskDescription + " - ArchiveInventoryFile", "");
+                        // The export file is kept when it has no archive copy.
+                        return;
                     }
                 }
 

@@ -109,9 +109,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
 
                     if (tmpCreateOk)
                     {
-                        // The order updates below run whether or not the upload succeeded, so
-                        // orders can be marked Complete even when the marketplace never got the
-                        // file.
+                        // The order updates below run only when the upload succeeded, so no
+                        // order is marked Complete before the marketplace has the file.
                         sentOk = WriteFileToFtpServer();
                     }
 
@@ -121,6 +120,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     var shippingDetails = records.GroupBy(d => new { d.ReceiptId })
                                                  .Select(g => new { RakutenOrderId = g.Key.ReceiptId, TotalQtyShipped = g.Sum(d => d.QtyShipped.Value) })
                                                  .ToList();
+                    if (sentOk)
                     foreach(var receipt in shippingDetails)
                     {
                         RakutenOrder order =null;
@@ -193,14 +193,15 @@ namespace VaultIntegrationProcessor.Exports.BLL
             finally
             {
                 //finalize
-                if (!this.ScheduledExport && isError)
+                if (isError)
                 {
                     this.ReportStatus(0, "Error: " + errMessage);
                     this.TaskStatus = FeedTaskStatus.Failed;
                 }
                 else
                 {
-                    this.TaskStatus = FeedTaskStatus.Completed;
+                    // A file that was written but not uploaded leaves the run Failed.
+                    this.TaskStatus = (sentOk || this.ExportTotalRecords == 0) ? FeedTaskStatus.Completed : FeedTaskStatus.Failed;
 
                     // The warning mail below is sent only when the upload did not succeed and
                     // ExportTotalRecords is above zero. A successful upload sends no notification from
@@ -228,12 +229,12 @@ namespace VaultIntegrationProcessor.Exports.BLL
                             MyMail.Body = message.ToString();
                             MyMail.IsBodyHtml = true;
                             // Recipients are taken from a semicolon-separated list. An empty
-                            // entry, for example from a trailing semicolon, makes To.Add throw
-                            // inside the finally block.
+                            // entry, for example from a trailing semicolon, is skipped.
                             string[] addresses = this.EmailNotifications.Split(';');
                             foreach (string addy in addresses)
                             {
-                                MyMail.To.Add(addy);
+                                if (!string.IsNullOrWhiteSpace(addy))
+                                    MyMail.To.Add(addy);
                             }
 
 
@@ -358,6 +359,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     {
                         this.ReportStatus(0, "Creating archive file failed.  Error: " + GlobalMethods.FormatErrorMessage(ex));
                         Email.SendErrorEmail(ex, General.SourceApplicationName, this.TaskDescription + " - ArchiveOrderTrackingFile", "");
+                        // The export file is kept when it has no archive copy.
+                        return;
                     }
                 }
 

@@ -9,7 +9,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
 {
     /// <summary>
     /// Runs every queued scheduled export in turn. It moves each job's row through Processing, then
-    /// Complete or Error, so one failing job does not stop the rest.
+    /// Complete, or Error when the export threw or ended Failed, so one failing job does not stop
+    /// the rest.
     /// </summary>
     class ScheduledExport : BaseExport
     {
@@ -76,6 +77,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                         // fails and is marked Error.
                                         amazonExport = new AmazonInventoryExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                         amazonExport.DoWork();
+                                        processFailed = amazonExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
                                     }
                                     else if ((rec.Marketplace == "Newegg") || (rec.Marketplace == "Newegg Consumer"))
                                     {
@@ -83,6 +85,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                         ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                         neweggExport = new NeweggInventoryExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                         neweggExport.DoWork();
+                                        processFailed = neweggExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
                                     }
                                     break;
                                 // An unknown TaskType matches no case, so the job does nothing and
@@ -92,6 +95,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                     ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                     amazonCmaxExport = new AmazonCmaxExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                     amazonCmaxExport.DoWork();
+                                    processFailed = amazonCmaxExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
                                     break;
                                 case ("AmazonTracking"):
                                     AmazonTrackingExport amazonTrackingExport;
@@ -100,18 +104,21 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                     // and never reads ZeroQty.
                                     amazonTrackingExport = new AmazonTrackingExport(rec.ExportTaskId);
                                     amazonTrackingExport.DoWork();
+                                    processFailed = amazonTrackingExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
                                     break;
                                 case ("AppEagleExport"):
                                     AppEagleExport appEagleExport;
                                     ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                     appEagleExport = new AppEagleExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                     appEagleExport.DoWork();
+                                    processFailed = appEagleExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
                                     break;
                                 case ("BQoolExport"):
                                     BQoolExport bQoolExport;
                                     ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                     bQoolExport = new BQoolExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                     bQoolExport.DoWork();
+                                    processFailed = bQoolExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
                                     break;
                             }
                         }
