@@ -144,6 +144,7 @@ namespace VaultIntegrationProcessor.WebServices
                                 
 
                                 Calvino.EnterpriseLibrary.Email.SendErrorEmail(ex, "VendorProcessor", this.TaskDescription + " - ProcessVendorOrderTrackingUpdate", "An error occurred while trying to process tracking response for Vendor Order Id " + vendorOrder.VendorOrderId.ToString() + " | Internal Order Id " + vendorOrder.InternalOrderId);
+                                hadError = true;
 
 
                             }
@@ -168,15 +169,11 @@ namespace VaultIntegrationProcessor.WebServices
 
             finally
             {
-                // Once any order had an error, the run ends as CompletedWithErrors, whatever
-                // status was set before.
+                // Once any order had an error, the run ends as CompletedWithErrors, unless it
+                // Failed or was Cancelled.
                 if (hadError)
                 {
-                    if (this.TaskStatus != FeedTaskStatus.Failed)
-                    {
-                        this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
-                    }
-                    else
+                    if (this.TaskStatus != FeedTaskStatus.Failed && this.TaskStatus != FeedTaskStatus.Cancelled)
                     {
                         this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
                     }

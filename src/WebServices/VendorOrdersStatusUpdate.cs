@@ -119,13 +119,11 @@ namespace VaultIntegrationProcessor.WebServices
             }
             finally
             {
-                // Any per-order error ends as CompletedWithErrors, replacing even Failed or
+                // Any per-order error ends as CompletedWithErrors, unless the run Failed or was
                 // Cancelled.
                 if (HadErrors)
                 {
-                    if (this.TaskStatus != FeedTaskStatus.Failed)
-                        this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
-                    else
+                    if (this.TaskStatus != FeedTaskStatus.Failed && this.TaskStatus != FeedTaskStatus.Cancelled)
                         this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
                 }
                 else

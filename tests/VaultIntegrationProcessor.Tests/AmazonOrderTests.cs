@@ -76,5 +76,24 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM AmazonOrders"));
             }
         }
+
+        [Fact]
+        public void An_order_that_fails_to_save_fails_the_run_and_is_saved_by_the_next()
+        {
+            using (var db = new TestDb())
+            {
+                DateTime start = DateTime.Now.AddHours(-1);
+                AddTask(db, "SELLER1", start, OrderXml("111-1", "ATVPDKIKX0DER", start.AddMinutes(1), "I1") + OrderXml("111-2", "ATVPDKIKX0DER", start.AddMinutes(2), "I2"));
+                db.Exec("CREATE TRIGGER busy BEFORE INSERT ON AmazonOrders WHEN NEW.AmazonOrderId = '111-2' BEGIN SELECT RAISE(ABORT, 'database busy'); END");
+
+                var worker = db.Run("AmazonGetOrdersGadzooks");
+
+                Assert.Equal(FeedTaskStatus.Failed, worker.TaskStatus);
+                Assert.Equal(start, worker.TaskLastRunFileDate.Value, TimeSpan.FromSeconds(1));
+                db.Exec("DROP TRIGGER busy");
+                Assert.Equal(FeedTaskStatus.Completed, db.Run("AmazonGetOrdersGadzooks").TaskStatus);
+                Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM AmazonOrderItems"));
+            }
+        }
     }
 }

@@ -282,6 +282,11 @@ namespace VaultIntegrationProcessor.WebServices.AmazonMarketplaceGetOrders
                 AmazonFunctions.LogAmazonWebServiceError("CalvinoProcessor", ex);
 
                 Email.SendErrorEmail(ex, "CalvinoProcessor", TaskDescription + " - FetchOrderItemss", "An error occurred while fetching Order Items for Amazon Order: " + amazonOrder.AmazonOrderId);
+
+                // The order is not saved without its items, and the failed run keeps its window
+                // so the next run fetches them.
+                this.TaskStatus = FeedTaskStatus.Failed;
+                throw;
             }
             catch (Exception ex)
             {
@@ -328,6 +333,9 @@ namespace VaultIntegrationProcessor.WebServices.AmazonMarketplaceGetOrders
                         catch (Exception ex)
                         {
                             Email.SendErrorEmail(ex, "CalvinoProcessor", TaskDescription + " - ProcessAmazonOrders", "An error occured while trying to save Amazon Order : " + processedOrder.AmazonOrderId);
+
+                            // The run keeps its window so the unsaved order is fetched again.
+                            this.TaskStatus = FeedTaskStatus.Failed;
                         }
                     }
                 }
@@ -335,7 +343,8 @@ namespace VaultIntegrationProcessor.WebServices.AmazonMarketplaceGetOrders
                 {
                     Email.SendErrorEmail(ex, "CalvinoProcessor", TaskDescription + " - ProcessAmazonOrders", "An error occurred while processing Amazon Order Id " + amazonOrder.AmazonOrderId);
 
-                    this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
+                    if (this.TaskStatus != FeedTaskStatus.Failed)
+                        this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
                 }
             }
 
