@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace VaultDbModel
 {
     /// <summary>
-    /// ASI: the vendor's own CSV file (with its header line), loaded as it comes.
+    /// ASI: the comma-separated bulk file that the feed prepares (no header line).
     /// </summary>
     public partial class VaultDbContext
     {
@@ -23,7 +23,7 @@ namespace VaultDbModel
 
         public List<int?> spBulkInsertAsiPriceAvailability(string path)
         {
-            return new List<int?> { BulkLoad("AsiPriceAvailabilityStaging", path, ',', true) };
+            return new List<int?> { BulkLoad("AsiPriceAvailabilityStaging", path, ',', false) };
         }
 
         public List<spGetAsiProductUpdates_Result> spGetAsiProductUpdates(int vendorId, DateTime fileDate)

@@ -148,6 +148,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 						{
 							ReportStatus(0, "Task cancelled.  Only " + (count-1) + " Price updates were processed out of " + TotalRecords);
 							TaskStatus = FeedTaskStatus.Cancelled;
+							status = FeedTaskStatus.Cancelled;
 							break;
 						}
 
@@ -234,7 +235,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
 				if (TotalErrors > 0)
 				{
-					ErrorFileCsvContext.Write<CsvArbitechPriceAvailabilityFile>(errors, ErrorProductFileName, CsvArbitechPriceAvailabilityFile.FileDescription);
+					ErrorFileCsvContext.Write<CsvArbitechPriceAvailabilityFile>(errors, ErrorPriceFileName, CsvArbitechPriceAvailabilityFile.FileDescription);
 					ReportStatus(0, TotalErrors + " total Errors.  Error file : " + ErrorFullFilePath);
 				}
 
@@ -272,7 +273,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				mfgPn = rec.MfgPartNo,
 				arbitechPn = rec.VendorSku,
 				partDesc = string.Empty,
-				listPrice = (decimal)rec.UnitCost,
+				listPrice = rec.UnitCost == null ? 0 : (decimal)rec.UnitCost,
 				liquidationPrice = 0,
 				mapPrice = 0,
 				msrpPrice = rec.Msrp == null ? 0 : (decimal)rec.Msrp,
@@ -336,6 +337,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 						{
 							ReportStatus(0, "Task cancelled.  Only " + (count - 1) + " Product updates were processed out of " + TotalRecords);
 							TaskStatus = FeedTaskStatus.Cancelled;
+							status = FeedTaskStatus.Cancelled;
 							break;
 						}
 
@@ -695,7 +697,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				mfgPn = rec.MfgPartNo,
 				arbitechPn = rec.VendorSku,
 				partDesc = rec.ShortDescription,
-				listPrice = (decimal)rec.UnitCost,
+				listPrice = rec.UnitCost == null ? 0 : (decimal)rec.UnitCost,
 				liquidationPrice = 0,
 				mapPrice = 0,
 				msrpPrice = rec.Msrp == null ? 0 : (decimal)rec.Msrp,
@@ -710,7 +712,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				partWidth = rec.Width,
 				partHeight = rec.Height,
 				shipVia = string.Empty,
-				invAts = (int)rec.QtyAvail,
+				invAts = rec.QtyAvail == null ? 0 : (int)rec.QtyAvail,
 				invIb = 0,
 				invIbDate = string.Empty,
 				processingError = error
@@ -754,6 +756,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 						{
 							ReportStatus(0, "Task cancelled.  Only " + (count - 1) + " Product Category updates were processed out of " + TotalRecords);
 							TaskStatus = FeedTaskStatus.Cancelled;
+							status = FeedTaskStatus.Cancelled;
 							break;
 						}
 
@@ -908,9 +911,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 		#endregion
 
 		/// <summary>
-		/// Failed when the upload failed, or when both the product and category steps failed. A
-		/// cancelled product or category step gives Cancelled; the price step's cancel result is
-		/// not checked here. A single failed step among the three, or any step completing with
+		/// Failed when the upload failed, or when any two of the three steps failed. A cancelled
+		/// step gives Cancelled. A single failed step among the three, or any step completing with
 		/// errors, gives CompletedWithErrors. Example: upload Completed, categories Completed,
 		/// products Failed, prices Completed gives CompletedWithErrors.
 		/// </summary>
@@ -918,11 +920,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 		{
 			FeedTaskStatus status = FeedTaskStatus.Unkown;
 
-			if (statusImportProducts == FeedTaskStatus.Failed || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed))
+			if (statusImportProducts == FeedTaskStatus.Failed || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed)
+				|| (statusProcessPrices == FeedTaskStatus.Failed && (statusProcessProducts == FeedTaskStatus.Failed || statusProcessCategories == FeedTaskStatus.Failed)))
 			{
 				status = FeedTaskStatus.Failed;
 			}
-			else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled)
+			else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled || statusProcessPrices == FeedTaskStatus.Cancelled)
 			{
 				status = FeedTaskStatus.Cancelled;
 			}

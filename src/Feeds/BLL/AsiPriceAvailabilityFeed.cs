@@ -85,8 +85,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 statusProcessPrices = ProcessAsiPrices();
             }
 
-            // This overwrites any Cancelled status that the loops set on TaskStatus, so the
-            // reported result comes from the three returned statuses.
+            // The reported result comes from the three returned statuses; a cancelled pass
+            // returns Cancelled.
             TaskStatus = OverallTaskStatus(statusImportProducts, statusProcessProducts, statusProcessPrices);
             FileCleanup();
         }
@@ -134,9 +134,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             // processed, so one is subtracted.
                             ReportStatus(0, "Task cancelled.  Only " + (count - 1) + " Price updates were processed out of " + TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            returnStatus = FeedTaskStatus.Cancelled;
                             // break skips the remaining rows but still runs the finally block, so
-                            // the error file is written and the returned status is Completed or
-                            // CompletedWithErrors, not Cancelled.
+                            // the error file is written and the returned status is Cancelled.
                             break;
                         }
 
@@ -218,9 +218,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 TotalErrors = errorRecords.Count;
                 if (TotalErrors > 0)
                 {
-                    // The error rows are written with the file description of a different feed's
-                    // CSV class.
-                    ErrorFileCsvContext.Write(errorRecords, this.ErrorProductFileName, CsvBlueStarPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(errorRecords, this.ErrorPriceFileName, CsvAsiPriceAvailabilityFile.FileDescription);
                     ReportStatus(0, TotalErrors + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -250,8 +248,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         /// <summary>
         /// Combines the results of each pass. statusProcessImages is fixed at Completed, so its
-        /// branches never fire. With it removed, the rules are: a failed import gives Failed; a
-        /// cancelled product pass gives Cancelled; a failed or partly failed product or price pass
+        /// branches never fire. With it removed, the rules are: a failed import, or failed product
+        /// and price passes, give Failed; a cancelled pass gives Cancelled; a failed or partly failed product or price pass
         /// gives CompletedWithErrors. Example: Completed, Failed, Completed gives
         /// CompletedWithErrors.
         /// </summary>
@@ -261,14 +259,15 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             FeedTaskStatus statusProcessImages = FeedTaskStatus.Completed;
 
-            // Because images are always Completed, the second half of this condition is never
+            // Because images are always Completed, the second part of this condition is never
             // true, so a failed product pass alone does not make the task fail.
             if (statusImportProducts == FeedTaskStatus.Failed ||
-                (statusProcessProducts == FeedTaskStatus.Failed && statusProcessImages == FeedTaskStatus.Failed))
+                (statusProcessProducts == FeedTaskStatus.Failed && statusProcessImages == FeedTaskStatus.Failed) ||
+                (statusProcessProducts == FeedTaskStatus.Failed && statusProcessPrices == FeedTaskStatus.Failed))
             {
                 retval = FeedTaskStatus.Failed;
             }
-            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessImages == FeedTaskStatus.Cancelled)
+            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessImages == FeedTaskStatus.Cancelled || statusProcessPrices == FeedTaskStatus.Cancelled)
             {
                 retval = FeedTaskStatus.Cancelled;
             }
@@ -324,6 +323,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (count - 1) + " Product updates were processed out of " + TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            returnStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -700,9 +700,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 using (var contextDb = new VaultDbContext())
                 {
                     ((IObjectContextAdapter)contextDb).ObjectContext.CommandTimeout = 900; //Sets to 15 minutes
-                    // The procedure reads the path given here, so the database server must be able
-                    // to reach that path.
-                    retVal = contextDb.spBulkInsertAsiPriceAvailability(this.FileCsvFullPath).FirstOrDefault();
+                    // The procedure reads the prepared bulk file at the path given here, so the
+                    // database server must be able to reach that path.
+                    retVal = contextDb.spBulkInsertAsiPriceAvailability(this.FileBulkImportFullPath).FirstOrDefault();
                 }
 
                 // The procedure returns -1 or no row on failure; any other value counts as
@@ -820,10 +820,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 ReportStatus(0, "File failed to parse due to the following data issues: ");
                 foreach (Exception exInner in exceptionList)
                 {
-                    // The message builds up, so each status line repeats all of the errors before
-                    // it.
+                    // The message builds up for the e-mail; each status line shows one error.
                     badData = badData + GlobalMethods.FormatErrorMessage(exInner) + "<br />";
-                    ReportStatus(0, "Error: " + badData);
+                    ReportStatus(0, "Error: " + GlobalMethods.FormatErrorMessage(exInner));
                 }
 
                 Email.SendErrorEmail(ex, Calvino.IntegrationLibrary.General.SourceApplicationName, this.TaskDescription + " - CreateBulkInsertAsiPriceAvailabilityFile",

@@ -156,7 +156,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     
                     //add a trailing slash if not there.
                     var localPath = LocalFilePath;
-                    if (localPath.Substring(0, 1) != "\\")
+                    if (!localPath.EndsWith("\\"))
                     {
                         localPath = localPath + "\\";
                     }
@@ -489,6 +489,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 var ftpWebResponse = (FtpWebResponse)ftpWebRequest.GetResponse();
 
                 DateTime timestamp = ftpWebResponse.LastModified;
+                ftpWebResponse.Close();
 
                 ftpWebRequest = null;
                 ftpWebResponse = null;
@@ -523,6 +524,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                     responseStream.Close();
                     fileStream.Close();
+                    ftpWebResponse.Close();
        
                     ftpWebRequest = null;
                     ftpWebResponse = null;
@@ -920,7 +922,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         public bool SetProductPriceData(ref ProductPrice productPrice, bool isNew, decimal fileMsrp,
                                         string fileProductIndustryCode, decimal fileUnitCost)
         {
-            var updated = true;
+            var updated = false;
             // A null stored MSRP is always replaced by the file value.
             if (productPrice.Msrp != fileMsrp || productPrice.Msrp == null)
             {

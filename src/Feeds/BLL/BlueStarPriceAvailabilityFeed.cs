@@ -81,12 +81,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             FeedTaskStatus overallStatus = FeedTaskStatus.Unkown;
 
             //check for failure
-            if ((statusImportProducts == FeedTaskStatus.Failed) || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed))
+            if ((statusImportProducts == FeedTaskStatus.Failed) || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed)
+                || (statusProcessPrices == FeedTaskStatus.Failed && (statusProcessProducts == FeedTaskStatus.Failed || statusProcessCategories == FeedTaskStatus.Failed)))
             {
                 overallStatus = FeedTaskStatus.Failed;
             }
             //check for cancelled
-            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled)
+            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled || statusProcessPrices == FeedTaskStatus.Cancelled)
             {
                 overallStatus = FeedTaskStatus.Cancelled;
             }
@@ -142,6 +143,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (i - 1).ToString() + " Price updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -219,8 +221,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 TotalErrors = ErrorList.Count;
                 if (TotalErrors > 0)
                 {
-                    // Prices and products both write their errors to ErrorProductFileName.
-                    ErrorFileCsvContext.Write(ErrorList, ErrorProductFileName, CsvBlueStarPriceAvailabilityFile.FileDescription);
+                    // Prices write their errors to ErrorPriceFileName, products to ErrorProductFileName.
+                    ErrorFileCsvContext.Write(ErrorList, ErrorPriceFileName, CsvBlueStarPriceAvailabilityFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -297,6 +299,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (i - 1).ToString() + " Product updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -666,6 +669,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (i - 1).ToString() + " Product Category updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 

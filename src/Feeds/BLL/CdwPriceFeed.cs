@@ -91,11 +91,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             // When the import did not complete, the three process statuses are still Unkown. So
             // the import status alone decides between Failed and the later branches here.
             if (statusImportProducts == FeedTaskStatus.Failed
-                || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed))
+                || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed)
+                || (statusProcessPrices == FeedTaskStatus.Failed && (statusProcessProducts == FeedTaskStatus.Failed || statusProcessCategories == FeedTaskStatus.Failed)))
             {
                 taskStatus = FeedTaskStatus.Failed;
             }
-            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled)
+            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled || statusProcessPrices == FeedTaskStatus.Cancelled)
             {
                 taskStatus = FeedTaskStatus.Cancelled;
             }
@@ -156,6 +157,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             this.ReportStatus(0, "Task cancelled.  Only " + (i - 1).ToString() + " Price updates were processed out of " + this.TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            taskStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -196,7 +198,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             recordChanged = true;
                         }
 
-                        if (productPriceRecord.UnitCost != r.UnitCost || !r.UnitCost.HasValue)
+                        // A missing unit cost leaves the stored cost as it is.
+                        if (r.UnitCost.HasValue && productPriceRecord.UnitCost != r.UnitCost)
                         {
                             productPriceRecord.UnitCost = r.UnitCost.Value;
                             recordChanged = true;
@@ -241,13 +244,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if(this.TotalErrors > 0)
                 {
-                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorProductFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile.FileDescription);
+                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorPriceFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile.FileDescription);
                     this.ReportStatus(0, this.TotalErrors.ToString() + " total Errors.  Error file : " + this.ErrorFullFilePath);
                 }
 
-                // A stage-level failure takes priority. Otherwise the status depends only on
-                // whether any record failed. A cancelled loop still ends as Completed or
-                // CompletedWithErrors here, even though TaskStatus was set to Cancelled.
+                // A stage-level failure or a cancel takes priority. Otherwise the status depends
+                // only on whether any record failed.
                 if (taskStatus == FeedTaskStatus.Unkown) // No overriding errors encountered, so check to see if additional records failed to save during processing
                 {
                     if (this.TotalErrors > 0)
@@ -279,7 +281,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 cdwPart = rec.VendorSku,
                 description = "",
-                price = rec.UnitCost.Value,
+                price = rec.UnitCost.HasValue ? rec.UnitCost.Value : 0,
                 manufacturerPart = rec.MfgPartNo,
                 manufacturer = "",
                 category = "",
@@ -329,6 +331,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             this.ReportStatus(0, "Task cancelled.  Only " + (i - 1).ToString() + " Product Category updates were processed out of " + this.TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            taskStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -508,6 +511,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             this.ReportStatus(0, "Task cancelled.  Only " + (i - 1).ToString() + " Product updates were processed out of " + this.TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            taskStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -846,7 +850,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 cdwPart = rec.VendorSku,
                 description = rec.ShortDescription,
-                price = rec.UnitCost.Value,
+                price = rec.UnitCost.HasValue ? rec.UnitCost.Value : 0,
                 manufacturerPart = rec.MfgPartNo,
                 manufacturer = rec.MfgName,
                 category = "",

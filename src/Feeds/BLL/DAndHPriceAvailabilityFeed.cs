@@ -48,15 +48,17 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         }
 
         /// <summary>
-        /// Combines the two pass results. Cancelled wins over everything else. If exactly one pass
-        /// Failed, or either had row errors, the result is CompletedWithErrors. Any other
-        /// combination falls through to Completed.
+        /// Combines the two pass results. Cancelled wins over everything else, then both passes
+        /// Failed gives Failed. If exactly one pass Failed, or either had row errors, the result is
+        /// CompletedWithErrors. Any other combination falls through to Completed.
         /// </summary>
         private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusProcessProducts,FeedTaskStatus statusProcessPrices)
         {
             FeedTaskStatus status = FeedTaskStatus.Unkown;
 
             if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessPrices == FeedTaskStatus.Cancelled) { status = FeedTaskStatus.Cancelled; }
+
+            else if (statusProcessProducts == FeedTaskStatus.Failed && statusProcessPrices == FeedTaskStatus.Failed) { status = FeedTaskStatus.Failed; }
 
             else if (statusProcessProducts == FeedTaskStatus.CompletedWithErrors || statusProcessPrices == FeedTaskStatus.CompletedWithErrors ||
                      (statusProcessProducts == FeedTaskStatus.Failed && statusProcessPrices != FeedTaskStatus.Failed) ||
@@ -113,6 +115,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             // reports 500.
                             ReportStatus(0, "Task cancelled.  Only " + (index - 1) + " Price updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 

@@ -77,8 +77,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
 
             // Completed needs both phases completed. Otherwise CompletedWithErrors takes
-            // precedence over Cancelled. A Failed phase matches no branch, so TaskStatus keeps
-            // whatever value it already has.
+            // precedence over Cancelled, and a Failed phase gives Failed.
             if (bulkInsertStatus == FeedTaskStatus.Completed && updateManufacturerStatus == FeedTaskStatus.Completed)
             {
                 TaskStatus = FeedTaskStatus.Completed;
@@ -90,6 +89,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             else if (bulkInsertStatus == FeedTaskStatus.Cancelled || updateManufacturerStatus == FeedTaskStatus.Cancelled)
             {
                 TaskStatus = FeedTaskStatus.Cancelled;
+            }
+            else if (bulkInsertStatus == FeedTaskStatus.Failed || updateManufacturerStatus == FeedTaskStatus.Failed)
+            {
+                TaskStatus = FeedTaskStatus.Failed;
             }
 
             // Cleanup runs on the success path and on cancellation inside the phases, but not on

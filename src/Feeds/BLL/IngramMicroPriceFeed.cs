@@ -160,13 +160,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 //Write ingramErrorRecords to a separate error file, if there is more than zero records, all recds are written
                 TotalErrors = ingramErrorRecords.Count;
-                // The task status is set only in the else branch, when there are no errors. So any
-                // row error leaves the status Unkown, and only a clean run becomes Completed. An
-                // Unkown price status counts as Completed in OveralTaskStatus.
+                // Row errors give CompletedWithErrors, and a clean run Completed, unless the status
+                // was already Failed or Cancelled.
                 if (TotalErrors > 0)
                 {
                     ErrorFileCsvContext.Write(ingramErrorRecords, ErrorPriceFileName, CsvIngramMicroPriceFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
+                    if (taskStatus == FeedTaskStatus.Unkown)
+                        taskStatus = FeedTaskStatus.CompletedWithErrors;
                 }
                 else
                 {
@@ -334,10 +335,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 }
                                 else
                                 {
-                                    // A description created for an existing product gets null
-                                    // technical specs. CreateProductRecord passes
-                                    // rec.TechnicalSpecs instead, and it also sets
-                                    // DiscontinuedDate, which this path does not.
+                                    // A description created for an existing product gets the
+                                    // row's technical specs, as in CreateProductRecord, which also
+                                    // sets DiscontinuedDate, which this path does not.
                                     isNewProduct = true;
 
                                     ProductDescription productDiscription = new ProductDescription();
@@ -354,7 +354,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                         rec.LongDescription,
                                         GlobalMethods.ReturnStringAsBoolean(rec.Refurbished.ToString(), false),
                                         rec.ShortDescription,
-                                        null,
+                                        GlobalMethods.FormatStringForDatabase(rec.TechnicalSpecs),
                                         GlobalMethods.FormatStringForDatabase(rec.Upc),
                                         GlobalMethods.ReturnStringAsBoolean(rec.VirtualProduct.ToString(), false),
                                         GlobalMethods.ReturnStringAsBoolean(rec.Returnable.ToString(), false),
@@ -566,8 +566,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         /// <summary>
         /// Maps a product row back to the file layout so the error CSV can be fixed and loaded
-        /// again. Msrp.Value and UnitCost.Value throw when either is null, and that exception
-        /// escapes the row's catch, which aborts the whole pass.
+        /// again. A null Msrp or UnitCost is written as 0.
         /// </summary>
         private CsvIngramMicroPriceFile CreateProductErrorRecord(spGetIngramMicroProductUpdates_Result rec, String error)
         {
@@ -588,11 +587,11 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 mediaCode = rec.MediaCode,
                 mfgName = rec.MfgName,
                 mfgPartNo = rec.MfgPartNo,
-                msrp = rec.Msrp.Value,
+                msrp = rec.Msrp.HasValue ? rec.Msrp.Value : 0,
                 rebateApplied = rec.RebateApplied,
                 specialPrice = rec.SpecialPrice,
                 status = rec.Status,
-                unitCost = rec.UnitCost.Value,
+                unitCost = rec.UnitCost.HasValue ? rec.UnitCost.Value : 0,
                 unitCostChanged = rec.UnitCostChanged,
                 upcCode = rec.Upc,
                 vendorPartNo = rec.VendorNo,

@@ -97,15 +97,17 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             FeedTaskStatus status = FeedTaskStatus.Unkown;
 
             // The overall result follows these rules. A failed import always fails the run. The
-            // run also fails when products and categories both fail. A single failed step, or any
-            // step that completed with errors, gives CompletedWithErrors. For example, Completed
-            // categories, Completed products and Failed pricing give CompletedWithErrors, while
-            // Failed categories plus Failed products give Failed whatever pricing returned.
-            if (statusImportProducts == FeedTaskStatus.Failed || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed))
+            // run also fails when any two of the three steps fail. A cancelled step gives
+            // Cancelled. A single failed step, or any step that completed with errors, gives
+            // CompletedWithErrors. For example, Completed categories, Completed products and Failed
+            // pricing give CompletedWithErrors, while Failed categories plus Failed products give
+            // Failed whatever pricing returned.
+            if (statusImportProducts == FeedTaskStatus.Failed || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed)
+                || (statusProcessPricing == FeedTaskStatus.Failed && (statusProcessProducts == FeedTaskStatus.Failed || statusProcessCategories == FeedTaskStatus.Failed)))
             {
                 status = FeedTaskStatus.Failed;
             }
-            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled)
+            else if (statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled || statusProcessPricing == FeedTaskStatus.Cancelled)
             {
                 status = FeedTaskStatus.Cancelled;
             }
@@ -168,6 +170,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             // The current record has not been processed yet, hence loop - 1.
                             this.ReportStatus(0, "Task cancelled.  Only " + (loop - 1).ToString() + " Price updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -257,7 +260,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 if (TotalErrors > 0)
                 {
                     // Rebirth Error File
-                    ErrorFileCsvContext.Write(errorList, this.ErrorProductFileName, CsvSuppliesNetworkPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(errorList, this.ErrorPriceFileName, CsvSuppliesNetworkPriceAvailabilityFile.FileDescription);
                     this.ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + this.ErrorFullFilePath);
                 }
 
@@ -336,6 +339,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             this.ReportStatus(0, "Task cancelled.  Only " + (loop - 1).ToString() + " Product updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -750,6 +754,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             this.ReportStatus(0, "Task cancelled.  Only " + (loop - 1).ToString() + " Product Category updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -773,7 +778,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         dbVendorProductCategory.Code = rec.CategoryCode;
                         dbVendorProductCategory.LevelOneDescription = StringUtil.ToStringForDatabase(rec.LevelOneDescription);
                         dbVendorProductCategory.LevelTwoDescription = StringUtil.ToStringForDatabase(rec.LevelTwoDescription);
-                        dbVendorProductCategory.LevelThreeDescription = StringUtil.ToStringForDatabase(dbVendorProductCategory.LevelOneDescription);
+                        dbVendorProductCategory.LevelThreeDescription = StringUtil.ToStringForDatabase(rec.LevelThreeDescription);
 
                         // Save on every carrige return, so whatever has worked comes in.
                         try
@@ -942,15 +947,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     sw.Append(rec.mac + feedSeparator);
                     sw.Append(rec.uom + feedSeparator);
                     sw.Append(rec.dimensions + feedSeparator);
-                    // The dimensions value is split on a lowercase 'x' and expected to hold at
-                    // least three parts. For example, "12x8x4" writes the raw "12x8x4" column
-                    // followed by 12, 8 and 4. With fewer than two 'x' separators the indexing
-                    // throws, the general catch below handles it, and the whole file is rejected,
-                    // not just that record.
-                    string[] values = rec.dimensions.Split('x');
+                    // The dimensions value is split on a lowercase 'x' into three parts. For
+                    // example, "12x8x4" writes the raw "12x8x4" column followed by 12, 8 and 4.
+                    // Missing dimensions or parts are written as empty columns.
+                    string[] values = (rec.dimensions ?? string.Empty).Split('x');
                     sw.Append(values[0] + feedSeparator);
-                    sw.Append(values[1] + feedSeparator);
-                    sw.Append(values[2] + feedSeparator);
+                    sw.Append((values.Length > 1 ? values[1] : string.Empty) + feedSeparator);
+                    sw.Append((values.Length > 2 ? values[2] : string.Empty) + feedSeparator);
                     sw.Append(rec.sellWeight + feedSeparator);
                     sw.Append(rec.productCategory + feedSeparator);
                     sw.Append(rec.productType + feedSeparator);

@@ -180,7 +180,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     foreach (Exception inner in innerExList)
                     {
                         details = details + (GlobalMethods.FormatErrorMessage(inner) + "<br />");
-                        ReportStatus(ProgressMessage, "Error: " + details);
+                        ReportStatus(ProgressMessage, "Error: " + GlobalMethods.FormatErrorMessage(inner));
                     }
 
                     // Send an error email so that the problem can be identified and easily corrected.

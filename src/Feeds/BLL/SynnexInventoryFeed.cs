@@ -95,8 +95,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if (processStatus == FeedTaskStatus.Completed)
                 {
-                    // Only this path sets TaskStatus from the outcome of the update step.
+                    // This path sets TaskStatus from the outcome of the update step.
                     TaskStatus = this.ProcessSynnexInventory();
+                }
+                else
+                {
+                    TaskStatus = FeedTaskStatus.Failed;
                 }
             }
 

@@ -71,6 +71,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 {
                     ReportStatus(ErrorLevel.Error, "Task cancelled.  No records were processed.");
                     TaskStatus = FeedTaskStatus.Cancelled;
+                    return;
                 }
                 else
                 {
@@ -88,8 +89,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 }
             }
 
-            // The overall status is always derived from the four step results, so it replaces any
-            // Failed or Cancelled value set earlier in this method.
+            // The overall status is derived from the four step results; a cancel before the loads
+            // returns above with its Cancelled status.
             TaskStatus = OverallTaskStatus(StatusImportProducts, StatusImportPrices, StatusProcessProducts, StatusProcessPrices);
 
             //cleanup
@@ -137,6 +138,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             // processed, so i - 1 is the count actually done.
                             ReportStatus(ErrorLevel.Error, "Task cancelled.  Only " + (i - 1) + " Price updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -198,7 +200,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 TotalErrors = ErrorFileCollection.Count;
                 if (TotalErrors > 0)
                 {
-                    ErrorFileCsvContext.Write(ErrorFileCollection, ErrorProductFileName, CsvSynnexPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(ErrorFileCollection, ErrorPriceFileName, CsvSynnexPriceAvailabilityFile.FileDescription);
                     ReportStatus(ErrorLevel.Status, TotalErrors + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -412,7 +414,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 TotalErrors = ErrorFileCollection.Count;
                 if (TotalErrors > 0)
                 {
-                    ErrorFileCsvContext.Write(ErrorFileCollection, ErrorProductFileName, CsvIngramMicroPriceFile.FileDescription);
+                    ErrorFileCsvContext.Write(ErrorFileCollection, ErrorProductFileName, CsvSynnexPriceAvailabilityFile.FileDescription);
                     ReportStatus(ErrorLevel.Status, TotalErrors + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -823,12 +825,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 longDesc1 = rec.LongDesc1,
                 longDesc2 = rec.LongDesc2,
                 longDesc3 = rec.LongDesc3,
-                maxGsaUnitCost = (decimal)rec.MaxGsaUnitCost,
+                maxGsaUnitCost = Convert.ToDecimal(rec.MaxGsaUnitCost),
                 mediaType = rec.MediaType,
                 mfgName = rec.MfgName,
                 mfgPartNo = rec.MfgPartNo,
-                mfgQtyDropShipWarehouse = (int)rec.MfgQtyDropShipWarehouse,
-                minOrderQty = (int)rec.MinOrderQty,
+                mfgQtyDropShipWarehouse = Convert.ToInt32(rec.MfgQtyDropShipWarehouse),
+                minOrderQty = Convert.ToInt32(rec.MinOrderQty),
                 msrp = rec.Msrp,
                 platformType = rec.PlatformType,
                 promo = rec.Promo,
@@ -845,12 +847,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 tradeAgreementFlg = rec.TradeAgreement,
                 tradingPartnerCode = rec.TradingPartnerCode,
                 unitCost = rec.FileUnitCost,
-                unitCostEdu = (decimal)rec.FileUnitCostEdu,
-                unitCostFedGov = (decimal)rec.FileUnitCostFedGov,
-                unitCostGsa = (decimal)rec.FileUnitCostGsa,
-                unitCostHealthcare = (decimal)rec.FileUnitCostHealthare,
+                unitCostEdu = Convert.ToDecimal(rec.FileUnitCostEdu),
+                unitCostFedGov = Convert.ToDecimal(rec.FileUnitCostFedGov),
+                unitCostGsa = Convert.ToDecimal(rec.FileUnitCostGsa),
+                unitCostHealthcare = Convert.ToDecimal(rec.FileUnitCostHealthare),
                 unitCostNoRebate = rec.UnitCostNoRebate,
-                unitCostStateGov = (decimal)rec.FileUnitCostStateGov,
+                unitCostStateGov = Convert.ToDecimal(rec.FileUnitCostStateGov),
                 unspscCode = rec.UnspscCode,
                 upcCode = rec.Upc,
                 vendorCreateDate = rec.VendorCreateDate,
@@ -860,25 +862,25 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 vendorInternal3 = rec.VendorInternal3,
                 vendorInternal4 = rec.VendorInternal4,
                 vendorPartNo = rec.VendorPartNo,
-                vendorReplacementSku = (int)rec.VendorReplacementSku,
+                vendorReplacementSku = Convert.ToInt32(rec.VendorReplacementSku),
                 vendorReserved1 = rec.VendorReserved1,
                 vendorReserved2 = rec.VendorReserved2,
                 vendorSku = rec.VendorSku,
-                warehouseQtyAvail1 = (int)rec.WarehouseQtyAvail1,
-                warehouseQtyAvail10 = (int)rec.WarehouseQtyAvail10,
-                warehouseQtyAvail11 = (int)rec.WarehouseQtyAvail11,
-                warehouseQtyAvail12 = (int)rec.WarehouseQtyAvail12,
-                warehouseQtyAvail13 = (int)rec.WarehouseQtyAvail13,
-                warehouseQtyAvail14 = (int)rec.WarehouseQtyAvail14,
-                warehouseQtyAvail15 = (int)rec.WarehouseQtyAvail15,
-                warehouseQtyAvail2 = (int)rec.WarehouseQtyAvail2,
-                warehouseQtyAvail3 = (int)rec.WarehouseQtyAvail3,
-                warehouseQtyAvail4 = (int)rec.WarehouseQtyAvail4,
-                warehouseQtyAvail5 = (int)rec.WarehouseQtyAvail5,
-                warehouseQtyAvail6 = (int)rec.WarehouseQtyAvail6,
-                warehouseQtyAvail7 = (int)rec.WarehouseQtyAvail7,
-                warehouseQtyAvail8 = (int)rec.WarehouseQtyAvail8,
-                warehouseQtyAvail9 = (int)rec.WarehouseQtyAvail9,
+                warehouseQtyAvail1 = Convert.ToInt32(rec.WarehouseQtyAvail1),
+                warehouseQtyAvail10 = Convert.ToInt32(rec.WarehouseQtyAvail10),
+                warehouseQtyAvail11 = Convert.ToInt32(rec.WarehouseQtyAvail11),
+                warehouseQtyAvail12 = Convert.ToInt32(rec.WarehouseQtyAvail12),
+                warehouseQtyAvail13 = Convert.ToInt32(rec.WarehouseQtyAvail13),
+                warehouseQtyAvail14 = Convert.ToInt32(rec.WarehouseQtyAvail14),
+                warehouseQtyAvail15 = Convert.ToInt32(rec.WarehouseQtyAvail15),
+                warehouseQtyAvail2 = Convert.ToInt32(rec.WarehouseQtyAvail2),
+                warehouseQtyAvail3 = Convert.ToInt32(rec.WarehouseQtyAvail3),
+                warehouseQtyAvail4 = Convert.ToInt32(rec.WarehouseQtyAvail4),
+                warehouseQtyAvail5 = Convert.ToInt32(rec.WarehouseQtyAvail5),
+                warehouseQtyAvail6 = Convert.ToInt32(rec.WarehouseQtyAvail6),
+                warehouseQtyAvail7 = Convert.ToInt32(rec.WarehouseQtyAvail7),
+                warehouseQtyAvail8 = Convert.ToInt32(rec.WarehouseQtyAvail8),
+                warehouseQtyAvail9 = Convert.ToInt32(rec.WarehouseQtyAvail9),
                 width = rec.Width,
                 processingError = error
             };
@@ -903,13 +905,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 longDesc1 = rec.LongDesc1,
                 longDesc2 = rec.LongDesc2,
                 longDesc3 = rec.LongDesc3,
-                maxGsaUnitCost = (decimal)rec.MaxGsaUnitCost,
+                maxGsaUnitCost = Convert.ToDecimal(rec.MaxGsaUnitCost),
                 mediaType = rec.MediaType,
                 mfgName = rec.MfgName,
                 mfgPartNo = rec.MfgPartNo,
-                mfgQtyDropShipWarehouse = (int)rec.MfgQtyDropShipWarehouse,
-                minOrderQty = (int)rec.MinOrderQty,
-                msrp = (decimal)rec.Msrp,
+                mfgQtyDropShipWarehouse = Convert.ToInt32(rec.MfgQtyDropShipWarehouse),
+                minOrderQty = Convert.ToInt32(rec.MinOrderQty),
+                msrp = Convert.ToDecimal(rec.Msrp),
                 platformType = rec.PlatformType,
                 promo = rec.Promo,
                 promoComment = rec.PromoComment,
@@ -924,13 +926,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 status = rec.Status,
                 tradeAgreementFlg = rec.TradeAgreement,
                 tradingPartnerCode = rec.TradingPartnerCode,
-                unitCost = (decimal)rec.FileUnitCost,
-                unitCostEdu = (decimal)rec.FileUnitCostEdu,
-                unitCostFedGov = (decimal)rec.FileUnitCostFedGov,
-                unitCostGsa = (decimal)rec.FileUnitCostGsa,
-                unitCostHealthcare = (decimal)rec.FileUnitCostHealthare,
+                unitCost = Convert.ToDecimal(rec.FileUnitCost),
+                unitCostEdu = Convert.ToDecimal(rec.FileUnitCostEdu),
+                unitCostFedGov = Convert.ToDecimal(rec.FileUnitCostFedGov),
+                unitCostGsa = Convert.ToDecimal(rec.FileUnitCostGsa),
+                unitCostHealthcare = Convert.ToDecimal(rec.FileUnitCostHealthare),
                 unitCostNoRebate = rec.UnitCostNoRebate,
-                unitCostStateGov = (decimal)rec.FileUnitCostStateGov,
+                unitCostStateGov = Convert.ToDecimal(rec.FileUnitCostStateGov),
                 unspscCode = rec.UnspscCode,
                 upcCode = rec.Upc,
                 vendorCreateDate = rec.VendorCreateDate,
@@ -940,25 +942,25 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 vendorInternal3 = rec.VendorInternal3,
                 vendorInternal4 = rec.VendorInternal4,
                 vendorPartNo = rec.VendorPartNo,
-                vendorReplacementSku = (int)rec.VendorReplacementSku,
+                vendorReplacementSku = Convert.ToInt32(rec.VendorReplacementSku),
                 vendorReserved1 = rec.VendorReserved1,
                 vendorReserved2 = rec.VendorReserved2,
                 vendorSku = rec.VendorSku,
-                warehouseQtyAvail1 = (int)rec.WarehouseQtyAvail1,
-                warehouseQtyAvail10 = (int)rec.WarehouseQtyAvail10,
-                warehouseQtyAvail11 = (int)rec.WarehouseQtyAvail11,
-                warehouseQtyAvail12 = (int)rec.WarehouseQtyAvail12,
-                warehouseQtyAvail13 = (int)rec.WarehouseQtyAvail13,
-                warehouseQtyAvail14 = (int)rec.WarehouseQtyAvail14,
-                warehouseQtyAvail15 = (int)rec.WarehouseQtyAvail15,
-                warehouseQtyAvail2 = (int)rec.WarehouseQtyAvail2,
-                warehouseQtyAvail3 = (int)rec.WarehouseQtyAvail3,
-                warehouseQtyAvail4 = (int)rec.WarehouseQtyAvail4,
-                warehouseQtyAvail5 = (int)rec.WarehouseQtyAvail5,
-                warehouseQtyAvail6 = (int)rec.WarehouseQtyAvail6,
-                warehouseQtyAvail7 = (int)rec.WarehouseQtyAvail7,
-                warehouseQtyAvail8 = (int)rec.WarehouseQtyAvail8,
-                warehouseQtyAvail9 = (int)rec.WarehouseQtyAvail9,
+                warehouseQtyAvail1 = Convert.ToInt32(rec.WarehouseQtyAvail1),
+                warehouseQtyAvail10 = Convert.ToInt32(rec.WarehouseQtyAvail10),
+                warehouseQtyAvail11 = Convert.ToInt32(rec.WarehouseQtyAvail11),
+                warehouseQtyAvail12 = Convert.ToInt32(rec.WarehouseQtyAvail12),
+                warehouseQtyAvail13 = Convert.ToInt32(rec.WarehouseQtyAvail13),
+                warehouseQtyAvail14 = Convert.ToInt32(rec.WarehouseQtyAvail14),
+                warehouseQtyAvail15 = Convert.ToInt32(rec.WarehouseQtyAvail15),
+                warehouseQtyAvail2 = Convert.ToInt32(rec.WarehouseQtyAvail2),
+                warehouseQtyAvail3 = Convert.ToInt32(rec.WarehouseQtyAvail3),
+                warehouseQtyAvail4 = Convert.ToInt32(rec.WarehouseQtyAvail4),
+                warehouseQtyAvail5 = Convert.ToInt32(rec.WarehouseQtyAvail5),
+                warehouseQtyAvail6 = Convert.ToInt32(rec.WarehouseQtyAvail6),
+                warehouseQtyAvail7 = Convert.ToInt32(rec.WarehouseQtyAvail7),
+                warehouseQtyAvail8 = Convert.ToInt32(rec.WarehouseQtyAvail8),
+                warehouseQtyAvail9 = Convert.ToInt32(rec.WarehouseQtyAvail9),
                 width = rec.Width,
                 processingError = error
             };

@@ -143,6 +143,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                             this.ReportStatus(0, "Task cancelled.  Only " + (recordCount - 1) + " Availability updates were processed out of " + base.TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            statusTechDataAvailability = FeedTaskStatus.Cancelled;
                             break;
                         }
 

@@ -124,6 +124,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                             this.ReportStatus(0, "Task cancelled.  Only " + (recordCount - 1) + " Price updates were processed out of " + base.TotalRecords);
                             this.TaskStatus = FeedTaskStatus.Cancelled;
+                            statusTechDataPrice = FeedTaskStatus.Cancelled;
                             break;
                         }
 

@@ -66,8 +66,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 // process categories
                 statusProcessCategories = ProcessTechDataProductCategories();
 
-                // process products
-                statusProcessProducts = ProcessTechDataProducts();
+                // process products, unless the category step was cancelled
+                if (statusProcessCategories != FeedTaskStatus.Cancelled)
+                    statusProcessProducts = ProcessTechDataProducts();
             }
 
             // set the task status
@@ -126,6 +127,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, $"Task cancelled.  Only {processedCount - 1} Product updates were processed out of {TotalRecords}");
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -252,8 +254,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             }
                             else
                             {
-                                // When a missing description is created here, technical specs are
-                                // passed as null.
+                                // A missing description is created here with the row's technical
+                                // specs.
                                 isInsert = true;
                                 ProductDescription p2 = new ProductDescription();
                                 p2.CreateDate = FileProcessDate;
@@ -267,7 +269,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     rec.LongDescription,
                                     GlobalMethods.ReturnStringAsBoolean(rec.Refurbished.ToString()),
                                     rec.ShortDescription,
-                                    null,
+                                    GlobalMethods.FormatStringForDatabase(rec.TechnicalSpecs),
                                     GlobalMethods.FormatStringForDatabase(rec.Upc),
                                     GlobalMethods.ReturnStringAsBoolean(rec.VirtualProduct.ToString()),
                                     GlobalMethods.ReturnStringAsBoolean(rec.Returnable.ToString()),
@@ -485,6 +487,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, $"Task cancelled.  Only {processedCount - 1} Product Category updates were processed out of {TotalRecords}");
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            status = FeedTaskStatus.Cancelled;
                             break;
                         }
 

@@ -86,8 +86,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 // Categories are processed first, then products, then prices. Each step reads only
                 // what the steps before it have already saved.
                 TigerDirectProductCategoryStatus = ProcessTigerDirectProductCategories();
-                TigerDirectProductStatus = ProcessTigerDirectProducts();
-                TigerDirectPriceStatus = ProcessTigerDirectPrices();
+                // A cancelled category step stops the product and price steps.
+                if (TigerDirectProductCategoryStatus != FeedTaskStatus.Cancelled)
+                {
+                    TigerDirectProductStatus = ProcessTigerDirectProducts();
+                    TigerDirectPriceStatus = ProcessTigerDirectPrices();
+                }
             }
 
             // Determine the overall task status
@@ -102,20 +106,21 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         /// <summary>
         /// Combines the four step statuses into one task status. The price step alone can never
-        /// make the whole task Failed.
+        /// make the whole task Failed, but with another failed step it does.
         /// </summary>
         FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusImportProducts, FeedTaskStatus statusProcessCategories, FeedTaskStatus statusProcessProducts, FeedTaskStatus statusProcessPrices)
         {
             FeedTaskStatus overallStatus = FeedTaskStatus.Unkown;
 
-            // The task fails outright when the import fails, or when both products and categories
-            // fail. For example, import Completed, products Failed, categories Failed and prices
+            // The task fails outright when the import fails, or when any two update steps fail.
+            // For example, import Completed, products Failed, categories Failed and prices
             // Completed gives Failed.
-            if (statusImportProducts == FeedTaskStatus.Failed || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed))
+            if (statusImportProducts == FeedTaskStatus.Failed || (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed)
+                || (statusProcessPrices == FeedTaskStatus.Failed && (statusProcessProducts == FeedTaskStatus.Failed || statusProcessCategories == FeedTaskStatus.Failed)))
             {
                 overallStatus = FeedTaskStatus.Failed;
             }
-            else if ((statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled))
+            else if ((statusProcessProducts == FeedTaskStatus.Cancelled || statusProcessCategories == FeedTaskStatus.Cancelled || statusProcessPrices == FeedTaskStatus.Cancelled))
             {
                 overallStatus = FeedTaskStatus.Cancelled;
             }
@@ -184,6 +189,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (updateCounter - 1).ToString() + " Price updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            taskStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -275,7 +281,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if (TotalErrors > 0)
                 {
-                    ErrorFileCsvContext.Write(errorRecs, ErrorProductFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(errorRecs, ErrorPriceFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -320,8 +326,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 mfrName = null,
                 stock = null,
                 maxOrderQuantity = 0,
-                price = (decimal)rec.UnitCost,
-                msrp = (decimal)rec.Msrp,
+                price = Convert.ToDecimal(rec.UnitCost),
+                msrp = Convert.ToDecimal(rec.Msrp),
                 refubish = null,
                 productCategory = null,
                 leadTime = 0,
@@ -374,6 +380,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (updateCounter - 1).ToString() + " Product updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            taskStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 
@@ -747,15 +754,15 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             {
                 sku = rec.VendorSku,
                 edpNo = "",
-                totalQuantity = (int)rec.QtyAvail,
+                totalQuantity = Convert.ToInt32(rec.QtyAvail),
                 mpn = rec.MfgPartNo,
                 shortDescription = rec.ShortDescription,
                 description = rec.LongDescription,
                 mfrName = rec.MfgName,
                 stock = string.Empty,
                 maxOrderQuantity = 0,
-                price = (decimal)rec.UnitCost,
-                msrp = (decimal)rec.Msrp,
+                price = Convert.ToDecimal(rec.UnitCost),
+                msrp = Convert.ToDecimal(rec.Msrp),
                 refubish = rec.Refurbished.ToString(),
                 productCategory = rec.CategoryCode,
                 leadTime = 0,
@@ -812,6 +819,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             ReportStatus(0, "Task cancelled.  Only " + (updateCounter - 1).ToString() + " Product Category updates were processed out of " + TotalRecords);
                             TaskStatus = FeedTaskStatus.Cancelled;
+                            taskStatus = FeedTaskStatus.Cancelled;
                             break;
                         }
 

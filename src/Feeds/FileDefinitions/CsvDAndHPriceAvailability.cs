@@ -67,10 +67,10 @@ namespace VaultIntegrationProcessor.Feeds.FileDefinitions {
         public string longDescription { get; set; }
 
         /// <summary>
-        /// Declared as not nullable, unlike in other feeds, so a row with this position left empty
-        /// may be reported as an error.
+        /// Nullable as in other feeds: vendor rows have only 17 fields, and only error rows fill
+        /// this one.
         /// </summary>
-        [CsvColumn(Name = "ProcessingError", CanBeNull = false, FieldIndex = 18)]
+        [CsvColumn(Name = "ProcessingError", CanBeNull = true, FieldIndex = 18)]
         public string processingError { get; set; }
 
         #endregion

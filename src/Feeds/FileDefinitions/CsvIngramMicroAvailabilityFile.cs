@@ -13,10 +13,10 @@ namespace VaultIntegrationProcessor.Feeds.FileDefinitions {
         public string vendorSku { get; set; }
 
         /// <summary>
-        /// NumberStyles.None allows digits only, so a sign, spaces or a decimal point in the
-        /// quantity makes the row fail to parse.
+        /// NumberStyles.Integer allows a sign and surrounding spaces, so a negative quantity
+        /// parses and is clamped below; a decimal point makes the row fail to parse.
         /// </summary>
-        [CsvColumn(Name = "QtyAvailable", CanBeNull = false, NumberStyle = NumberStyles.None, FieldIndex = 2)]
+        [CsvColumn(Name = "QtyAvailable", CanBeNull = false, NumberStyle = NumberStyles.Integer, FieldIndex = 2)]
         public int qtyAvailable { get; set; }
 
         [CsvColumn(Name = "eta", CanBeNull = true, FieldIndex = 3)]
