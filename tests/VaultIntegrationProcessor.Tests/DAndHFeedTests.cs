@@ -27,6 +27,10 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal("NEW-3:GADGET:5:12.0", db.Scalar("SELECT pp.MfgPartNo || ':' || UPPER(d.ShortDescription) || ':' || i.QtyAvailable || ':' || pr.UnitCost FROM Products p JOIN ProductParents pp ON pp.ProductParentId = p.ProductParentId JOIN ProductDescriptions d ON d.ProductId = p.ProductId JOIN ProductInventories i ON i.ProductId = p.ProductId JOIN ProductPrices pr ON pr.ProductId = p.ProductId WHERE p.VendorSku = 'DH3'"));
                 var errors = File.ReadAllText(Directory.GetFiles(dir + "Errors", "*ProductErrors_*").Single());
                 Assert.Contains("DH2", errors);
+
+                CategoryFeedTests.AddLocalFeed(db, 2, "DAndHPriceAvailabilityFeed", 6, "DHITEMS.TXT", "A|3|N||DH1|MPN1|00011|SC1|Acme|4.25|0|R|0|UPS|1.2|Widget 1|Widget 1 long\n");
+                db.Exec("DELETE FROM Tasks WHERE TaskId = 1");
+                Assert.Equal(FeedTaskStatus.Cancelled, db.RunCancelledAt("DAndHPriceAvailabilityFeed", "total Price updates").TaskStatus);
             }
         }
     }

@@ -29,6 +29,12 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM Products"));
                 Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM ProductPrices"));
                 Assert.Equal(18.0, db.Scalar("SELECT UnitCost FROM ProductPrices pr JOIN Products p ON p.ProductId = pr.ProductId WHERE p.VendorSku = 'IM100'"));
+
+                // A price that the database refuses is a row error.
+                CategoryFeedTests.AddLocalFeed(db, 3, "IngramMicroPriceFeed", 9, "PRICE.TXT", PriceFile.Replace("19.50", "17.00"));
+                db.Exec("DELETE FROM Tasks WHERE TaskId = 2");
+                db.Exec("CREATE TRIGGER busy BEFORE UPDATE ON ProductPrices BEGIN SELECT RAISE(ABORT, 'database busy'); END");
+                Assert.Equal(FeedTaskStatus.CompletedWithErrors, db.Run("IngramMicroPriceFeed").TaskStatus);
             }
         }
 

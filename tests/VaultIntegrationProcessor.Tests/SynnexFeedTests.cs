@@ -32,6 +32,11 @@ namespace VaultIntegrationProcessor.Tests
                 Assert.Equal("Switch 8 port|0999|10.0|12", db.Scalar("SELECT d.ShortDescription || '|' || d.Upc || '|' || dm.Length || '|' || i.QtyAvailable FROM Products p JOIN ProductDescriptions d ON d.ProductId = p.ProductId JOIN ProductDimensions dm ON dm.ProductId = p.ProductId JOIN ProductInventories i ON i.ProductId = p.ProductId WHERE p.VendorSku = 'S1'"));
                 Assert.Equal(":40.0,EDH:38.0,EDK:38.0,GSA:0.0,HC:0.0,PAF:0.0,PAS:0.0", db.Scalar("SELECT group_concat(COALESCE(IndustryCode, '') || ':' || UnitCost) FROM (SELECT pr.* FROM ProductPrices pr JOIN Products p ON p.ProductId = pr.ProductId WHERE p.VendorSku = 'S1' ORDER BY IndustryCode)"));
                 Assert.Equal(0L, db.Scalar("SELECT QtyAvailable FROM ProductInventories WHERE ProductId = 5"));
+
+                CategoryFeedTests.AddLocalFeed(db, 2, "SynnexPriceAvailFeed", 8, "SYNPRICE.TXT",
+                    "HDR~SYNNEX~20261214\n" + PriceRecord("S1", "MPN-S1", "Switch 8 port", 12, "39.00", "79.99", "38.00"));
+                db.Exec("DELETE FROM Tasks WHERE TaskId = 1");
+                Assert.Equal(FeedTaskStatus.Cancelled, db.RunCancelledAt("SynnexPriceAvailFeed", "total Price updates").TaskStatus);
             }
         }
 

@@ -65,6 +65,32 @@ namespace VaultIntegrationProcessor.Tests
 
                 Assert.Equal(FeedTaskStatus.Failed, worker.TaskStatus);
                 Assert.Equal(12L, db.Scalar("SELECT QtyAvailable FROM ProductInventories WHERE ProductId = 1"));
+
+                // A cancel while rows are applied keeps the inventory that the file did not reach.
+                db.Exec("UPDATE ProductInventories SET QtyAvailable = 9 WHERE ProductId = 2");
+                CategoryFeedTests.AddLocalFeed(db, 3, "TechDataAvailabilityFeed", 2, "TDAVAIL.TXT", "Matnr\tManufPartNo\tGTIN\tQty\tVSIqty\nTD1\tMPN1\t\t13\t\n");
+                db.Exec("DELETE FROM Tasks WHERE TaskId = 2");
+                Assert.Equal(FeedTaskStatus.Cancelled, db.RunCancelledAt("TechDataAvailabilityFeed", "total Availability").TaskStatus);
+                Assert.Equal(9L, db.Scalar("SELECT QtyAvailable FROM ProductInventories WHERE ProductId = 2"));
+            }
+        }
+
+        [Fact]
+        public void Product_and_price_feeds_stay_cancelled_when_cancelled_during_their_updates()
+        {
+            using (var db = new TestDb())
+            {
+                CategoryFeedTests.AddLocalFeed(db, 1, "TechDataProductFeed", 2, "TDPROD.TXT",
+                    "Matnr\tShortDescription\tLongDescription\tManufPartNo\tManufacturer\tManufacturerGlobalDescr\tGTIN\tProdFamilyID\tProdFamily\tProdClassID\tProdClass\tProdSubClassID\tProdSubClass\tArticleCreationDate\tCNETavailable\tCNETid\tListPrice\tWeight\tLength\tWidth\tHeigth\tNoReturn\tMayRequireAuthorization\tEndUserInformation\tFreightPolicyException\tMAT_GRP\tProdHierDescr\n" +
+                    "TD1\tMouse\tOptical mouse\tM-100\tLogi\tLogitech\t0123\tF1\tPeripherals\tC1\tInput\tS1\tMice\t20240101\tY\t99\t19.99\t0.3\t4\t2\t1\t\t\t\t\tG1\tP/I/M\n");
+
+                Assert.Equal(FeedTaskStatus.Cancelled, db.RunCancelledAt("TechDataProductFeed", "total Product Category updates").TaskStatus);
+                Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM Products"));
+
+                ExportTests.AddProduct(db, 1, "TD1", 5m, 4);
+                db.Exec("UPDATE Products SET VendorId = 2");
+                CategoryFeedTests.AddLocalFeed(db, 2, "TechDataPriceFeed", 2, "TDPRICE.TXT", "MATNR\tCustBestPrice\tPromotion\tValidTo\tUnpromotedPrice\nTD1\t4.75\tN\t\t\n");
+                Assert.Equal(FeedTaskStatus.Cancelled, db.RunCancelledAt("TechDataPriceFeed", "total Price").TaskStatus);
             }
         }
     }

@@ -86,6 +86,18 @@ namespace VaultIntegrationProcessor.Tests
         }
 
         /// <summary>
+        /// Loads the tasks and runs the named one, cancelling it as a user would when a progress
+        /// message contains the given text.
+        /// </summary>
+        public BLL.BaseWorker RunCancelledAt(string taskName, string message)
+        {
+            var worker = System.Linq.Enumerable.Single(LoadWorkers(), w => w.TaskName == taskName);
+            worker.Worker.ProgressChanged += (s, e) => { if (((BLL.ThreadStatus)e.UserState).Message.Contains(message)) worker.Worker.CancelAsync(); };
+            worker.Process();
+            return worker;
+        }
+
+        /// <summary>
         /// Starts a local Python server and waits (up to 5 seconds) until it accepts connections on
         /// its port; its error output is read and dropped.
         /// </summary>
