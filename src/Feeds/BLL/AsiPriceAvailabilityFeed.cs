@@ -249,9 +249,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// <summary>
         /// Combines the results of each pass. statusProcessImages is fixed at Completed, so its
         /// branches never fire. With it removed, the rules are: a failed import, or failed product
-        /// and price passes, give Failed; a cancelled pass gives Cancelled; a failed or partly failed product or price pass
-        /// gives CompletedWithErrors. Example: Completed, Failed, Completed gives
-        /// CompletedWithErrors.
+        /// and price passes, give Failed; a cancelled pass gives Cancelled; a failed or partly
+        /// failed product or price pass gives CompletedWithErrors. Example: Completed, Failed,
+        /// Completed gives CompletedWithErrors.
         /// </summary>
         private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusImportProducts, FeedTaskStatus statusProcessProducts, FeedTaskStatus statusProcessPrices)
         {

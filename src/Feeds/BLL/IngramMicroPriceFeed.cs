@@ -166,18 +166,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 {
                     ErrorFileCsvContext.Write(ingramErrorRecords, ErrorPriceFileName, CsvIngramMicroPriceFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
-                    if (taskStatus == FeedTaskStatus.Unkown)
-                        taskStatus = FeedTaskStatus.CompletedWithErrors;
                 }
-                else
+
+                //Only set the task status if not already set
+                if (taskStatus == FeedTaskStatus.Unkown)
                 {
-                    //Only set the task status if not already set
-                    if (taskStatus == FeedTaskStatus.Unkown)
-                    {
-                        // TotalErrors is always 0 at this point, so this sets Completed unless the
-                        // status was already Failed or Cancelled.
-                        taskStatus = (TotalErrors > 0) ? FeedTaskStatus.CompletedWithErrors : FeedTaskStatus.Completed;
-                    }
+                    taskStatus = (TotalErrors > 0) ? FeedTaskStatus.CompletedWithErrors : FeedTaskStatus.Completed;
                 }
                 ReportStatus(0, "Finished processing Ingram Micro Price upates.");
 
