@@ -504,27 +504,25 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     ftpWebRequest.Credentials = new NetworkCredential(FtpUserId, FtpPassword);
                     ftpWebResponse = (FtpWebResponse) ftpWebRequest.GetResponse();
                     
-                    var responseStream = ftpWebResponse.GetResponseStream();
+                    using (ftpWebResponse)
+                    using (var responseStream = ftpWebResponse.GetResponseStream())
                     // FileMode.Create truncates any earlier copy of the same name in the local
                     // folder.
-                    var fileStream = new FileStream(LocalFilePath + FtpFileName,FileMode.Create);
-                    
-                    //this is a fix for our ftp server.
-                    const int bufferSize = 2048;
-                    var buffer = new byte[bufferSize];
-
-                    // The copy loop runs until Read returns 0, so it handles responses of any
-                    // length in 2048-byte chunks.
-                    int bytesRead = responseStream.Read(buffer, 0, bufferSize);
-                    while (bytesRead > 0)
+                    using (var fileStream = new FileStream(LocalFilePath + FtpFileName,FileMode.Create))
                     {
-                        fileStream.Write(buffer, 0, bytesRead);
-                        bytesRead = responseStream.Read(buffer, 0, bufferSize);
-                    }
+                        //this is a fix for our ftp server.
+                        const int bufferSize = 2048;
+                        var buffer = new byte[bufferSize];
 
-                    responseStream.Close();
-                    fileStream.Close();
-                    ftpWebResponse.Close();
+                        // The copy loop runs until Read returns 0, so it handles responses of any
+                        // length in 2048-byte chunks.
+                        int bytesRead = responseStream.Read(buffer, 0, bufferSize);
+                        while (bytesRead > 0)
+                        {
+                            fileStream.Write(buffer, 0, bytesRead);
+                            bytesRead = responseStream.Read(buffer, 0, bufferSize);
+                        }
+                    }
        
                     ftpWebRequest = null;
                     ftpWebResponse = null;
