@@ -129,7 +129,7 @@ namespace VaultDbModel
     /// The product, description and Y/N flag columns that the feeds' product-update procedures
     /// return, with the ids of the product and its parent where they exist.
     /// </summary>
-    public abstract class ProductUpdateColumns
+    public abstract class ProductUpdateColumns : ProcedureRow
     {
         public int? ProductParentId { get; set; }
         public int? ProductId { get; set; }

@@ -76,7 +76,7 @@ namespace VaultDbModel
         }
     }
 
-    public class spGetIngramMicroPriceUpdates_Result
+    public class spGetIngramMicroPriceUpdates_Result : ProcedureRow
     {
         public int? ProductParentId { get; set; }
         public int? ProductId { get; set; }
@@ -136,7 +136,7 @@ namespace VaultDbModel
         public decimal Width { get; set; }
     }
 
-    public class spGetIngramMicroAvailabilityUpdates_Result
+    public class spGetIngramMicroAvailabilityUpdates_Result : ProcedureRow
     {
         public int? InventoryProductId { get; set; }
         public int ProductId { get; set; }

@@ -111,4 +111,27 @@ namespace VaultDbModel
             return cmd;
         }
     }
+
+    /// <summary>
+    /// A row of an update procedure's result. Rows are equal when all their columns are, so the
+    /// feeds' Distinct drops a row that a repeated file line gave twice.
+    /// </summary>
+    public abstract class ProcedureRow
+    {
+        public override bool Equals(object obj)
+        {
+            if (obj == null || obj.GetType() != GetType()) return false;
+            foreach (PropertyInfo prop in GetType().GetProperties())
+                if (!object.Equals(prop.GetValue(this), prop.GetValue(obj))) return false;
+            return true;
+        }
+
+        public override int GetHashCode()
+        {
+            int hash = 17;
+            foreach (PropertyInfo prop in GetType().GetProperties())
+                hash = hash * 31 + (prop.GetValue(this)?.GetHashCode() ?? 0);
+            return hash;
+        }
+    }
 }

@@ -83,7 +83,7 @@ namespace VaultDbModel
         }
     }
 
-    public class SynnexFileColumns
+    public class SynnexFileColumns : ProcedureRow
     {
         public string AbcCode { get; set; }
         public string CategoryCode { get; set; }

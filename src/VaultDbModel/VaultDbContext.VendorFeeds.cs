@@ -100,7 +100,7 @@ namespace VaultDbModel
     /// <summary>
     /// A price row of the vendor feeds' price procedures.
     /// </summary>
-    public abstract class VendorPriceUpdate
+    public abstract class VendorPriceUpdate : ProcedureRow
     {
         public int? ProductPriceId { get; set; }
         public int ProductId { get; set; }

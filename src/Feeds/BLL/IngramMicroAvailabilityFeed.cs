@@ -66,7 +66,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     ((IObjectContextAdapter)context).ObjectContext.CommandTimeout = 900;
                     // The updates are filtered by vendor and file date, and duplicate result rows
                     // are removed before processing.
-                    prodVendorAvailUpdates = context.spGetIngramMicroAvailabilityUpdates(FeedVendorId, FileProcessDate).GroupBy(r => new { r.InventoryProductId, r.ProductId, r.QtyAvailable, r.Eta, r.VendorSku }).Select(g => g.First()).ToList();
+                    prodVendorAvailUpdates = context.spGetIngramMicroAvailabilityUpdates(FeedVendorId, FileProcessDate).Distinct().ToList();
                 }
 
                 TotalRecords = prodVendorAvailUpdates.Count();
