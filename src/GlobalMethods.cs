@@ -77,7 +77,7 @@ namespace VaultIntegrationProcessor
                 // and is not escaped.
                 sbContent.AppendLine(extraInfo += "</font>");
 
-                MailMessage mm = new MailMessage();
+                using MailMessage mm = new MailMessage();
                 mm.Subject = subjectLine;
                 mm.Body = sbContent.ToString();
                 mm.IsBodyHtml = true;
@@ -85,7 +85,6 @@ namespace VaultIntegrationProcessor
                 mm.From = new MailAddress("processor@mail.example");
                 using (SmtpClient client = new SmtpClient())
                     client.Send(mm);
-                mm.Dispose();
 
                 return "worked";
 

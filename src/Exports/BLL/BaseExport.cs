@@ -178,7 +178,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
 
 
 
-                MailMessage message = new MailMessage();
+                using MailMessage message = new MailMessage();
                 message.Subject = subject;
                 message.Body = body.ToString();
                 message.IsBodyHtml = true;
@@ -196,10 +196,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
 
                 // SmtpClient with no arguments takes host and port from the application
                 // configuration.
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Send(message);
-
-                message = null;
             }
         }
 

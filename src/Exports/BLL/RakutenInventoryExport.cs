@@ -134,7 +134,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                         }
 
 
-                        MailMessage msg = new MailMessage();
+                        using MailMessage msg = new MailMessage();
                         msg.Subject = subject;
                         msg.Body = sbEMailBody.ToString();
                         msg.IsBodyHtml = true;
@@ -150,9 +150,8 @@ namespace VaultIntegrationProcessor.Exports.BLL
                         // Host and port are not set on SmtpClient, so they come from the
                         // application configuration's mail settings.
                         msg.From = new MailAddress("VaultIntegrationProcessor@integrations.example");
-                        SmtpClient smtp = new SmtpClient();
+                        using SmtpClient smtp = new SmtpClient();
                         smtp.Send(msg);
-                        msg = null;
                     }
                     else
                     { errorOccured = true; }

@@ -223,7 +223,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
 
                             
 
-                            MailMessage MyMail = new MailMessage();
+                            using MailMessage MyMail = new MailMessage();
 
                             MyMail.Subject = emailSubject;
                             MyMail.Body = message.ToString();
@@ -241,10 +241,9 @@ namespace VaultIntegrationProcessor.Exports.BLL
                             MyMail.From = new System.Net.Mail.MailAddress("VaultIntegrationProcessor@integration.example");
                             // Host and port are not set here, so SmtpClient takes them from the
                             // application configuration.
-                            global::System.Net.Mail.SmtpClient SmtpMail = new global::System.Net.Mail.SmtpClient();
+                            using global::System.Net.Mail.SmtpClient SmtpMail = new global::System.Net.Mail.SmtpClient();
 
                             SmtpMail.Send(MyMail);
-                            MyMail = null;
                             }
                
 
