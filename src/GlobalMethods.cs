@@ -101,12 +101,10 @@ namespace VaultIntegrationProcessor
         /// </summary>
         public static bool EnvironmentIsProd()
         {
-            string env = string.Empty;
-
             NameValueCollection appSettings = ConfigurationManager.GetSection("appSettings") as NameValueCollection;
             // Get returns null for an absent key, so it is turned into an empty string before
             // ToUpper.
-            env = appSettings.Get("Environment") ?? string.Empty;
+            string env = appSettings.Get("Environment") ?? string.Empty;
 
             if (env.ToUpper() == "PROD")
                 return true;

@@ -194,10 +194,10 @@ namespace VaultIntegrationProcessor
                 var span = DateTime.Now - lastHeartBeat;
                 if (span.TotalMinutes >= 10)
                     lastHeartBeat = DateTime.Now;
-                string tempStr;
+                string busyList;
                 // TryingToStop is cleared only after every worker has finished following a Stop
                 // request.
-                if (TryingToStop && !AnyWorkerBusy(out tempStr))
+                if (TryingToStop && !AnyWorkerBusy(out busyList))
                     TryingToStop = false;
 
                 foreach (var worker in _workers)
@@ -290,15 +290,15 @@ namespace VaultIntegrationProcessor
 
             try
             {
-                string tempStr;
+                string busyList;
                 // A user cannot close the form while tasks run. Other close reasons, such as a
                 // Windows shutdown, ask the workers to stop and then block the UI thread for 20
                 // seconds without checking whether they actually stopped.
-                if (AnyWorkerBusy(out tempStr))
+                if (AnyWorkerBusy(out busyList))
                     switch (e.CloseReason)
                     {
                         case CloseReason.UserClosing:
-                            MessageBox.Show(tempStr + "Cannot close while tasks are processing.  Stop threads first.");
+                            MessageBox.Show(busyList + "Cannot close while tasks are processing.  Stop threads first.");
                             e.Cancel = true;
                             break;
                         default:
@@ -321,13 +321,13 @@ namespace VaultIntegrationProcessor
         private void LoadApplication()
         {
             var span = DateTime.Now - lastWorkerLoad;
-            string tempStr;
+            string busyList;
 
             // Reloads only on the first pass (no workers yet) or once 24 hours have passed since
             // the last load, and never while any worker is busy, because the reload clears and
             // rebuilds the collection those workers belong to. && binds tighter than ||, so a busy
             // worker blocks even the first load.
-            if (_workers.Count != 0 && span.TotalHours < 24 || AnyWorkerBusy(out tempStr)) return;
+            if (_workers.Count != 0 && span.TotalHours < 24 || AnyWorkerBusy(out busyList)) return;
 
             // Clear values from the controls
 
@@ -559,12 +559,12 @@ namespace VaultIntegrationProcessor
                 // New entries are put at the top. Once the text passes 8000 characters, the oldest
                 // text at the bottom is cut off. For example, a 7990-character log plus a
                 // 30-character entry is trimmed to 8000, losing the last 20 characters.
-                var tempStr = Environment.NewLine + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString() + " " +
+                var logText = Environment.NewLine + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString() + " " +
                            paramMsg + paramTextBox.Text;
-                if (tempStr.Length > 8000)
-                    tempStr = tempStr.Substring(0, 8000);
+                if (logText.Length > 8000)
+                    logText = logText.Substring(0, 8000);
 
-                paramTextBox.Text = tempStr;
+                paramTextBox.Text = logText;
             }
             catch (Exception)
             {

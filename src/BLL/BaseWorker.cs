@@ -92,8 +92,7 @@ namespace VaultIntegrationProcessor.BLL
         {
             using (VaultDbContext db = new VaultDbContext())
             {
-                var qry = db.Tasks.Where(t => t.TaskId == TaskId);
-                Task integrationTask = qry.FirstOrDefault();
+                Task integrationTask = db.Tasks.Where(t => t.TaskId == TaskId).FirstOrDefault();
 
                 if (integrationTask == null)
                 {
@@ -221,15 +220,14 @@ namespace VaultIntegrationProcessor.BLL
             // Never start a second run while the previous one is still busy.
             if (Worker.IsBusy) return false;
 
-            bool bRet = false;
             int minutesNow;
             TimeSpan ts;
-            int ss;
+            int elapsedMinutes;
 
             minutesNow = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
 
             ts = DateTime.Now - lastStartTime;
-            ss = (int)ts.TotalMinutes;
+            elapsedMinutes = (int)ts.TotalMinutes;
 
             if (TaskFrequency == FrequencyType.Daily && dailyRunComplete)
             {
@@ -245,9 +243,9 @@ namespace VaultIntegrationProcessor.BLL
 
             // Interval tasks become eligible again once more whole minutes than TaskMinutes have
             // passed since the last start.
-            if (TaskFrequency == FrequencyType.Interval && intervalRunComplete && (ss > this.TaskMinutes))
+            if (TaskFrequency == FrequencyType.Interval && intervalRunComplete && (elapsedMinutes > this.TaskMinutes))
             {
-                ReportStatus(0, "Interval Task. Elapse Minutes (" + ss.ToString() + ") greater than TaskMinutes (" + this.TaskMinutes.ToString() + "). Reset IntervalRunComplete flag");
+                ReportStatus(0, "Interval Task. Elapse Minutes (" + elapsedMinutes.ToString() + ") greater than TaskMinutes (" + this.TaskMinutes.ToString() + "). Reset IntervalRunComplete flag");
                 intervalRunComplete = false;
             }
 
@@ -292,9 +290,9 @@ namespace VaultIntegrationProcessor.BLL
                 }
                 else if (!RetryTask)
                 {
-                    // ss is 0 right after construction, when lastStartTime was just set, so the
-                    // first check falls back to the last file date.
-                    if (ss == 0)
+                    // elapsedMinutes is 0 right after construction, when lastStartTime was just set,
+                    // so the first check falls back to the last file date.
+                    if (elapsedMinutes == 0)
                     {
                         DateTime dt = this.TaskLastRunFileDate.HasValue ? this.TaskLastRunFileDate.Value : DateTime.Now;
                         ts = DateTime.Now - dt;
@@ -304,16 +302,16 @@ namespace VaultIntegrationProcessor.BLL
                             return true;
                         }
                     }
-                    else if (ss > this.TaskMinutes)
+                    else if (elapsedMinutes > this.TaskMinutes)
                     {
-                        ReportStatus(0, "Interval Run Complete = FALSE. Elapsed Minutes (" + ss.ToString() + ") > TaskMinutes(" + this.TaskMinutes + "). Run Task.");
+                        ReportStatus(0, "Interval Run Complete = FALSE. Elapsed Minutes (" + elapsedMinutes.ToString() + ") > TaskMinutes(" + this.TaskMinutes + "). Run Task.");
                         return true;
                     }
                 }
             }
 
 
-            return bRet;
+            return false;
         }
 
         /// <summary>
@@ -325,9 +323,9 @@ namespace VaultIntegrationProcessor.BLL
             // Log to VAUlt Database
             try
             {
-                using (VaultDbContext lx = new VaultDbContext())
+                using (VaultDbContext db = new VaultDbContext())
                 {
-                    lx.TaskRuns.Add(new TaskRun
+                    db.TaskRuns.Add(new TaskRun
                     {
                         CreateDate = DateTime.Now,
                         TaskId = this.TaskId,
@@ -337,7 +335,7 @@ namespace VaultIntegrationProcessor.BLL
                         Result = this.TaskStatus.ToString(),
                         LogDetails = runDetails.ToString()
                     });
-                    lx.SaveChanges();
+                    db.SaveChanges();
                 }
             }
             catch (Exception)
@@ -349,51 +347,51 @@ namespace VaultIntegrationProcessor.BLL
 
             try
             {
-                Task wtask = null;
+                Task integrationTask = null;
                 using (AdminRepository repo = new AdminRepository())
                 {
-                    wtask = repo.GetIntegrationTask(this.TaskId);
+                    integrationTask = repo.GetIntegrationTask(this.TaskId);
                 }
 
-                if (wtask != null)
+                if (integrationTask != null)
                 {
-                    bool bdo = false;
+                    bool taskChanged = false;
                     // DateTime.Now almost always differs from the stored value, so an update is
                     // nearly always written.
-                    if (wtask.LastRunDate != DateTime.Now)
+                    if (integrationTask.LastRunDate != DateTime.Now)
                     {
-                        wtask.LastRunDate = DateTime.Now;
-                        bdo = true;
+                        integrationTask.LastRunDate = DateTime.Now;
+                        taskChanged = true;
                     }
-                    if (wtask.LastRunResult != this.TaskStatus.ToString())
+                    if (integrationTask.LastRunResult != this.TaskStatus.ToString())
                     {
-                        wtask.LastRunResult = this.TaskStatus.ToString();
-                        bdo = true;
+                        integrationTask.LastRunResult = this.TaskStatus.ToString();
+                        taskChanged = true;
                     }
-                    if (wtask.LastRunDetails != runDetails.ToString())
+                    if (integrationTask.LastRunDetails != runDetails.ToString())
                     {
-                        wtask.LastRunDetails = runDetails.ToString();
-                        bdo = true;
+                        integrationTask.LastRunDetails = runDetails.ToString();
+                        taskChanged = true;
                     }
-                    if (wtask.LastFileDate != this.TaskLastRunFileDate)
+                    if (integrationTask.LastFileDate != this.TaskLastRunFileDate)
                     {
-                        wtask.LastFileDate = this.TaskLastRunFileDate;
-                        bdo = true;
+                        integrationTask.LastFileDate = this.TaskLastRunFileDate;
+                        taskChanged = true;
                     }
-                    if (wtask.LastFileName != this.LastFileName)
+                    if (integrationTask.LastFileName != this.LastFileName)
                     {
-                        wtask.LastFileName = this.LastFileName;
-                        bdo = true;
+                        integrationTask.LastFileName = this.LastFileName;
+                        taskChanged = true;
                     }
 
-                    if (bdo)
+                    if (taskChanged)
                     {
-                        wtask.ObjectState = ObjectState.Modified;
-                        wtask.ModifyDate = DateTime.Now;
-                        wtask.ModifyUser = 52;
-                        using (AdminRepository repo1 = new AdminRepository())
+                        integrationTask.ObjectState = ObjectState.Modified;
+                        integrationTask.ModifyDate = DateTime.Now;
+                        integrationTask.ModifyUser = 52;
+                        using (AdminRepository repo = new AdminRepository())
                         {
-                            repo1.InsertOrUpdateIntegrationTask(wtask);
+                            repo.InsertOrUpdateIntegrationTask(integrationTask);
                         }
                     }
                 }
