@@ -130,11 +130,11 @@ namespace VaultIntegrationProcessor.Exports.BLL
                 if (errorOccured)
                 {
                     ReportStatus(0, "Error: " + error);
-                    this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                    this.TaskStatus = FeedTaskStatus.Failed;
                 }
                 else
                 {
-                    this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Completed;
+                    this.TaskStatus = FeedTaskStatus.Completed;
 
                     SendExportEmailNotifications();
                 }
@@ -223,11 +223,11 @@ namespace VaultIntegrationProcessor.Exports.BLL
                 if (errorOccured)
                 {
                     ReportStatus(0, "Error: " + error);
-                    this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                    this.TaskStatus = FeedTaskStatus.Failed;
                 }
                 else
                 {
-                    this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Completed;
+                    this.TaskStatus = FeedTaskStatus.Completed;
 
                     SendExportEmailNotifications();
                 }

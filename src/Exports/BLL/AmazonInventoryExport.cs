@@ -86,7 +86,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
         {
             // The filter date is the local time when the run starts, and it is passed to the
             // listing query.
-            DateTime dtFilterDate = System.DateTime.Now;
+            DateTime dtFilterDate = DateTime.Now;
             bool errorOccured = false;
             List<spGetAmazonProductListings_Result> exportData;
             string error = string.Empty;
@@ -108,7 +108,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     ExportTotalRecords = exportData.Count();
 
                     //If its not a scheduled export, update the screen, otherwise don't because it will make an exception
-                    if (!ScheduledExport == true)
+                    if (!ScheduledExport)
                     {
                         //notify process dialog on total count of records to be exported...
                         ReportStatus(0, "Creating export file of " + ExportTotalRecords.ToString() + " records.");
@@ -126,14 +126,14 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     ReportStatus(0, "No records to export");
                     error = "No records to Export";
                     errorOccured = true;
-                    TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                    TaskStatus = FeedTaskStatus.Failed;
                 }
             }
             catch (Exception ex)
             {
                 ReportStatus(0, "An error occured while trying to CreateExportFile. Error: " + ex.Message + ".  Base Exception: " + ex.GetBaseException().ToString()); 
                 errorOccured = true;
-                TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                TaskStatus = FeedTaskStatus.Failed;
             }
             finally
             {
@@ -144,14 +144,14 @@ namespace VaultIntegrationProcessor.Exports.BLL
                     if (errorOccured)
                     {
                         ReportStatus(0, "Error: " + error);
-                        this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                        this.TaskStatus = FeedTaskStatus.Failed;
                     }
                     else
-                        this.TaskStatus = global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Completed;
+                        this.TaskStatus = FeedTaskStatus.Completed;
                 }
                 else
                 {
-                    this.TaskStatus = errorOccured ? global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed : global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Completed;
+                    this.TaskStatus = errorOccured ? FeedTaskStatus.Failed : FeedTaskStatus.Completed;
 
                     if (!errorOccured)
                         SendExportEmailNotifications();
@@ -238,9 +238,9 @@ namespace VaultIntegrationProcessor.Exports.BLL
                 stringBuilder.Append(CsvAmazonInventoryFile.maxPriceAllowedHeader + separator);
                 stringBuilder.Append(CsvAmazonInventoryFile.itemConditionHeader + separator);
                 stringBuilder.Append(CsvAmazonInventoryFile.quantityHeader + separator);
-                stringBuilder.Append(CsvAmazonInventoryFile.addDeleteheader + separator);
+                stringBuilder.Append(CsvAmazonInventoryFile.addDeleteHeader + separator);
                 stringBuilder.Append(CsvAmazonInventoryFile.willShipInternationallyHeader + separator);
-                stringBuilder.Append(CsvAmazonInventoryFile.expiditedShippingHeader + separator);
+                stringBuilder.Append(CsvAmazonInventoryFile.expeditedShippingHeader + separator);
                 stringBuilder.Append(CsvAmazonInventoryFile.standardPlusHeader + separator);
                 stringBuilder.Append(CsvAmazonInventoryFile.itemNoteHeader + separator);
                 stringBuilder.Append(CsvAmazonInventoryFile.fulfillmentCenterIdHeader + separator);

@@ -51,11 +51,11 @@ namespace VaultIntegrationProcessor.Exports.BLL
         {
             get
             {
-                string expname = FileExportName + "_" + FileExportDate.ToString("yyyyMMdd");
-                if (ZeroQtyExport) { expname = expname + "_Zero"; }
-                expname = expname + "_" + FileExportDate.ToString("HHmm") + FileExportExtension;
+                string exportName = FileExportName + "_" + FileExportDate.ToString("yyyyMMdd");
+                if (ZeroQtyExport) { exportName = exportName + "_Zero"; }
+                exportName = exportName + "_" + FileExportDate.ToString("HHmm") + FileExportExtension;
 
-                return expname;
+                return exportName;
             }
         }
 
@@ -64,11 +64,11 @@ namespace VaultIntegrationProcessor.Exports.BLL
             get
             {
                 // FileExportPath is concatenated directly, so it must end with a path separator.
-                string expname = FileExportPath + FileExportName + "_" + FileExportDate.ToString("yyyyMMdd");
-                if (ZeroQtyExport) { expname = expname + "_Zero"; }
-                expname = expname + "_" + FileExportDate.ToString("HHmm") + FileExportExtension;
+                string exportName = FileExportPath + FileExportName + "_" + FileExportDate.ToString("yyyyMMdd");
+                if (ZeroQtyExport) { exportName = exportName + "_Zero"; }
+                exportName = exportName + "_" + FileExportDate.ToString("HHmm") + FileExportExtension;
 
-                return expname;
+                return exportName;
             }
         }
 

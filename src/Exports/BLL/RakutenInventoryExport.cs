@@ -199,7 +199,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
             errorOccured = false;
             error = null;
 
-            FeedTaskStatus wdtfStatus = FeedTaskStatus.Unkown;
+            FeedTaskStatus writeStatus = FeedTaskStatus.Unkown;
             string sSeparator = "\t";
 
             try
@@ -273,15 +273,15 @@ namespace VaultIntegrationProcessor.Exports.BLL
             catch (Exception fe)
             {
                 error = "An error occured while attempting to write data to file. " + fe.Message;
-                wdtfStatus = FeedTaskStatus.Failed;
+                writeStatus = FeedTaskStatus.Failed;
             }
 
-            if (wdtfStatus == FeedTaskStatus.Unkown)
+            if (writeStatus == FeedTaskStatus.Unkown)
             {
-                wdtfStatus = FeedTaskStatus.Completed;
+                writeStatus = FeedTaskStatus.Completed;
             }
 
-            return wdtfStatus;
+            return writeStatus;
         }
 
         private bool WriteFileToFtpServer()
@@ -355,7 +355,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
             // Create archive filename by copying the export file to the archive folder
             string archiveFolder = FileExportPath + "Archive/";
             string archiveFileNamePath = FileExportPath + "Archive/" + FileExportFullName;
-            string soureFileNamePath = FileExportPathAndName;
+            string sourceFileNamePath = FileExportPathAndName;
 
             try
             {
@@ -369,7 +369,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                 {
                     try
                     {
-                        System.IO.File.Copy(soureFileNamePath, archiveFileNamePath, true);
+                        System.IO.File.Copy(sourceFileNamePath, archiveFileNamePath, true);
                         ReportStatus(0, "Archived file : " + archiveFileNamePath);
 
                     }

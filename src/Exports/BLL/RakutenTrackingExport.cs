@@ -99,15 +99,15 @@ namespace VaultIntegrationProcessor.Exports.BLL
                         contents.Append(record.ShipDate.Value.ToShortDateString());
                         contents.AppendLine();
                     }
-                    bool tmpCreateOk = false;
+                    bool fileWritten = false;
                     //Write the File.
                     using (StreamWriter outfile = new StreamWriter(this.FileExportPathAndName))
                     {
                         outfile.Write(contents.ToString());
-                        tmpCreateOk = true;
+                        fileWritten = true;
                     }
 
-                    if (tmpCreateOk)
+                    if (fileWritten)
                     {
                         // The order updates below run only when the upload succeeded, so no
                         // order is marked Complete before the marketplace has the file.
@@ -238,10 +238,10 @@ namespace VaultIntegrationProcessor.Exports.BLL
                             }
 
 
-                            MyMail.From = new System.Net.Mail.MailAddress("VaultIntegrationProcessor@integration.example");
+                            MyMail.From = new MailAddress("VaultIntegrationProcessor@integration.example");
                             // Host and port are not set here, so SmtpClient takes them from the
                             // application configuration.
-                            using global::System.Net.Mail.SmtpClient SmtpMail = new global::System.Net.Mail.SmtpClient();
+                            using SmtpClient SmtpMail = new SmtpClient();
 
                             SmtpMail.Send(MyMail);
                             }

@@ -4,6 +4,7 @@ using System.Linq;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
 using VaultIntegrationProcessor.Exports.BLL;
+using VaultIntegrationProcessor.BLL;
 
 namespace VaultIntegrationProcessor.Exports.BLL
 {
@@ -77,7 +78,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                         // fails and is marked Error.
                                         amazonExport = new AmazonInventoryExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                         amazonExport.DoWork();
-                                        processFailed = amazonExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                                        processFailed = amazonExport.TaskStatus == FeedTaskStatus.Failed;
                                     }
                                     else if ((rec.Marketplace == "Newegg") || (rec.Marketplace == "Newegg Consumer"))
                                     {
@@ -85,7 +86,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                         ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                         neweggExport = new NeweggInventoryExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                         neweggExport.DoWork();
-                                        processFailed = neweggExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                                        processFailed = neweggExport.TaskStatus == FeedTaskStatus.Failed;
                                     }
                                     break;
                                 // An unknown TaskType matches no case, so the job does nothing and
@@ -95,7 +96,7 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                     ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                     amazonCmaxExport = new AmazonCmaxExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                     amazonCmaxExport.DoWork();
-                                    processFailed = amazonCmaxExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                                    processFailed = amazonCmaxExport.TaskStatus == FeedTaskStatus.Failed;
                                     break;
                                 case ("AmazonTracking"):
                                     AmazonTrackingExport amazonTrackingExport;
@@ -104,21 +105,21 @@ namespace VaultIntegrationProcessor.Exports.BLL
                                     // and never reads ZeroQty.
                                     amazonTrackingExport = new AmazonTrackingExport(rec.ExportTaskId);
                                     amazonTrackingExport.DoWork();
-                                    processFailed = amazonTrackingExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                                    processFailed = amazonTrackingExport.TaskStatus == FeedTaskStatus.Failed;
                                     break;
                                 case ("AppEagleExport"):
                                     AppEagleExport appEagleExport;
                                     ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                     appEagleExport = new AppEagleExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                     appEagleExport.DoWork();
-                                    processFailed = appEagleExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                                    processFailed = appEagleExport.TaskStatus == FeedTaskStatus.Failed;
                                     break;
                                 case ("BQoolExport"):
                                     BQoolExport bQoolExport;
                                     ReportStatus(0, "Processing " + rec.Name + " Scheduled Export");
                                     bQoolExport = new BQoolExport(rec.ExportTaskId, rec.Name, rec.ZeroQty.Value);
                                     bQoolExport.DoWork();
-                                    processFailed = bQoolExport.TaskStatus == global::VaultIntegrationProcessor.BLL.FeedTaskStatus.Failed;
+                                    processFailed = bQoolExport.TaskStatus == FeedTaskStatus.Failed;
                                     break;
                             }
                         }

@@ -16,16 +16,9 @@ namespace VaultIntegrationProcessor.Exports.FileDefinitions
         public static readonly string maxPriceAllowedHeader = "maximum-seller-allowed-price";
         public static readonly string itemConditionHeader = "item-condition";
         public static readonly string quantityHeader = "quantity";
-        /// <summary>
-        /// The field name is spelled "addDeleteheader", with a lowercase h. References must match
-        /// this spelling.
-        /// </summary>
-        public static readonly string addDeleteheader = "add-delete";
+        public static readonly string addDeleteHeader = "add-delete";
         public static readonly string willShipInternationallyHeader = "will-ship-internationally";
-        /// <summary>
-        /// The field name is spelled "expidited", but the header text is "expedited-shipping".
-        /// </summary>
-        public static readonly string expiditedShippingHeader = "expedited-shipping";
+        public static readonly string expeditedShippingHeader = "expedited-shipping";
         public static readonly string standardPlusHeader = "standard-plus";
         public static readonly string itemNoteHeader = "item-note";
         public static readonly string fulfillmentCenterIdHeader = "fulfillment-center-id";

@@ -31,7 +31,7 @@ namespace VaultIntegrationProcessor.Exports.FileDefinitions
         public static readonly string ReceiptItemIdHeader = "receipt-item-id";
         public static readonly string QuantityHeader = "quantity";
         public static readonly string TrackingTypeHeader = "tracking-type";
-        public static readonly string TrackingNumerHeader = "tracking-number";
+        public static readonly string TrackingNumberHeader = "tracking-number";
         public static readonly string ShipDateHeader = "ship-date";
     }
 }
