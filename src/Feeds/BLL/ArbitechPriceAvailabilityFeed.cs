@@ -284,7 +284,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				eol = string.Empty,
 				partWeight = 0,
 				shipWeight = 0,
-				partlLength = 0,
+				partLength = 0,
 				partWidth = 0,
 				partHeight = 0,
 				shipVia = string.Empty,
@@ -708,7 +708,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				eol = rec.Discontinued.ToString(),
 				partWeight = 0,
 				shipWeight = rec.ShipWeight,
-				partlLength = rec.Length,
+				partLength = rec.Length,
 				partWidth = rec.Width,
 				partHeight = rec.Height,
 				shipVia = string.Empty,
@@ -1017,7 +1017,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 				int count = 0;
 			    StringBuilder sb = new StringBuilder();
 			    char tab = '\t';
-			    var delimitter = tab.ToString();
+			    var delimiter = tab.ToString();
 
 				foreach (CsvArbitechPriceAvailabilityFile rec in csvArbitechPriceFile)
 				{
@@ -1027,28 +1027,28 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 					    // The column order must match what the bulk-load procedure expects. Every
 					    // field, including the last, is followed by a tab. Numbers are written
 					    // with the process's current culture formatting.
-					    sb.Append(rec.mfg + delimitter);
-					    sb.Append(rec.mfgPn + delimitter);
-					    sb.Append(rec.arbitechPn + delimitter);
-					    sb.Append(rec.partDesc + delimitter);
-					    sb.Append(rec.listPrice + delimitter);
-					    sb.Append(rec.liquidationPrice + delimitter);
-					    sb.Append(rec.mapPrice + delimitter);
-					    sb.Append(rec.msrpPrice + delimitter);
-					    sb.Append(rec.upc + delimitter);
-					    sb.Append(rec.marketingDesc + delimitter);
-					    sb.Append(rec.masterCat + delimitter);
-					    sb.Append(rec.subCat + delimitter);
-					    sb.Append(rec.eol + delimitter);
-					    sb.Append(rec.partWeight + delimitter);
-					    sb.Append(rec.shipWeight + delimitter);
-					    sb.Append(rec.partlLength + delimitter);
-					    sb.Append(rec.partWidth + delimitter);
-					    sb.Append(rec.partHeight + delimitter);
-					    sb.Append(rec.shipVia + delimitter);
-					    sb.Append(rec.invAts + delimitter);
-					    sb.Append(rec.invIb + delimitter);
-					    sb.Append(rec.invIbDate + delimitter);
+					    sb.Append(rec.mfg + delimiter);
+					    sb.Append(rec.mfgPn + delimiter);
+					    sb.Append(rec.arbitechPn + delimiter);
+					    sb.Append(rec.partDesc + delimiter);
+					    sb.Append(rec.listPrice + delimiter);
+					    sb.Append(rec.liquidationPrice + delimiter);
+					    sb.Append(rec.mapPrice + delimiter);
+					    sb.Append(rec.msrpPrice + delimiter);
+					    sb.Append(rec.upc + delimiter);
+					    sb.Append(rec.marketingDesc + delimiter);
+					    sb.Append(rec.masterCat + delimiter);
+					    sb.Append(rec.subCat + delimiter);
+					    sb.Append(rec.eol + delimiter);
+					    sb.Append(rec.partWeight + delimiter);
+					    sb.Append(rec.shipWeight + delimiter);
+					    sb.Append(rec.partLength + delimiter);
+					    sb.Append(rec.partWidth + delimiter);
+					    sb.Append(rec.partHeight + delimiter);
+					    sb.Append(rec.shipVia + delimiter);
+					    sb.Append(rec.invAts + delimiter);
+					    sb.Append(rec.invIb + delimiter);
+					    sb.Append(rec.invIbDate + delimiter);
 					    // Each record ends with the platform line terminator.
 					    sb.AppendLine();
 					}

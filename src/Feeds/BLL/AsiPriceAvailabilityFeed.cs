@@ -358,7 +358,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         Product objProd = null;
                         // SingleOrDefault throws if more than one child matches. That throw goes
                         // to the outer catch, and the row is written to the error file.
-                        objProd = objProductParent.Products.Where(p => p.VendorId == (int)FeedVendorId && p.VendorSku == rec.VendorSku
+                        objProd = objProductParent.Products.Where(p => p.VendorId == FeedVendorId && p.VendorSku == rec.VendorSku
                                                                                   && p.MfgPartNo.ToUpper() == rec.MfgPartNo.ToUpper()).SingleOrDefault();
 
                         if (objProd == null)
@@ -368,7 +368,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             objProd.CreateDate = FileProcessDate;
                             objProd.ModifyDate = FileProcessDate;
                             objProd.Valid = true;
-                            objProd.VendorId = (int)FeedVendorId;
+                            objProd.VendorId = FeedVendorId;
                             objProd.MfgPartNo = rec.MfgPartNo.ToUpper();
                             objProd.VendorSku = rec.VendorSku;
                             objProductParent.Products.Add(objProd);

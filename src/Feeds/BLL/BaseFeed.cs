@@ -479,7 +479,6 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 //first check for a new file, we do this because the task status will be building even if the file was
                 //not downloaded because it is not new, unlike if the file doesn't even exist.  Therefore we need to 
                 //check for a new file before building this FileCsvFullPath
-                var ftpServerUri = "ftp://" + FtpUrl + FtpFilePath + FtpFileName;
                 var ftpWebRequest = (FtpWebRequest)WebRequest.Create(FtpServerUri);
                 // The timestamp request runs first and on its own so that an unchanged file gives
                 // NoNewFile without a download. A missing file throws and is reported as Error
@@ -499,7 +498,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 if (!TaskLastRunFileDate.HasValue || timestamp > TaskLastRunFileDate)
                 {
                     ReportStatus(0, "Downloading new file from FTP Server");
-                    ftpWebRequest = (FtpWebRequest)WebRequest.Create(ftpServerUri);
+                    ftpWebRequest = (FtpWebRequest)WebRequest.Create(FtpServerUri);
                     ftpWebRequest.Method = WebRequestMethods.Ftp.DownloadFile;
                     ftpWebRequest.Credentials = new NetworkCredential(FtpUserId, FtpPassword);
                     ftpWebResponse = (FtpWebResponse) ftpWebRequest.GetResponse();
@@ -780,10 +779,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 else // if it is no longer discontinued.
                 {
                     prodDescription.Discontinued = fileDiscontinued;
-                    DateTime? nullDate = null;
-                    if (prodDescription.DiscontinuedDate != nullDate)
+                    if (prodDescription.DiscontinuedDate != null)
                     {
-                        prodDescription.DiscontinuedDate = nullDate;
+                        prodDescription.DiscontinuedDate = null;
                         updated = true;
                     }
                 }
@@ -986,14 +984,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         public string FormatProductLongDescription(string paramShortDescription, string paramCategoryCode)
         {
-            var longDes = new StringBuilder();
+            var longDescription = new StringBuilder();
             // The short description is followed by one space only when it is present. A missing
             // category then leaves just the short text and the trailing space.
             if (!string.IsNullOrEmpty(paramShortDescription))
-                longDes.Append(paramShortDescription + " ");
+                longDescription.Append(paramShortDescription + " ");
             if (!string.IsNullOrEmpty(GetCategoryDescription(paramCategoryCode)))
-                longDes.Append(GetCategoryDescription(paramCategoryCode));
-            return longDes.ToString();
+                longDescription.Append(GetCategoryDescription(paramCategoryCode));
+            return longDescription.ToString();
         }
 
         

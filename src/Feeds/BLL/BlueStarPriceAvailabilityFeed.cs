@@ -803,18 +803,18 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         private CsvVendorProductCategoryErrorFile CreateErrorRecord(VaultDbModel.spGetBlueStarProductCategoryUpdates_Result rec, string error)
         {
             // productCategoryId stays unset for categories that do not exist yet.
-            CsvVendorProductCategoryErrorFile dt = new CsvVendorProductCategoryErrorFile();
+            CsvVendorProductCategoryErrorFile errorRecord = new CsvVendorProductCategoryErrorFile();
             if (rec.ProductCategoryId.HasValue)
             {
-                dt.productCategoryId = rec.ProductCategoryId.Value.ToString();
+                errorRecord.productCategoryId = rec.ProductCategoryId.Value.ToString();
             }
-            dt.code = rec.CategoryCode;
-            dt.levelOneDescription = rec.LevelOneDescription;
-            dt.levelTwoDescription = rec.LevelTwoDescription;
-            dt.levelThreeDescription = rec.LevelThreeDescription;
-            dt.processingError = error;
+            errorRecord.code = rec.CategoryCode;
+            errorRecord.levelOneDescription = rec.LevelOneDescription;
+            errorRecord.levelTwoDescription = rec.LevelTwoDescription;
+            errorRecord.levelThreeDescription = rec.LevelThreeDescription;
+            errorRecord.processingError = error;
 
-            return dt;
+            return errorRecord;
         }
 
         private FeedTaskStatus BulkInsertBlueStarPriceAvailabilityRecords()

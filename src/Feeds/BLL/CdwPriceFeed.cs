@@ -8,6 +8,7 @@ using System.Text;
 using VaultDataLayer.Models;
 using VaultDbModel;
 using VaultIntegrationProcessor.BLL;
+using VaultIntegrationProcessor.Feeds.FileDefinitions;
 using Calvino.EnterpriseLibrary;
 
 namespace VaultIntegrationProcessor.Feeds.BLL
@@ -33,9 +34,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         public override void ProcessFile()
         {
             FeedTaskStatus statusImportProducts = FeedTaskStatus.Unkown;
-            FeedTaskStatus statusprocessProducts = FeedTaskStatus.Unkown;
-            FeedTaskStatus statusprocessCategories = FeedTaskStatus.Unkown;
-            FeedTaskStatus statusprocessPrices = FeedTaskStatus.Unkown;
+            FeedTaskStatus statusProcessProducts = FeedTaskStatus.Unkown;
+            FeedTaskStatus statusProcessCategories = FeedTaskStatus.Unkown;
+            FeedTaskStatus statusProcessPrices = FeedTaskStatus.Unkown;
 
             if (this.CreateBulkInsertCdwPriceFile() == false)
             {
@@ -63,12 +64,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             // carry a category code. Prices run last because new price rows need a ProductId.
             if (statusImportProducts == FeedTaskStatus.Completed)
             {
-                statusprocessCategories = this.ProcessCdwProductCategories();
-                statusprocessProducts = this.ProcessCdwProducts();
-                statusprocessPrices = this.ProcessCdwPrices();
+                statusProcessCategories = this.ProcessCdwProductCategories();
+                statusProcessProducts = this.ProcessCdwProducts();
+                statusProcessPrices = this.ProcessCdwPrices();
             }
 
-            this.TaskStatus = OverallTaskStatus(statusImportProducts, statusprocessCategories, statusprocessProducts, statusprocessPrices);
+            this.TaskStatus = OverallTaskStatus(statusImportProducts, statusProcessCategories, statusProcessProducts, statusProcessPrices);
 
             // Cleanup runs after both a successful and a partially failed import. It does not run
             // on the two early returns above.
@@ -122,7 +123,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             this.ReportStatus(0, "Processing CDW Price updates.");
 
             FeedTaskStatus taskStatus = FeedTaskStatus.Unkown;
-            List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile> errorFileRecords = new List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile>();
+            List<CsvCdwPriceFile> errorFileRecords = new List<CsvCdwPriceFile>();
             List<string> failedRecords = new List<string>();
             List<spGetCdwPriceUpdates_Result> records;
 
@@ -220,7 +221,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     }
                     catch (Exception ex)
                     {
-                        VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile errorFileRecord = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile();
+                        CsvCdwPriceFile errorFileRecord = new CsvCdwPriceFile();
 
                         errorFileRecord = this.CreateErrorRecord(r, GlobalMethods.FormatErrorMessage(ex));
 
@@ -244,7 +245,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if(this.TotalErrors > 0)
                 {
-                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorPriceFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile.FileDescription);
+                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorPriceFileName, CsvCdwPriceFile.FileDescription);
                     this.ReportStatus(0, this.TotalErrors.ToString() + " total Errors.  Error file : " + this.ErrorFullFilePath);
                 }
 
@@ -275,9 +276,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Builds an error row in the price error-file layout from a price update. Fields the
         /// procedure does not return are written as empty strings or zero.
         /// </summary>
-        private VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile CreateErrorRecord(spGetCdwPriceUpdates_Result rec, string error)
+        private CsvCdwPriceFile CreateErrorRecord(spGetCdwPriceUpdates_Result rec, string error)
         {
-            return new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile()
+            return new CsvCdwPriceFile()
             {
                 cdwPart = rec.VendorSku,
                 description = "",
@@ -302,7 +303,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             this.ReportStatus(0, "Processing CDW Product Category updates.");
 
             FeedTaskStatus taskStatus = FeedTaskStatus.Unkown;
-            List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile> errorFileRecords = new List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile>();
+            List<CsvVendorProductCategoryErrorFile> errorFileRecords = new List<CsvVendorProductCategoryErrorFile>();
             List<spGetCdwProductCategoryUpdates_Result> records;
 
             try
@@ -411,7 +412,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             }
                             catch (Exception ex)
                             {
-                                VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile errorFileRecord = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile();
+                                CsvVendorProductCategoryErrorFile errorFileRecord = new CsvVendorProductCategoryErrorFile();
 
                                 errorFileRecord = this.CreateErrorRecord(r, GlobalMethods.FormatErrorMessage(ex));
 
@@ -421,7 +422,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     }
                     catch (Exception ex)
                     {
-                        VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile errorFileRecord = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile();
+                        CsvVendorProductCategoryErrorFile errorFileRecord = new CsvVendorProductCategoryErrorFile();
 
                         errorFileRecord = this.CreateErrorRecord(r, GlobalMethods.FormatErrorMessage(ex));
 
@@ -446,7 +447,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 {
                     // Category errors are written to their own file name, using the price-file
                     // description for the layout settings.
-                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorProductCategoryFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile.FileDescription);
+                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorProductCategoryFileName, CsvCdwPriceFile.FileDescription);
                     this.ReportStatus(0, this.TotalErrors.ToString() + " total Errors.  Error file : " + this.ErrorFullFilePath);
                 }
 
@@ -480,7 +481,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             this.ReportStatus(0, "Processing CDW Product updates.");
 
             FeedTaskStatus taskStatus = FeedTaskStatus.Unkown;
-            List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile> errorFileRecords = new List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile>();
+            List<CsvCdwPriceFile> errorFileRecords = new List<CsvCdwPriceFile>();
             List<spGetCdwProductUpdates_Result> records;
 
             try
@@ -785,7 +786,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         }
                         catch (Exception ex)
                         {
-                            VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile errorFileRecord = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile();
+                            CsvCdwPriceFile errorFileRecord = new CsvCdwPriceFile();
 
                             errorFileRecord = this.CreateErrorRecord(r, GlobalMethods.FormatErrorMessage(ex));
 
@@ -794,7 +795,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     }
                     catch (Exception ex)
                     {
-                        VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile errorFileRecord = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile();
+                        CsvCdwPriceFile errorFileRecord = new CsvCdwPriceFile();
 
                         errorFileRecord = this.CreateErrorRecord(r, GlobalMethods.FormatErrorMessage(ex));
 
@@ -815,7 +816,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if (this.TotalErrors > 0)
                 {
-                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorProductFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile.FileDescription);
+                    this.ErrorFileCsvContext.Write(errorFileRecords, this.ErrorProductFileName, CsvCdwPriceFile.FileDescription);
                     this.ReportStatus(0, this.TotalErrors.ToString() + " total Errors.  Error file : " + this.ErrorFullFilePath);
                 }
 
@@ -844,9 +845,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Builds an error row in the price-file layout from a product update, filling the fields
         /// this result provides.
         /// </summary>
-        private VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile CreateErrorRecord(spGetCdwProductUpdates_Result rec, string error)
+        private CsvCdwPriceFile CreateErrorRecord(spGetCdwProductUpdates_Result rec, string error)
         {
-            return new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile()
+            return new CsvCdwPriceFile()
             {
                 cdwPart = rec.VendorSku,
                 description = rec.ShortDescription,
@@ -865,20 +866,20 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// <summary>
         /// Builds a category error row. The id is left unset when the category did not exist yet.
         /// </summary>
-        private VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile CreateErrorRecord(spGetCdwProductCategoryUpdates_Result rec, string error)
+        private CsvVendorProductCategoryErrorFile CreateErrorRecord(spGetCdwProductCategoryUpdates_Result rec, string error)
         {
-            VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile _errorRecord = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile();
+            CsvVendorProductCategoryErrorFile errorRecord = new CsvVendorProductCategoryErrorFile();
 
             if (rec.ProductCategoryId != null)
-            { _errorRecord.productCategoryId = rec.ProductCategoryId.Value.ToString(); }
+            { errorRecord.productCategoryId = rec.ProductCategoryId.Value.ToString(); }
 
-            _errorRecord.code = rec.CategoryCode;
-            _errorRecord.levelOneDescription = rec.LevelOneDescription;
-            _errorRecord.levelTwoDescription = rec.LevelTwoDescription;
-            _errorRecord.levelThreeDescription = rec.LevelThreeDescription;
-            _errorRecord.processingError = error;
+            errorRecord.code = rec.CategoryCode;
+            errorRecord.levelOneDescription = rec.LevelOneDescription;
+            errorRecord.levelTwoDescription = rec.LevelTwoDescription;
+            errorRecord.levelThreeDescription = rec.LevelThreeDescription;
+            errorRecord.processingError = error;
 
-            return _errorRecord;
+            return errorRecord;
         }
 
         /// <summary>
@@ -894,19 +895,19 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             try
             {
-                int? o;
+                int? bulkInsertStatus;
 
                 using (VaultDbContext context = new VaultDbContext())
                 {
                     ((IObjectContextAdapter)context).ObjectContext.CommandTimeout = 900;
 
-                    o = context.spBulkInsertCdwPrice(this.FileBulkImportFullPath).FirstOrDefault();
+                    bulkInsertStatus = context.spBulkInsertCdwPrice(this.FileBulkImportFullPath).FirstOrDefault();
                 }
 
                 // The procedure signals failure by returning -1 or no value at all. Either one
                 // stops all later processing, because the caller runs the process stages only on
                 // Completed.
-                if (o == null || o == -1) // Error condition
+                if (bulkInsertStatus == null || bulkInsertStatus == -1) // Error condition
                 {
                     this.ReportStatus(0, "Error performing CDW Price record Import.  No records will be processed.");
                     Email.SendErrorEmail("VendorProcessor", this.TaskDescription + " BulkInsertCdwPriceRecords", "Error performing CDW Price record import.<br/><br />File Path: " + this.FileCsvFullPath);
@@ -970,7 +971,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 StringBuilder sb = new StringBuilder();
 
-                this.FileCsvDescription = VaultIntegrationProcessor.Feeds.FileDefinitions.CsvCdwPriceFile.FileDescription;
+                this.FileCsvDescription = CsvCdwPriceFile.FileDescription;
 
                 // The staging file uses the separator from the error-file description rather than
                 // a tab. This lets the bulk-insert procedure and the error-file writer share one
@@ -983,7 +984,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 char[] charsToTrim = { '\'', '"' };
 
                 int i = 0;
-                foreach (var o in file)
+                foreach (var row in file)
                 {
                     i++;
                     // Only the first line is skipped as a heading. Later lines are all staged as
@@ -994,16 +995,16 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     }
                     else
                     {
-                        sb.Append(o.CdwPartNo.Trim(charsToTrim) + sep);
-                        sb.Append(o.Description.Trim(charsToTrim) + sep);
-                        sb.Append(o.Price.Trim(charsToTrim) + sep);
-                        sb.Append(o.MfgPartNo.Trim(charsToTrim) + sep);
-                        sb.Append(o.MfgName.Trim(charsToTrim) + sep);
-                        sb.Append(o.Category.Trim(charsToTrim) + sep);
-                        sb.Append(o.Class.Trim(charsToTrim) + sep);
-                        sb.Append(o.ImageUrl.Trim(charsToTrim) + sep);
-                        sb.Append(o.Unspsc.Trim(charsToTrim) + sep);
-                        sb.Append(o.Weight.Trim(charsToTrim));
+                        sb.Append(row.CdwPartNo.Trim(charsToTrim) + sep);
+                        sb.Append(row.Description.Trim(charsToTrim) + sep);
+                        sb.Append(row.Price.Trim(charsToTrim) + sep);
+                        sb.Append(row.MfgPartNo.Trim(charsToTrim) + sep);
+                        sb.Append(row.MfgName.Trim(charsToTrim) + sep);
+                        sb.Append(row.Category.Trim(charsToTrim) + sep);
+                        sb.Append(row.Class.Trim(charsToTrim) + sep);
+                        sb.Append(row.ImageUrl.Trim(charsToTrim) + sep);
+                        sb.Append(row.Unspsc.Trim(charsToTrim) + sep);
+                        sb.Append(row.Weight.Trim(charsToTrim));
                         sb.AppendLine();
                     }
                 }
@@ -1014,12 +1015,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     outfile.Write(sb.ToString());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // The message is captured but not reported. The caller only sees false and reports
-                // a generic creation failure.
-                string y = ex.Message;
-
+                // The message is not reported. The caller only sees false and reports a generic
+                // creation failure.
                 retVal = false;
             }
 

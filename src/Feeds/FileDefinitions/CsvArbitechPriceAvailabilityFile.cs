@@ -73,7 +73,7 @@ namespace VaultIntegrationProcessor.Feeds.FileDefinitions {
 
         [CsvColumn(Name = "part_length", CanBeNull = true, NumberStyle = NumberStyles.AllowDecimalPoint,
                    FieldIndex = 16)]
-        public decimal partlLength { get; set; }
+        public decimal partLength { get; set; }
 
         [CsvColumn(Name = "part_width", CanBeNull = true, NumberStyle = NumberStyles.AllowDecimalPoint, FieldIndex = 17)]
         public decimal partWidth { get; set; }
