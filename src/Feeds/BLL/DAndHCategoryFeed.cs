@@ -49,7 +49,6 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 ReportStatus(0, "Processing " + TotalRecords + " total records.");
                 int curRecord = 0;
                 bool newFileRecord = false;
-                string nullStr = null;
                 foreach (CsvDAndHCategoryFile fileCat in fileList)
                 {
                     curRecord++;
@@ -83,13 +82,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     VendorId = FeedVendorId,
                                 };
                                 // The category gets no subcategory description.
-                                SetCategoryData(ref catRecord, newFileRecord, fileCat.categoryCode, fileCat.categoryDescription, nullStr, nullStr);
+                                SetCategoryData(ref catRecord, newFileRecord, fileCat.categoryCode, fileCat.categoryDescription, null, null);
                                 myDbContext.VendorProductCategories.Local.Add(catRecord);
                             }
                             else
                             {
                                 newFileRecord = false;
-                                SetCategoryData(ref catRecord, newFileRecord, fileCat.categoryCode, fileCat.categoryDescription, nullStr, nullStr);
+                                SetCategoryData(ref catRecord, newFileRecord, fileCat.categoryCode, fileCat.categoryDescription, null, null);
                             }
 
                             // Subcategories are kept in the same table as categories and matched
@@ -105,13 +104,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     VendorId = FeedVendorId,
                                 };
                                 // The subcategory also stores its parent category's description.
-                                SetCategoryData(ref subCatRecord, newFileRecord, fileCat.subCategoryCode, fileCat.categoryDescription, fileCat.subCategoryDescription, nullStr);
+                                SetCategoryData(ref subCatRecord, newFileRecord, fileCat.subCategoryCode, fileCat.categoryDescription, fileCat.subCategoryDescription, null);
                                 myDbContext.VendorProductCategories.Local.Add(subCatRecord);
                             }
                             else
                             {
                                 newFileRecord = false;
-                                SetCategoryData(ref subCatRecord, newFileRecord, fileCat.subCategoryCode, fileCat.categoryDescription, fileCat.subCategoryDescription, nullStr);
+                                SetCategoryData(ref subCatRecord, newFileRecord, fileCat.subCategoryCode, fileCat.categoryDescription, fileCat.subCategoryDescription, null);
                             }
                             // Category and subcategory are saved together, so a failure saves
                             // neither.

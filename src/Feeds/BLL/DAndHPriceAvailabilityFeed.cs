@@ -342,17 +342,17 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 }
                             }
 
-                            // This lookup must find exactly one product. None leaves _product null
+                            // This lookup must find exactly one product. None leaves existingProduct null
                             // and SingleOrDefault throws on more than one; either way the row goes
                             // to the error file.
-                            Product _product = context.Products.Where(p => p.VendorId == rec.VendorId && p.MfgPartNo.ToUpper() == rec.MfgPartNo.ToUpper() && p.VendorSku == rec.VendorSku).SingleOrDefault();
+                            Product existingProduct = context.Products.Where(p => p.VendorId == rec.VendorId && p.MfgPartNo.ToUpper() == rec.MfgPartNo.ToUpper() && p.VendorSku == rec.VendorSku).SingleOrDefault();
 
                             isNewRecord = false;
                             // Manufacturer name and part number are stored upper-cased, matching
                             // the values used when products are created.
-                            SetProductData(ref _product, isNewRecord, rec.MfgName.ToUpper(), rec.MfgPartNo.ToUpper(), rec.VendorSku, rec.VendorNo);
+                            SetProductData(ref existingProduct, isNewRecord, rec.MfgName.ToUpper(), rec.MfgPartNo.ToUpper(), rec.VendorSku, rec.VendorNo);
 
-                            ProductDescription productDescription = _product.ProductDescription;
+                            ProductDescription productDescription = existingProduct.ProductDescription;
                             if (productDescription != null)
                             {
                                 isNewRecord = false;
@@ -401,10 +401,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     GlobalMethods.ReturnStringAsBoolean(rec.RequiresEndUserInfo.ToString())
                                     );
 
-                                _product.ProductDescription = productDesc;//new
+                                existingProduct.ProductDescription = productDesc;//new
                             }
 
-                            ProductDimension productDimension = _product.ProductDimension;
+                            ProductDimension productDimension = existingProduct.ProductDimension;
                             if (productDimension != null)
                             {
                                 isNewRecord = false;
@@ -418,10 +418,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 ProductDimension productDim = new ProductDimension();
                                 productDim.CreateDate = FileProcessDate;
                                 SetProductDimensionData(ref productDim, isNewRecord, (decimal)rec.Height, (decimal)rec.Length, rec.ShipWeight, (decimal)rec.Width);
-                                _product.ProductDimension = productDim;
+                                existingProduct.ProductDimension = productDim;
                             }
 
-                            ProductInventory existingInventory = _product.ProductInventory;
+                            ProductInventory existingInventory = existingProduct.ProductInventory;
                             if (existingInventory != null)
                             {
                                 isNewRecord = false;
@@ -433,7 +433,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 ProductInventory productInventory = new ProductInventory();
                                 productInventory.CreateDate = FileProcessDate;
                                 SetProductInventoryData(ref productInventory, isNewRecord, rec.QtyAvailable);
-                                _product.ProductInventory = productInventory;
+                                existingProduct.ProductInventory = productInventory;
                             }
 
                             // One SaveChanges commits the product, description, dimension and

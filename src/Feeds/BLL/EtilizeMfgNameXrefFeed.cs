@@ -129,7 +129,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 int i = 0;
 
-                foreach (spGetEtilizeMfgNameXrefUpdates_Result mgrRec in mfgUpdatesResult)
+                foreach (spGetEtilizeMfgNameXrefUpdates_Result mfgRec in mfgUpdatesResult)
                 {
                     try
                     {
@@ -161,8 +161,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         mfgNameXrefRec.ModifyDate = FileProcessDate;
                         mfgNameXrefRec.ModifyUser = 0;
                         mfgNameXrefRec.Default = true;
-                        mfgNameXrefRec.MfgName = mgrRec.MfgName;
-                        mfgNameXrefRec.EtilizeMfgId = mgrRec.EtilizeMfgId;
+                        mfgNameXrefRec.MfgName = mfgRec.MfgName;
+                        mfgNameXrefRec.EtilizeMfgId = mfgRec.EtilizeMfgId;
 
                         try
                         {
@@ -176,14 +176,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         }
                         catch (Exception)
                         {
-                            ReportStatus(0, "An error occured creating Etilize MfgName Xref record " + mgrRec.MfgName + " " + mgrRec.EtilizeMfgId.ToString());
+                            ReportStatus(0, "An error occured creating Etilize MfgName Xref record " + mfgRec.MfgName + " " + mfgRec.EtilizeMfgId.ToString());
                             status = FeedTaskStatus.CompletedWithErrors;
                         }
 
                     }
                     catch (Exception)
                     {
-                        ReportStatus(0, "An error occured creating Etilize MfgName Xref record " + mgrRec.MfgName + " " + mgrRec.EtilizeMfgId.ToString());
+                        ReportStatus(0, "An error occured creating Etilize MfgName Xref record " + mfgRec.MfgName + " " + mfgRec.EtilizeMfgId.ToString());
                         status = FeedTaskStatus.CompletedWithErrors;
                     }
                 }

@@ -109,11 +109,11 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             if (currentCategory == null)
                             {
                                 isNewCategory = true;
-                                VendorProductCategory p = new VendorProductCategory();
-                                p.CreateDate = this.FileProcessDate;
-                                p.VendorId = this.FeedVendorId;
-                                SetCategoryData(ref p, isNewCategory, fileCat.ProductCategoryCode, categoryDescription1, categoryDescription2, categoryDescription3);
-                                context.VendorProductCategories.Local.Add(p);
+                                VendorProductCategory newCategory = new VendorProductCategory();
+                                newCategory.CreateDate = this.FileProcessDate;
+                                newCategory.VendorId = this.FeedVendorId;
+                                SetCategoryData(ref newCategory, isNewCategory, fileCat.ProductCategoryCode, categoryDescription1, categoryDescription2, categoryDescription3);
+                                context.VendorProductCategories.Local.Add(newCategory);
                             }
                             else
                             {

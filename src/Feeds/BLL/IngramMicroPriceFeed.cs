@@ -334,10 +334,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     // sets DiscontinuedDate, which this path does not.
                                     isNewProduct = true;
 
-                                    ProductDescription productDiscription = new ProductDescription();
-                                    productDiscription.CreateDate = FileProcessDate;
+                                    ProductDescription productDescription = new ProductDescription();
+                                    productDescription.CreateDate = FileProcessDate;
 
-                                    SetProductDescription(ref productDiscription,
+                                    SetProductDescription(ref productDescription,
                                          isNewProduct,
                                         GlobalMethods.ReturnStringAsBoolean(rec.Authorized.ToString(), false),
                                         GlobalMethods.ReturnStringAsBoolean(rec.Discontinued.ToString(), false),
@@ -356,7 +356,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                         GlobalMethods.ReturnStringAsBoolean(rec.RequiresEndUserInfo.ToString(), false)
                                         );
 
-                                     p.ProductDescription = productDiscription;
+                                     p.ProductDescription = productDescription;
                                    }
 
                                 var pdi = p.ProductDimension;
@@ -430,27 +430,24 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         private Product CreateProductRecord(spGetIngramMicroProductUpdates_Result rec)
         {
             var p = new Product();
-            var boolTrue = true;
             // Every create date and DiscontinuedDate use the file's process date, not the clock
             // time, so all rows from one file carry the same date.
-            var currentUtcTime = FileProcessDate;
-
-            p.CreateDate = currentUtcTime;
+            p.CreateDate = FileProcessDate;
             p.VendorId = FeedVendorId;
 
-            SetProductData(ref p, boolTrue, rec.MfgName, rec.MfgPartNo,rec.VendorSku, rec.VendorNo);
+            SetProductData(ref p, true, rec.MfgName, rec.MfgPartNo,rec.VendorSku, rec.VendorNo);
 
             var pd = new ProductDescription();
-            pd.CreateDate = currentUtcTime;
+            pd.CreateDate = FileProcessDate;
 
             // DiscontinuedDate is stamped only when the product is created already discontinued.
             if (GlobalMethods.ReturnStringAsBoolean(rec.Discontinued.ToString(), false))
             {
-                pd.DiscontinuedDate = currentUtcTime;
+                pd.DiscontinuedDate = FileProcessDate;
             }
 
             SetProductDescription(ref pd,
-                boolTrue,
+                true,
                 GlobalMethods.ReturnStringAsBoolean(rec.Authorized.ToString(), false),
                 GlobalMethods.ReturnStringAsBoolean(rec.Discontinued.ToString(), false),
                 GlobalMethods.ReturnStringAsBoolean(rec.SpecialOrder.ToString(), false),
@@ -472,13 +469,13 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
 
             var pdi = new ProductDimension();
-            pdi.CreateDate = currentUtcTime;
-            SetProductDimensionData(ref pdi, boolTrue, rec.Height, rec.Length, rec.ShipWeight, rec.Width);
+            pdi.CreateDate = FileProcessDate;
+            SetProductDimensionData(ref pdi, true, rec.Height, rec.Length, rec.ShipWeight, rec.Width);
             p.ProductDimension = pdi;
 
             var pi = new ProductInventory();
-            pi.CreateDate = currentUtcTime;
-            SetProductInventoryData(ref pi, boolTrue, 0);
+            pi.CreateDate = FileProcessDate;
+            SetProductInventoryData(ref pi, true, 0);
             p.ProductInventory = pi;
 
             return p;

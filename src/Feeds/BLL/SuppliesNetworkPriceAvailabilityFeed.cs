@@ -919,7 +919,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 this.ReportStatus(0, "Creating bulk import text file for " + TotalRecords + " records");
 
                 int currentRecord = 0;
-                StringBuilder sw = new StringBuilder();
+                StringBuilder sb = new StringBuilder();
                 // The output uses the same separator character as the inbound file description, so
                 // the bulk insert procedure must expect that delimiter and this exact column
                 // order.
@@ -936,44 +936,43 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     }
 
                     // Add the bulk import columns to the ouput file for import into the BulkVendorPriceAvailabilityImport table
-                    sw.Append(rec.referenceNumber + feedSeparator);
-                    sw.Append(rec.oemNumber + feedSeparator);
-                    sw.Append(rec.retail + feedSeparator);
-                    sw.Append(rec.cost + feedSeparator);
-                    sw.Append(rec.consumerCopy + feedSeparator);
-                    sw.Append(rec.productName + feedSeparator);
-                    sw.Append(rec.productLongDescription + feedSeparator);
-                    sw.Append(rec.manufacturer + feedSeparator);
-                    sw.Append(rec.mac + feedSeparator);
-                    sw.Append(rec.uom + feedSeparator);
-                    sw.Append(rec.dimensions + feedSeparator);
+                    sb.Append(rec.referenceNumber + feedSeparator);
+                    sb.Append(rec.oemNumber + feedSeparator);
+                    sb.Append(rec.retail + feedSeparator);
+                    sb.Append(rec.cost + feedSeparator);
+                    sb.Append(rec.consumerCopy + feedSeparator);
+                    sb.Append(rec.productName + feedSeparator);
+                    sb.Append(rec.productLongDescription + feedSeparator);
+                    sb.Append(rec.manufacturer + feedSeparator);
+                    sb.Append(rec.mac + feedSeparator);
+                    sb.Append(rec.uom + feedSeparator);
+                    sb.Append(rec.dimensions + feedSeparator);
                     // The dimensions value is split on a lowercase 'x' into three parts. For
                     // example, "12x8x4" writes the raw "12x8x4" column followed by 12, 8 and 4.
                     // Missing dimensions or parts are written as empty columns.
                     string[] values = (rec.dimensions ?? string.Empty).Split('x');
-                    sw.Append(values[0] + feedSeparator);
-                    sw.Append((values.Length > 1 ? values[1] : string.Empty) + feedSeparator);
-                    sw.Append((values.Length > 2 ? values[2] : string.Empty) + feedSeparator);
-                    sw.Append(rec.sellWeight + feedSeparator);
-                    sw.Append(rec.productCategory + feedSeparator);
-                    sw.Append(rec.productType + feedSeparator);
+                    sb.Append(values[0] + feedSeparator);
+                    sb.Append((values.Length > 1 ? values[1] : string.Empty) + feedSeparator);
+                    sb.Append((values.Length > 2 ? values[2] : string.Empty) + feedSeparator);
+                    sb.Append(rec.sellWeight + feedSeparator);
+                    sb.Append(rec.productCategory + feedSeparator);
+                    sb.Append(rec.productType + feedSeparator);
                     // The four quantity-on-hand columns are written separately, and the bulk
                     // import receives them as they appear in the feed.
-                    sw.Append(rec.qohStl + feedSeparator);
-                    sw.Append(rec.qohCar + feedSeparator);
-                    sw.Append(rec.qohDal + feedSeparator);
-                    sw.Append(rec.qohFrn + feedSeparator);
-                    sw.Append(rec.upc + feedSeparator);
-                    sw.Append(rec.countryOfOrigin);
-                    sw.AppendLine();
+                    sb.Append(rec.qohStl + feedSeparator);
+                    sb.Append(rec.qohCar + feedSeparator);
+                    sb.Append(rec.qohDal + feedSeparator);
+                    sb.Append(rec.qohFrn + feedSeparator);
+                    sb.Append(rec.upc + feedSeparator);
+                    sb.Append(rec.countryOfOrigin);
+                    sb.AppendLine();
                 }
 
                 // The file is written only after every record has been built in memory. A parse or
                 // split failure therefore leaves no new bulk file behind.
-                StreamWriter sw1 = new StreamWriter(this.FileBulkImportFullPath);
-                using (sw1)
+                using (StreamWriter outfile = new StreamWriter(this.FileBulkImportFullPath))
                 {
-                    sw1.Write(sw.ToString());
+                    outfile.Write(sb.ToString());
                 }
 
             }
