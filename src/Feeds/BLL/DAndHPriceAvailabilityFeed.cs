@@ -43,7 +43,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             // Only the two pass results are combined here. If the bulk load fails, the method has
             // already returned.
-            TaskStatus = OveralTaskStatus(statusProcessProducts, statusProcessPrices);
+            TaskStatus = OverallTaskStatus(statusProcessProducts, statusProcessPrices);
             FileCleanup();
         }
 
@@ -52,7 +52,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Failed gives Failed. If exactly one pass Failed, or either had row errors, the result is
         /// CompletedWithErrors. Any other combination falls through to Completed.
         /// </summary>
-        private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusProcessProducts,FeedTaskStatus statusProcessPrices)
+        private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusProcessProducts,FeedTaskStatus statusProcessPrices)
         {
             FeedTaskStatus status = FeedTaskStatus.Unkown;
 
@@ -613,7 +613,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             return status;
         }
 
-        private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusImportProducts, FeedTaskStatus statusProcessCategories, FeedTaskStatus statusProcessProducts)
+        private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusImportProducts, FeedTaskStatus statusProcessCategories, FeedTaskStatus statusProcessProducts)
         {
             FeedTaskStatus status = FeedTaskStatus.Unkown;
 

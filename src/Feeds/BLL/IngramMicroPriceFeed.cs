@@ -60,7 +60,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             // cancelled. The combined result is worked out only after both have returned.
             taskStatusImport = ProcessIngramProductUpdates();
             taskStatusPrices = ProcessIngramPriceUpdates();
-            TaskStatus = OveralTaskStatus(taskStatusImport, taskStatusPrices);
+            TaskStatus = OverallTaskStatus(taskStatusImport, taskStatusPrices);
             FileCleanup();
         }
 
@@ -527,7 +527,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// CompletedWithErrors. Anything else, Unkown included, gives Completed. For example,
         /// Failed with Completed gives CompletedWithErrors.
         /// </summary>
-        private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusProcessProducts, FeedTaskStatus statusProcessPrices)
+        private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusProcessProducts, FeedTaskStatus statusProcessPrices)
         {
             FeedTaskStatus overallStatus = FeedTaskStatus.Unkown;
 

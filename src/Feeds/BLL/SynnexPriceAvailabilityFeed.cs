@@ -670,8 +670,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             }
             catch (AggregatedException ex)
             {
-                string testVar1 = ex.Data["TypeName"].ToString();
-                string testVar2 = ex.Data["FileName"].ToString();
+                string typeName = ex.Data["TypeName"].ToString();
+                string fileName = ex.Data["FileName"].ToString();
 
                 string errMessage = string.Empty;
                 List<Exception> errors = (List<Exception>)ex.Data["InnerExceptionsList"];
@@ -736,17 +736,17 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             ReportStatus(ErrorLevel.Status, "Importing Synnex Product Availability records");
             try
             {
-                int? riCount = 0;
+                int? recordsInserted = 0;
 
                 using (var context = new VaultDbContext())
                 {
                     ((System.Data.Entity.Infrastructure.IObjectContextAdapter)context).ObjectContext.CommandTimeout = 900;
-                    riCount = context.spBulkInsertSynnexPriceAvailability(FileBulkImportFullPath);
+                    recordsInserted = context.spBulkInsertSynnexPriceAvailability(FileBulkImportFullPath);
                 }
 
                 // The load returns null or -1 on failure; any other count, including zero, is
                 // treated as success.
-                if (riCount == null || riCount == -1)
+                if (recordsInserted == null || recordsInserted == -1)
                 {
                     ReportStatus(ErrorLevel.Status, "Error performing Synnex Product Availability record Import.  No records will be processed.");
                     Email.SendErrorEmail("VendorProcessor", TaskDescription + " BulkInsertSynnexProductAvailabilityRecords", "Error performing Synnex Product Availability record import.<br/><br />File Path: " + FileCsvFullPath);
@@ -779,15 +779,15 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             ReportStatus(ErrorLevel.Status, "Importing Synnex Price records");
             try
             {
-                int? riCount = 0;
+                int? recordsInserted = 0;
 
                 using (var context = new VaultDbContext())
                 {
                     ((System.Data.Entity.Infrastructure.IObjectContextAdapter)context).ObjectContext.CommandTimeout = 1200;
-                    riCount = context.spBulkInsertSynnexPrice(FileBulkImportPriceFullPath);
+                    recordsInserted = context.spBulkInsertSynnexPrice(FileBulkImportPriceFullPath);
                 }
 
-                if (riCount == null || riCount == -1)
+                if (recordsInserted == null || recordsInserted == -1)
                 {
                     ReportStatus(ErrorLevel.Status, "Error performing Bulk Synnex Price recrd import.  No Price records will be processed.");
                     Email.SendErrorEmail("VendorProcessor", TaskDescription + " BulkInsertSynnexPriceRecords", "Error performing  Bulk Synnex Price record import.<br/><br />File Path: " + FileBulkImportPriceFullPath);

@@ -70,12 +70,12 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             if (statusImportAvailability == FeedTaskStatus.Completed)
             {
                 // Staged rows are applied only when the bulk insert reports Completed. On Failed,
-                // the process status stays Unkown, and OveralTaskStatus resolves that to Failed
+                // the process status stays Unkown, and OverallTaskStatus resolves that to Failed
                 // through the import status.
                 statusProcessAvailability = this.ProcessTechDataAvailability();
             }
 
-            this.TaskStatus = OveralTaskStatus(statusImportAvailability, statusProcessAvailability);
+            this.TaskStatus = OverallTaskStatus(statusImportAvailability, statusProcessAvailability);
 
             this.FileCleanup();
 
@@ -349,7 +349,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 string eMessage = string.Empty;
 
-                System.Collections.Generic.List<Exception> innerExceptionsList = (System.Collections.Generic.List<Exception>)exAggregate.Data["InnerExceptionsList"];
+                List<Exception> innerExceptionsList = (List<Exception>)exAggregate.Data["InnerExceptionsList"];
 
                 this.ReportStatus(0, "File failed to parse due to the following data issues: ");
 
@@ -397,18 +397,18 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             try
             {
-                int? rc;
+                int? recordsInserted;
 
-                using (VaultDbModel.VaultDbContext emdContext = new VaultDbModel.VaultDbContext())
+                using (VaultDbModel.VaultDbContext context = new VaultDbModel.VaultDbContext())
                 {
-                    ((IObjectContextAdapter)emdContext).ObjectContext.CommandTimeout = 900;  // 15 minutes
+                    ((IObjectContextAdapter)context).ObjectContext.CommandTimeout = 900;  // 15 minutes
 
-                    rc = emdContext.spBulkInsertTechDataAvailability(this.FileBulkImportFullPath);
+                    recordsInserted = context.spBulkInsertTechDataAvailability(this.FileBulkImportFullPath);
                 }
 
                 // A null or -1 return from the bulk insert procedure is treated as failure, even
                 // when no exception was thrown.
-                if (!rc.HasValue || rc == -1)
+                if (!recordsInserted.HasValue || recordsInserted == -1)
                 {
                     this.ReportStatus(0, "Error performing TechData Availability record Import.  No records will be processed.");
 
@@ -443,7 +443,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Unkown process status, meaning processing never ran, counts as Completed unless the
         /// import failed.
         /// </summary>
-        private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusImportAvailability, FeedTaskStatus statusProcessAvailability)
+        private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusImportAvailability, FeedTaskStatus statusProcessAvailability)
         {
             FeedTaskStatus statusOverall = FeedTaskStatus.Unkown;
 

@@ -63,7 +63,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 statusProcessPrices = this.ProcessTechDataPrice();
             }
 
-            this.TaskStatus = OveralTaskStatus(statusImportPrices, statusProcessPrices);
+            this.TaskStatus = OverallTaskStatus(statusImportPrices, statusProcessPrices);
 
             this.FileCleanup();
 
@@ -310,7 +310,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 string eMessage = string.Empty;
 
-                System.Collections.Generic.List<Exception> innerExceptionsList = (System.Collections.Generic.List<Exception>)exAggregate.Data["InnerExceptionsList"];
+                List<Exception> innerExceptionsList = (List<Exception>)exAggregate.Data["InnerExceptionsList"];
 
                 this.ReportStatus(0, "File failed to parse due to the following data issues: ");
 
@@ -374,17 +374,17 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             try
             {
-                int? rc;
+                int? recordsInserted;
 
-                using (VaultDbModel.VaultDbContext emdContext = new VaultDbModel.VaultDbContext())
+                using (VaultDbModel.VaultDbContext context = new VaultDbModel.VaultDbContext())
                 {
-                    ((IObjectContextAdapter)emdContext).ObjectContext.CommandTimeout = 900;  // 15 minutes
+                    ((IObjectContextAdapter)context).ObjectContext.CommandTimeout = 900;  // 15 minutes
 
-                    rc = emdContext.spBulkInsertTechDataPrice(this.FileBulkImportFullPath);
+                    recordsInserted = context.spBulkInsertTechDataPrice(this.FileBulkImportFullPath);
                 }
 
                 // A null or -1 return is treated as a failed import, with no exception needed.
-                if (!rc.HasValue || rc == -1)
+                if (!recordsInserted.HasValue || recordsInserted == -1)
                 {
                     this.ReportStatus(0, "Error performing TechData Price record Import.  No records will be processed.");
 
@@ -416,7 +416,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Failed takes precedence over Cancelled, then CompletedWithErrors. Processing that never
         /// ran (Unkown) yields Completed unless the import failed.
         /// </summary>
-        private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusImportPrices, FeedTaskStatus statusProcessPrices)
+        private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusImportPrices, FeedTaskStatus statusProcessPrices)
         {
             FeedTaskStatus statusOverall = FeedTaskStatus.Unkown;
 

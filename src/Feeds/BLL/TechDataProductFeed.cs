@@ -10,7 +10,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
     /// <summary>
     /// Runs one distributor catalogue import. The steps run in order: bulk load the supplier file,
     /// then update vendor categories, then create or update products. Each step returns its own
-    /// status, and OveralTaskStatus combines them.
+    /// status, and OverallTaskStatus combines them.
     /// </summary>
     internal class TechDataProductFeed : BaseFeed
     {
@@ -60,7 +60,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             ReportStatus(0, $"Bulk TechData Product Import complete.");
 
             // If the import did not complete, the category and product statuses stay Unkown.
-            // OveralTaskStatus then returns Failed because of the import status.
+            // OverallTaskStatus then returns Failed because of the import status.
             if (statusImportProducts == FeedTaskStatus.Completed)
             {
                 // process categories
@@ -72,7 +72,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
             }
 
             // set the task status
-            TaskStatus = OveralTaskStatus(statusImportProducts, statusProcessCategories, statusProcessProducts);
+            TaskStatus = OverallTaskStatus(statusImportProducts, statusProcessCategories, statusProcessProducts);
 
             // file cleanup
             FileCleanup();
@@ -257,9 +257,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 // A missing description is created here with the row's technical
                                 // specs.
                                 isInsert = true;
-                                ProductDescription p2 = new ProductDescription();
-                                p2.CreateDate = FileProcessDate;
-                                SetProductDescription(ref p2, isInsert,
+                                ProductDescription newDescription = new ProductDescription();
+                                newDescription.CreateDate = FileProcessDate;
+                                SetProductDescription(ref newDescription, isInsert,
                                     GlobalMethods.ReturnStringAsBoolean(rec.Authorized.ToString()),
                                     GlobalMethods.ReturnStringAsBoolean(rec.Discontinued.ToString()),
                                     GlobalMethods.ReturnStringAsBoolean(rec.SpecialOrder.ToString()),
@@ -275,7 +275,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                     GlobalMethods.ReturnStringAsBoolean(rec.Returnable.ToString()),
                                     GlobalMethods.ReturnStringAsBoolean(rec.FreightException.ToString()),
                                     GlobalMethods.ReturnStringAsBoolean(rec.RequiresEndUserInfo.ToString()));
-                                product.ProductDescription = p2;
+                                product.ProductDescription = newDescription;
                             }
 
                             // product dimension
@@ -293,14 +293,14 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             else
                             {
                                 isInsert = true;
-                                ProductDimension d2 = new ProductDimension();
-                                d2.CreateDate = FileProcessDate;
-                                SetProductDimensionData(ref d2, isInsert,
+                                ProductDimension newDimension = new ProductDimension();
+                                newDimension.CreateDate = FileProcessDate;
+                                SetProductDimensionData(ref newDimension, isInsert,
                                     rec.Height.HasValue ? rec.Height.Value : 0,
                                     rec.Length.HasValue ? rec.Length.Value : 0,
                                     rec.ShipWeight.HasValue ? rec.ShipWeight.Value : 0,
                                     rec.Width.HasValue ? rec.Width.Value : 0);
-                                product.ProductDimension = d2;
+                                product.ProductDimension = newDimension;
                             }
 
                             // product prices
@@ -318,15 +318,15 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             else
                             {
                                 isInsert = true;
-                                ProductPrice p2 = new ProductPrice();
-                                p2.CreateDate = FileProcessDate;
+                                ProductPrice newPrice = new ProductPrice();
+                                newPrice.CreateDate = FileProcessDate;
                                 // A new price starts with unit cost 0. A missing MSRP is stored as
                                 // 0.
-                                SetProductPriceData(ref p2, isInsert,
+                                SetProductPriceData(ref newPrice, isInsert,
                                     rec.Msrp.HasValue ? rec.Msrp.Value : 0,
                                     rec.IndustryCode,
                                     0);
-                                product.ProductPrices.Add(p2);
+                                product.ProductPrices.Add(newPrice);
 
                             }
 
@@ -577,19 +577,19 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
         private CsvVendorProductCategoryErrorFile CreateErrorRecord(spGetTechDataProductCategoryUpdates_Result rec, string error)
         {
-            CsvVendorProductCategoryErrorFile r = new CsvVendorProductCategoryErrorFile();
+            CsvVendorProductCategoryErrorFile errorRecord = new CsvVendorProductCategoryErrorFile();
             // New categories have no id, so this column stays empty in the error file.
             if (rec.ProductCategoryId.HasValue)
             {
-                r.productCategoryId = rec.ProductCategoryId.Value.ToString();
+                errorRecord.productCategoryId = rec.ProductCategoryId.Value.ToString();
             }
-            r.code = rec.Code;
-            r.levelOneDescription = rec.LevelOneDescription;
-            r.levelTwoDescription = rec.LevelTwoDescription;
-            r.levelThreeDescription = rec.LevelThreeDescription;
-            r.processingError = error;
+            errorRecord.code = rec.Code;
+            errorRecord.levelOneDescription = rec.LevelOneDescription;
+            errorRecord.levelTwoDescription = rec.LevelTwoDescription;
+            errorRecord.levelThreeDescription = rec.LevelThreeDescription;
+            errorRecord.processingError = error;
 
-            return r;
+            return errorRecord;
         }
 
         /// <summary>
@@ -652,8 +652,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// </summary>
         private CsvTechDataProductFile CreateErrorRecord(spGetTechDataProductUpdates_Result rec, string error)
         {
-            CsvTechDataProductFile r = new CsvTechDataProductFile();
-            r = new CsvTechDataProductFile
+            CsvTechDataProductFile errorRecord = new CsvTechDataProductFile
             {
                 articleCreationDate = rec.ArticleCreationDate,
                 cnetAvailable = rec.CNETavailable,
@@ -661,7 +660,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 endUserInformation = rec.EndUserInformation,
                 freightPolicyException = rec.FreightPolicyException,
                 gtin = rec.GTIN,
-                heigth = rec.Height.HasValue ? rec.Height.Value : 0,
+                height = rec.Height.HasValue ? rec.Height.Value : 0,
                 length = rec.Length.HasValue ? rec.Length.Value : 0,
                 listPrice = rec.Msrp.HasValue ? rec.Msrp.Value : 0,
                 longDescription = rec.FileLongDescription,
@@ -685,7 +684,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 processingError = error
             };
 
-            return r;
+            return errorRecord;
         }
 
         /// <summary>
@@ -694,33 +693,33 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// step failed. Otherwise the result is Completed. For example, import Completed,
         /// categories Failed and products Completed gives CompletedWithErrors.
         /// </summary>
-        private FeedTaskStatus OveralTaskStatus(FeedTaskStatus statusImportProducts, FeedTaskStatus statusProcessCategories, FeedTaskStatus statusProcessProducts)
+        private FeedTaskStatus OverallTaskStatus(FeedTaskStatus statusImportProducts, FeedTaskStatus statusProcessCategories, FeedTaskStatus statusProcessProducts)
         {
-            FeedTaskStatus ts = FeedTaskStatus.Unkown;
+            FeedTaskStatus overallStatus = FeedTaskStatus.Unkown;
 
             if (statusImportProducts == FeedTaskStatus.Failed ||
                 (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories == FeedTaskStatus.Failed))
             {
-                ts = FeedTaskStatus.Failed;
+                overallStatus = FeedTaskStatus.Failed;
             }
             else if (statusProcessProducts == FeedTaskStatus.Cancelled ||
                     statusProcessCategories == FeedTaskStatus.Cancelled)
             {
-                ts = FeedTaskStatus.Cancelled;
+                overallStatus = FeedTaskStatus.Cancelled;
             }
             else if (statusProcessProducts == FeedTaskStatus.CompletedWithErrors ||
                     statusProcessCategories == FeedTaskStatus.CompletedWithErrors ||
                     (statusProcessProducts == FeedTaskStatus.Failed && statusProcessCategories != FeedTaskStatus.Failed) ||
                     (statusProcessCategories == FeedTaskStatus.Failed && statusProcessProducts != FeedTaskStatus.Failed))
             {
-                ts = FeedTaskStatus.CompletedWithErrors;
+                overallStatus = FeedTaskStatus.CompletedWithErrors;
             }
             else
             {
-                ts = FeedTaskStatus.Completed;
+                overallStatus = FeedTaskStatus.Completed;
             }
 
-            return ts;
+            return overallStatus;
         }
     }
 }

@@ -151,7 +151,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             FeedTaskStatus taskStatus = FeedTaskStatus.Unkown;
 
-            List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile> errorRecs = new List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile>();
+            List<CsvTigerDirectPriceAvailabilityFile> errorRecs = new List<CsvTigerDirectPriceAvailabilityFile>();
 
             List<spGetTigerDirectPriceUpdates_Result> resultSet; 
 
@@ -256,7 +256,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     {
                         // A per-row failure is recorded with the procedure's values and the error
                         // text, and the loop moves on to the next row.
-                        VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile errorRec = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile();
+                        CsvTigerDirectPriceAvailabilityFile errorRec = new CsvTigerDirectPriceAvailabilityFile();
 
                         errorRec = CreateErrorRecord(rec, ex.FormatErrorMessage());
 
@@ -281,7 +281,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if (TotalErrors > 0)
                 {
-                    ErrorFileCsvContext.Write(errorRecs, ErrorPriceFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(errorRecs, ErrorPriceFileName, CsvTigerDirectPriceAvailabilityFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -313,9 +313,9 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Builds an error-file row for a failed price update. Only the SKU, part number, cost and
         /// MSRP come from the procedure; every other column is left empty or zero.
         /// </summary>
-        private VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile CreateErrorRecord(spGetTigerDirectPriceUpdates_Result rec, string error)
+        private CsvTigerDirectPriceAvailabilityFile CreateErrorRecord(spGetTigerDirectPriceUpdates_Result rec, string error)
         {
-            return new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile()
+            return new CsvTigerDirectPriceAvailabilityFile()
             {
                 sku = rec.VendorSku,
                 edpNo = "",
@@ -350,7 +350,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             FeedTaskStatus taskStatus = FeedTaskStatus.Unkown;
 
-            List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile> errorRecs = new List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile>();
+            List<CsvTigerDirectPriceAvailabilityFile> errorRecs = new List<CsvTigerDirectPriceAvailabilityFile>();
 
             List<spGetTigerDirectProductUpdates_Result> resultSet; 
 
@@ -687,7 +687,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                         {
                             // A save failure is caught separately so that it is recorded with the
                             // same row data as a failure earlier in the row.
-                            VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile errorRec = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile();
+                            CsvTigerDirectPriceAvailabilityFile errorRec = new CsvTigerDirectPriceAvailabilityFile();
 
                             errorRec = CreateErrorRecord(rec, ex.FormatErrorMessage());
 
@@ -696,7 +696,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     }
                     catch (Exception ex)
                     {
-                        VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile errorRec = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile();
+                        CsvTigerDirectPriceAvailabilityFile errorRec = new CsvTigerDirectPriceAvailabilityFile();
 
                         errorRec = CreateErrorRecord(rec, ex.FormatErrorMessage());
 
@@ -717,7 +717,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
                 if (TotalErrors > 0)
                 {
-                    ErrorFileCsvContext.Write(errorRecs, ErrorProductFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(errorRecs, ErrorProductFileName, CsvTigerDirectPriceAvailabilityFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -747,10 +747,10 @@ namespace VaultIntegrationProcessor.Feeds.BLL
         /// Builds an error-file row for a failed product update, carrying over the procedure's
         /// product fields and the error text.
         /// </summary>
-        private VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile CreateErrorRecord(spGetTigerDirectProductUpdates_Result rec, string error)
+        private CsvTigerDirectPriceAvailabilityFile CreateErrorRecord(spGetTigerDirectProductUpdates_Result rec, string error)
         {
 
-            return new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile()
+            return new CsvTigerDirectPriceAvailabilityFile()
             {
                 sku = rec.VendorSku,
                 edpNo = "",
@@ -786,8 +786,8 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             FeedTaskStatus taskStatus = FeedTaskStatus.Unkown;
 
-            List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile> errorRecs = 
-                new List<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile>();
+            List<CsvVendorProductCategoryErrorFile> errorRecs = 
+                new List<CsvVendorProductCategoryErrorFile>();
 
             List<spGetTigerDirectProductCategoryUpdates_Result> resultSet;
 
@@ -900,19 +900,19 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                                 productCategoryRec.Code = rec.CategoryCode;
                                 categoryChanged = true;
                             }
-                            if (productCategoryRec.LevelOneDescription != ((string)categoryLevel1).ToStringForDatabase())
+                            if (productCategoryRec.LevelOneDescription != categoryLevel1.ToStringForDatabase())
                             {
-                                productCategoryRec.LevelOneDescription = ((string)categoryLevel1).ToStringForDatabase();
+                                productCategoryRec.LevelOneDescription = categoryLevel1.ToStringForDatabase();
                                 categoryChanged = true;
                             }
-                            if (productCategoryRec.LevelTwoDescription != ((string)categoryLevel2).ToStringForDatabase())
+                            if (productCategoryRec.LevelTwoDescription != categoryLevel2.ToStringForDatabase())
                             {
-                                productCategoryRec.LevelTwoDescription = ((string)categoryLevel2).ToStringForDatabase();
+                                productCategoryRec.LevelTwoDescription = categoryLevel2.ToStringForDatabase();
                                 categoryChanged = true;
                             }
-                            if (productCategoryRec.LevelThreeDescription != ((string)categoryLevel3).ToStringForDatabase())
+                            if (productCategoryRec.LevelThreeDescription != categoryLevel3.ToStringForDatabase())
                             {
-                                productCategoryRec.LevelThreeDescription = ((string)categoryLevel3).ToStringForDatabase();
+                                productCategoryRec.LevelThreeDescription = categoryLevel3.ToStringForDatabase();
                                 categoryChanged = true;
                             }
 
@@ -933,7 +933,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                             {
                                 // Category error records hold no row data or message; only how
                                 // many there are affects the step's result.
-                                VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile errorRec = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile();
+                                CsvVendorProductCategoryErrorFile errorRec = new CsvVendorProductCategoryErrorFile();
 
                                 errorRecs.Add(errorRec);
                             }
@@ -942,7 +942,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                     catch (Exception)
                     {
                         // Ignore the error - just note it and continue on
-                        VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile errorRec = new VaultIntegrationProcessor.Feeds.FileDefinitions.CsvVendorProductCategoryErrorFile();
+                        CsvVendorProductCategoryErrorFile errorRec = new CsvVendorProductCategoryErrorFile();
                         errorRecs.Add(errorRec);
                     }
                 }
@@ -965,7 +965,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 {
                     // Category errors are written to a separate file name from the product and
                     // price errors.
-                    ErrorFileCsvContext.Write(errorRecs, ErrorProductCategoryFileName, VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile.FileDescription);
+                    ErrorFileCsvContext.Write(errorRecs, ErrorProductCategoryFileName, CsvTigerDirectPriceAvailabilityFile.FileDescription);
                     ReportStatus(0, TotalErrors.ToString() + " total Errors.  Error file : " + ErrorFullFilePath);
                 }
 
@@ -1048,11 +1048,11 @@ namespace VaultIntegrationProcessor.Feeds.BLL
 
             try
             {
-                FileCsvDescription = VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile.FileDescription;
+                FileCsvDescription = CsvTigerDirectPriceAvailabilityFile.FileDescription;
                 FileCsvContext = new CsvContext();
 
-                IEnumerable<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile> fileRecs =
-                    FileCsvContext.Read<VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile>(FileCsvFullPath, FileCsvDescription);
+                IEnumerable<CsvTigerDirectPriceAvailabilityFile> fileRecs =
+                    FileCsvContext.Read<CsvTigerDirectPriceAvailabilityFile>(FileCsvFullPath, FileCsvDescription);
 
                 // Count walks the CSV, and the foreach below walks it again, because the read is
                 // enumerated lazily.
@@ -1067,7 +1067,7 @@ namespace VaultIntegrationProcessor.Feeds.BLL
                 // The bulk file uses the same separator as the source file description.
                 string separator = FileCsvDescription.SeparatorChar.ToString();
 
-                foreach (VaultIntegrationProcessor.Feeds.FileDefinitions.CsvTigerDirectPriceAvailabilityFile rec in fileRecs)
+                foreach (CsvTigerDirectPriceAvailabilityFile rec in fileRecs)
                 {
                     recordCounter++;
 

@@ -103,7 +103,7 @@ namespace VaultIntegrationProcessor.Feeds.FileDefinitions
         /// break the match.
         /// </summary>
         [CsvColumn(Name = "Heigth", CanBeNull = true, NumberStyle = NumberStyles.AllowDecimalPoint, FieldIndex = 21)]
-        public decimal heigth { get; set; }
+        public decimal height { get; set; }
 
         [CsvColumn(Name = "NoReturn", CanBeNull = true, FieldIndex = 22)]
         public String noReturn { get; set; }
