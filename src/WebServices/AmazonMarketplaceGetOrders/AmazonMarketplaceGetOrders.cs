@@ -290,7 +290,6 @@ namespace VaultIntegrationProcessor.WebServices.AmazonMarketplaceGetOrders
             }
             catch (Exception ex)
             {
-                string s = ex.ToString();
                 Email.SendErrorEmail(ex, "CalvinoProcessor", TaskDescription + " - FetchOrderItems", "An error occurred while fetching Order Items for Amazon Order: " + amazonOrder.AmazonOrderId);
 
                 this.TaskStatus = FeedTaskStatus.CompletedWithErrors;
